@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class Ceiling3BulbLampQuestPreview : MonoBehaviour, IToolAction
+{
+    /// <summary>
+    /// Also sets the shared prompt colour: white when CeilingLamp3BulbsItem is held, red otherwise,
+    /// including when nothing is spawned.
+    /// </summary>
+    public string GetToolPrompt()
+    {
+        if (Singleton<InventoryController>.Instance.SpawnedItem is CeilingLamp3BulbsItem)
+        {
+            ActionPrompt.actionColor = Color.white;
+            return DependencyManager.translationManager.GetTranslationForKeyWithParameter("PressXToUse", HouseBuilder.Player.PlayerInputBindingManager.GetKeyBind("Use"));
+        }
+        else
+        {
+            ActionPrompt.actionColor = Color.red;
+            return DependencyManager.translationManager.GetTranslationForKey("NoAppropriateToolEquiped");
+        }
+    }
+}

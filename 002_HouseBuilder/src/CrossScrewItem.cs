@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Use does nothing for this item.
+/// </summary>
+public class CrossScrewItem : UtilityItem
+{
+    public override void Use(IToolAction toolAction, RaycastHit hit)
+    {
+
+    }
+}

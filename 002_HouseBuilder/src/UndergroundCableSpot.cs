@@ -1,0 +1,6 @@
+/// <summary>
+/// Cable spot type used for underground cables; adds nothing to CableSpot.
+/// </summary>
+public class UndergroundCableSpot : CableSpot
+{
+}

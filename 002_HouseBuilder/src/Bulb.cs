@@ -1,4 +1,3 @@
-using HouseBuilder.Tutorial;
 using DG.Tweening;
 using UnityEngine;
 

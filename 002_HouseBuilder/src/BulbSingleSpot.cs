@@ -1,5 +1,4 @@
 using HouseBuilder.Player;
-using HouseBuilder.Tutorial;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using TutorialSystem;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;
 using UnityEngine.Rendering.Universal;

@@ -1,4 +1,3 @@
-using HouseBuilder.Utility.Simulation;
 using UnityEngine;
 
 /// <summary>

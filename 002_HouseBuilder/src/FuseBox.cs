@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using HouseBuilder.Tutorial;
 using UnityEngine;
 
 /// <summary>

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using HouseBuilder.Player;
-using HouseBuilder.Shop;
-using Signals;
 using Systems;
 using TMPro;
-using TutorialSystem;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;

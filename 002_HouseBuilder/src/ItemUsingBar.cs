@@ -1,4 +1,3 @@
-using HouseBuilder.Quest;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

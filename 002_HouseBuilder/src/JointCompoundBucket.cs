@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HouseBuilder.Tutorial;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UI_Management;
 using UnityEngine;
 using UnityEngine.UI;
 

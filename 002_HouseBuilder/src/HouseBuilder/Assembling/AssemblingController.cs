@@ -1,7 +1,6 @@
 using Cinemachine;
 using EssentialAssets.UI;
 using HouseBuilder.Interactions;
-using HouseBuilder.Miscellaneous;
 using HouseBuilder.Player;
 using UnityEngine;
 using UnityEngine.InputSystem;

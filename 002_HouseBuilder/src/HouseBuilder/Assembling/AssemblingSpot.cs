@@ -1,6 +1,5 @@
 using System;
 using HouseBuilder.Interactions;
-using HouseBuilder.Items;
 using HouseBuilder.Player;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -1,0 +1,1 @@
+namespace Obi { internal class Placeholder__ {} }

@@ -1,0 +1,16 @@
+namespace UnityEngine { internal class Placeholder__ {} }
+namespace UnityEngine.UI { internal class Placeholder__ {} }
+namespace UnityEngine.InputSystem { internal class Placeholder__ {} }
+namespace UnityEngine.Events { internal class Placeholder__ {} }
+namespace TMPro { internal class Placeholder__ {} }
+namespace UnityEngine.Video { internal class Placeholder__ {} }
+namespace UnityEngine.SceneManagement { internal class Placeholder__ {} }
+namespace UnityEngine.Rendering.Universal { internal class Placeholder__ {} }
+namespace UnityEngine.EventSystems { internal class Placeholder__ {} }
+namespace Cinemachine { internal class Placeholder__ {} }
+namespace UnityEngine.Serialization { internal class Placeholder__ {} }
+namespace UnityEngine.Rendering { internal class Placeholder__ {} }
+namespace UnityEngine.InputSystem.HID { internal class Placeholder__ {} }
+namespace UnityEngine.Experimental.Rendering.Universal { internal class Placeholder__ {} }
+namespace UnityEngine.Audio { internal class Placeholder__ {} }
+namespace EssentialAssets.UI { internal class Placeholder__ {} }

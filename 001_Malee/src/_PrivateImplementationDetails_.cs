@@ -18,7 +18,7 @@ public sealed class _PrivateImplementationDetails_ : Il2CppSystem.Object
 	/// Struct size and layout match the native type of the 58-byte block; no managed fields are
 	/// declared, so contents are reached only through native memory.
 	/// </summary>
-	[StructLayout(LayoutKind.Explicit)]
+	[StructLayout(LayoutKind.Explicit, Size = 58)]
 	[ObfuscatedName("<PrivateImplementationDetails>/__StaticArrayInitTypeSize=58")]
 	public struct StaticArrayInitTypeSize58
 	{
@@ -30,7 +30,7 @@ public sealed class _PrivateImplementationDetails_ : Il2CppSystem.Object
 		}
 	}
 
-	[StructLayout(LayoutKind.Explicit)]
+	[StructLayout(LayoutKind.Explicit, Size = 163)]
 	[ObfuscatedName("<PrivateImplementationDetails>/__StaticArrayInitTypeSize=163")]
 	public struct StaticArrayInitTypeSize163
 	{

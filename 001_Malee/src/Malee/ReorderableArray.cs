@@ -108,6 +108,13 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 		InvokeMethod(NativeMethodInfoPtr__ctor_Public_Void_0, null);
 	}
 
+	public unsafe ReorderableArray(int length) : this(Il2CppInterop.Runtime.IL2CPP.il2cpp_object_new(Il2CppClassPointerStore<ReorderableArray<T>>.NativeClassPtr))
+	{
+		IntPtr* arguments = stackalloc IntPtr[1];
+		arguments[0] = (IntPtr)(&length);
+		InvokeMethod(NativeMethodInfoPtr__ctor_Public_Void_Int32_0, (void**)arguments);
+	}
+
 	/// <summary>
 	/// Wraps an existing native object without running any constructor.
 	/// </summary>
@@ -138,6 +145,23 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 		}
 	}
 
+	public virtual unsafe T this[int index]
+	{
+		get
+		{
+			IntPtr* arguments = stackalloc IntPtr[1];
+			arguments[0] = (IntPtr)(&index);
+			return IL2CPP.FromResult<T>(InvokeMethod(NativeMethodInfoPtr_get_Item_Public_Virtual_Final_New_get_T_Int32_0, (void**)arguments));
+		}
+		set
+		{
+			IntPtr* arguments = stackalloc IntPtr[2];
+			arguments[0] = (IntPtr)(&index);
+			arguments[1] = IL2CPP.ToArgument(ref value);
+			InvokeMethod(NativeMethodInfoPtr_set_Item_Public_Virtual_Final_New_set_Void_Int32_T_0, (void**)arguments);
+		}
+	}
+
 	/// <summary>
 	/// Value-type results come back boxed; the int is read straight out of the unboxed payload.
 	/// </summary>
@@ -162,6 +186,42 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 		InvokeMethod(NativeMethodInfoPtr_CopyFrom_Public_Void_IEnumerable_1_T_0, (void**)arguments);
 	}
 
+	public virtual unsafe bool Contains(T item)
+	{
+		IntPtr* arguments = stackalloc IntPtr[1];
+		arguments[0] = IL2CPP.ToArgument(ref item);
+		return *(bool*)(void*)IL2CPP.il2cpp_object_unbox(InvokeMethod(NativeMethodInfoPtr_Contains_Public_Virtual_Final_New_Boolean_T_0, (void**)arguments));
+	}
+
+	public virtual unsafe int IndexOf(T item)
+	{
+		IntPtr* arguments = stackalloc IntPtr[1];
+		arguments[0] = IL2CPP.ToArgument(ref item);
+		return *(int*)(void*)IL2CPP.il2cpp_object_unbox(InvokeMethod(NativeMethodInfoPtr_IndexOf_Public_Virtual_Final_New_Int32_T_0, (void**)arguments));
+	}
+
+	public virtual unsafe void Insert(int index, T item)
+	{
+		IntPtr* arguments = stackalloc IntPtr[2];
+		arguments[0] = (IntPtr)(&index);
+		arguments[1] = IL2CPP.ToArgument(ref item);
+		InvokeMethod(NativeMethodInfoPtr_Insert_Public_Virtual_Final_New_Void_Int32_T_0, (void**)arguments);
+	}
+
+	public virtual unsafe void RemoveAt(int index)
+	{
+		IntPtr* arguments = stackalloc IntPtr[1];
+		arguments[0] = (IntPtr)(&index);
+		InvokeMethod(NativeMethodInfoPtr_RemoveAt_Public_Virtual_Final_New_Void_Int32_0, (void**)arguments);
+	}
+
+	public virtual unsafe void Add(T item)
+	{
+		IntPtr* arguments = stackalloc IntPtr[1];
+		arguments[0] = IL2CPP.ToArgument(ref item);
+		InvokeMethod(NativeMethodInfoPtr_Add_Public_Virtual_Final_New_Void_T_0, (void**)arguments);
+	}
+
 	public unsafe void AddRange(Il2CppSystem.Collections.Generic.IEnumerable<T> items)
 	{
 		IntPtr* arguments = stackalloc IntPtr[1];
@@ -172,6 +232,21 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 	public virtual unsafe void Clear()
 	{
 		InvokeMethod(NativeMethodInfoPtr_Clear_Public_Virtual_Final_New_Void_0, null);
+	}
+
+	public virtual unsafe void CopyTo(Il2CppArrayBase<T> array, int arrayIndex)
+	{
+		IntPtr* arguments = stackalloc IntPtr[2];
+		arguments[0] = IL2CPP.Il2CppObjectBaseToPtr(array);
+		arguments[1] = (IntPtr)(&arrayIndex);
+		InvokeMethod(NativeMethodInfoPtr_CopyTo_Public_Virtual_Final_New_Void_Il2CppArrayBase_1_T_Int32_0, (void**)arguments);
+	}
+
+	public virtual unsafe bool Remove(T item)
+	{
+		IntPtr* arguments = stackalloc IntPtr[1];
+		arguments[0] = IL2CPP.ToArgument(ref item);
+		return *(bool*)(void*)IL2CPP.il2cpp_object_unbox(InvokeMethod(NativeMethodInfoPtr_Remove_Public_Virtual_Final_New_Boolean_T_0, (void**)arguments));
 	}
 
 	/// <summary>

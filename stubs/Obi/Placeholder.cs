@@ -1,1 +1,0 @@
-namespace Obi { internal class Placeholder__ {} }

@@ -51,7 +51,7 @@ namespace DG.Tweening
         }
     }
 
-    public abstract class Tween : IEnumerator
+    public abstract class Tween
     {
         internal readonly object target;
         /// <summary>Frame steps are summed in double and a place within this of the end is the end.</summary>
@@ -97,11 +97,6 @@ namespace DG.Tweening
             try { callback?.Invoke(); }
             catch (Exception e) { Engine.Report(e); }
         }
-
-        // A coroutine that yields a tween waits until it completes or is killed.
-        bool IEnumerator.MoveNext() => active && !complete;
-        object IEnumerator.Current => null;
-        void IEnumerator.Reset() { }
     }
 
     public class Tweener : Tween

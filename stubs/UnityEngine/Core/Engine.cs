@@ -401,6 +401,7 @@ namespace UnityEngine
             }
             Updated?.Invoke();
             Each("LateUpdate");
+            Each("OnGUI");
             foreach (var d in destroys.Where(d => Time.timeExact >= d.due).ToList())
             {
                 destroys.Remove(d);

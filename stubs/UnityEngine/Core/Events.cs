@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Events: events whose listeners are called in the order added. What the
-// inspector would wire is added by the host (EngineHost.Wire); listeners are not copied by Instantiate.
+// inspector would wire, the host adds with AddListener; listeners are not copied by Instantiate.
 using System;
 using System.Collections.Generic;
 

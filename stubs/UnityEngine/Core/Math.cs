@@ -100,6 +100,21 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, MathF.Cos(half));
         }
 
+        /// <summary>The shortest rotation that turns from onto to.</summary>
+        internal static Quaternion FromTo(Vector3 from, Vector3 to)
+        {
+            from = from.normalized; to = to.normalized;
+            float dot = Vector3.Dot(from, to);
+            if (dot < -0.999999f)
+            {
+                Vector3 axis = Vector3.Cross(Vector3.up, from);
+                if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.forward, from);
+                return AngleAxis(180f, axis);
+            }
+            Vector3 c = Vector3.Cross(from, to);
+            return new Quaternion(c.x, c.y, c.z, 1 + dot).Normalized();
+        }
+
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)

@@ -45,3 +45,13 @@ namespace UnityEngine
         public int order { get; set; }
     }
 }
+
+namespace UnityEngine.Serialization
+{
+    /// <summary>The namespace that ChannelElement.cs imports; the attribute only an editor reads.</summary>
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName) { }
+    }
+}

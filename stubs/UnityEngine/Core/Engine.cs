@@ -373,6 +373,33 @@ namespace UnityEngine
             return Skip;
         }
 
+        /// <summary>
+        /// As Unity's serializer leaves them: a serialized string, list, array or [Serializable]
+        /// object of a script is never null (object references stay null).
+        /// </summary>
+        internal static void InitSerialized(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                    object v = f.GetValue(target);
+                    Type ft = f.FieldType;
+                    if (v == null)
+                    {
+                        if (ft == typeof(string)) v = "";
+                        else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                        else if (ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && !ft.IsAbstract) v = Activator.CreateInstance(ft, true);
+                        else continue;
+                        f.SetValue(target, v);
+                    }
+                    if (v is IList list) { foreach (object item in list) if (item != null && item.GetType().IsSerializable && !item.GetType().IsPrimitive && item is not string && item is not Object) InitSerialized(item, depth + 1); }
+                    else if (ft.IsClass && ft.IsSerializable && v is not Object && v is not string && v is not Delegate) InitSerialized(v, depth + 1);
+                }
+        }
+
         // ---- the frame ----
 
         internal static void Frame()

@@ -100,6 +100,7 @@ namespace UnityEngine
                 foreach (Type needed in req.Types())
                     if (GetComponent(needed) == null) AddComponent(needed);
             var c = (Component)Activator.CreateInstance(type, true);
+            Engine.InitSerialized(c);
             c.Attach(this);
             components.Add(c);
             if (activeInHierarchy) Engine.Wake(c);
@@ -169,10 +170,15 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
+        public static ScriptableObject CreateInstance(Type type) => Create(type, null);
+
+        /// <summary>The asset's serialized data is filled in before its Awake, as on loading.</summary>
+        internal static ScriptableObject Create(Type type, Action<ScriptableObject> fill)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
+            fill?.Invoke(so);
+            Engine.InitSerialized(so);
             Engine.Message(so, "Awake");
             Engine.Message(so, "OnEnable");
             return so;

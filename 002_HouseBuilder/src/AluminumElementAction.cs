@@ -20,9 +20,3 @@ public class AluminumElementAction : MonoBehaviour
         Destroy(gameObject, destroyDelay);
     }
 }
-
-public enum AluminumElementType
-{
-    Cable,
-    Connection
-}

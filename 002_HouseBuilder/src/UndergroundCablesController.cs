@@ -67,7 +67,7 @@ public class UndergroundCablesController : Singleton<UndergroundCablesController
         
         connector = _currentCablePart.connectorObject;
         connector.transform.position = point.point;
-        connector.ActivateConnector();
+        connector.ActivateConnector(true);
         // Cable length is charged only after both checks pass, so a rejected point costs nothing.
         DecreaseCable(point);
 

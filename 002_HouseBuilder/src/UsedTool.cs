@@ -4,5 +4,6 @@ public enum UsedTool
     /// Drill is 0, so an unset field means Drill.
     /// </summary>
     Drill, 
-    HoleSaw
+    HoleSaw,
+    Grinder
 }

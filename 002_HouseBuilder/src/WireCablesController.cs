@@ -106,7 +106,7 @@ public class WireCablesController : CablesController<WireMasterCable, WireConnec
             connector.attachedWallPoint = wallPoint;
         }
         
-        connector.ActivateConnector();
+        connector.ActivateConnector(true);
         // Length is charged only once the channel check has passed.
         DecreaseCable(point);
         

@@ -32,4 +32,16 @@ public abstract class GameTest : IDisposable
     }
 
     public virtual void Dispose() => Assert.Empty(EngineHost.Exceptions);
+
+    /// <summary>Starts the game as the start example does and runs its first frame.</summary>
+    protected static void Boot()
+    {
+        StartScenes.Register();
+        EngineHost.Start();
+        EngineHost.RunFrames(1);
+    }
+
+    protected static AudioSource Music => EngineHost.Get<AudioSource>(DependencyManager.audioManager, "musicSource");
+    protected static bool Loading => EngineHost.Get<GameObject>(DependencyManager.sceneLoader, "loadingScreen").activeSelf;
+    protected static string Text(string objectName) => GameObject.Find(objectName).GetComponent<TMPro.TMP_Text>().text;
 }

@@ -234,9 +234,11 @@ namespace UnityEngine
             {
                 case GameObject g:
                     if (g.activeInHierarchy) ActivationChanged(g, false);
-                    foreach (GameObject d in Hierarchy(g).ToList())
+                    List<GameObject> gone = Hierarchy(g).ToList();
+                    foreach (Component c in gone.SelectMany(d => d.components).ToList()) DestroyComponent(c, false);
+                    foreach (GameObject d in gone)
                     {
-                        foreach (Component c in d.components.ToList()) DestroyComponent(c, false);
+                        foreach (Component c in d.components) c.destroyed = true;
                         d.destroyed = true;
                         all.Remove(d);
                     }
@@ -259,9 +261,10 @@ namespace UnityEngine
             if (c is Behaviour b) Disable(b);
             if (c is MonoBehaviour mb) { StopCoroutines(mb); CancelInvoke(mb, null); }
             if (c.awoken && c is MonoBehaviour) Message(c, "OnDestroy");
-            c.destroyed = true;
             started.Remove(c as Behaviour);
-            if (detach) c.gameObject.components.Remove(c);
+            if (!detach) return;
+            c.destroyed = true;
+            c.gameObject.components.Remove(c);
         }
 
         // ---- cloning ----

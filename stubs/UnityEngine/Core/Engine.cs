@@ -453,6 +453,7 @@ namespace UnityEngine
 
         internal static void LoadNow(int index, bool unload = true)
         {
+            if (!unload && deferredWake != null) { buildList[index].build?.Invoke(); return; }
             if (unload)
             {
                 foreach (GameObject root in Roots().Where(r => !r.keptOnLoad).ToList()) DestroyNow(root);

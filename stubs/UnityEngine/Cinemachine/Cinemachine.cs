@@ -1,6 +1,7 @@
 // Stand-in for Cinemachine (namespace Cinemachine): virtual cameras with a priority, the brain
 // whose live virtual camera is the enabled one, on an active object, of highest Priority (the
-// most recently enabled wins a tie), and CinemachineCore's list of active brains.
+// most recently enabled wins a tie) and whose camera takes that camera's pose each LateUpdate, and
+// CinemachineCore's list of active brains.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -51,5 +52,13 @@ namespace Cinemachine
 
         private void OnEnable() => CinemachineCore.Instance.Enabled(this);
         private void OnDisable() => CinemachineCore.Instance.Disabled(this);
+
+        /// <summary>The brain's camera takes the live virtual camera's pose after the scripts' Update.</summary>
+        private void LateUpdate()
+        {
+            if (ActiveVirtualCamera?.VirtualCameraGameObject is not GameObject live) return;
+            transform.position = live.transform.position;
+            transform.rotation = live.transform.rotation;
+        }
     }
 }

@@ -113,6 +113,7 @@ public class StatsManager
     // Save session stats to persistent stats
     public void SavePersistentStats()
     {
+        LoadPersistentStats();
         totalCompletionTime += completionTime;
         totalCableLength += cableLength;
         totalBulbsScrewed += bulbsScrewed;
@@ -132,7 +133,7 @@ public class StatsManager
     }
 
     /// <summary>
-    /// Call this before SavePersistentStats, because saving adds to whatever totals are in memory.
+    /// SavePersistentStats calls this first, so the session is added to the stored totals.
     /// </summary>
     public void LoadPersistentStats()
     {

@@ -29,7 +29,8 @@ public class AdjustTimeScale : MonoBehaviour
         }
         else if (Input.GetAxis("Mouse ScrollWheel") < 0f)
         {
-            if (Time.timeScale >= 0.2f)
+            // Below 0.2 by the steps' float drift still steps down to about 0.1.
+            if (Time.timeScale > 0.15f)
             {
                 Time.timeScale -= 0.1f;
             }

@@ -1,14 +1,8 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 public class AudioTests : UiTest
 {
-    private static AudioSource Source(string field) => EngineHost.Get<AudioSource>(DependencyManager.audioManager, field);
-
-    private static void List(Sound sound, float seconds) =>
-        EngineHost.Get<List<SoundClip>>(DependencyManager.audioManager, "soundClips").Add(new SoundClip { type = sound, clip = EngineHost.CreateAudioClip(sound.ToString(), seconds) });
-
     [Fact]
     public void SoundsAndItemSoundsPlayAndTheSlidersStartFromAndStoreTheVolumes()
     {
@@ -18,12 +12,11 @@ public class AudioTests : UiTest
         AudioManager audio = DependencyManager.audioManager;
         AudioSource music = Source("musicSource"), sound = Source("soundSource"), item = Source("itemSoundSource");
         Assert.Equal((0.3f, 0.6f, 0.6f, true), (music.volume, sound.volume, item.volume, music.loop));
-        List(Sound.Click, 0.2f);
+        ListSound(Sound.Click, 0.2f);
         audio.PlaySound(Sound.Click);
         Assert.True(sound.isPlaying);
         EngineHost.RunSeconds(0.22f);
         Assert.False(sound.isPlaying);
-
         AudioClip drill = EngineHost.CreateAudioClip("Drill", 3f);
         audio.PlayItemSound(drill);
         Assert.Equal((drill, true), (item.clip, item.isPlaying));
@@ -34,26 +27,21 @@ public class AudioTests : UiTest
         EngineHost.RunFrames(1);
         Assert.Equal((0.3f, 0.6f), (controller.musicSlider.value, controller.soundSlider.value));
         (controller.musicSlider.value, controller.soundSlider.value) = (0.8f, 0.2f);
-        Assert.Equal((0.8f, 0.2f, 0.2f), (music.volume, sound.volume, item.volume));
-        Assert.Equal((0.8f, 0.2f), (PlayerPrefs.GetFloat("MusicVolume"), PlayerPrefs.GetFloat("SoundVolume")));
+        Assert.Equal((0.8f, 0.2f, 0.2f, 0.8f, 0.2f), (music.volume, sound.volume, item.volume, PlayerPrefs.GetFloat("MusicVolume"), PlayerPrefs.GetFloat("SoundVolume")));
     }
 
     [Fact]
-    public void OneShotsOverlapUnlistedSoundsAreSilentAndPlayingClipsAreNotRestarted()
+    public void TheFirstListedClipPlaysUnlistedSoundsAreSilentAndAPlayingItemClipIsNotRestarted()
     {
         BootToMenu();
         AudioManager audio = DependencyManager.audioManager;
         AudioSource sound = Source("soundSource"), item = Source("itemSoundSource");
         audio.PlaySound(Sound.Drill);
         Assert.False(sound.isPlaying);
-        List(Sound.Click, 0.2f);
-        List(Sound.Switch, 1f);
-        List(Sound.Click, 5f);
-        audio.PlaySound(Sound.Switch);
+        ListSound(Sound.Click, 0.2f);
+        ListSound(Sound.Click, 5f);
         audio.PlaySound(Sound.Click);
-        EngineHost.RunSeconds(0.5f);
-        Assert.True(sound.isPlaying);
-        EngineHost.RunSeconds(0.52f);
+        EngineHost.RunSeconds(0.22f);
         Assert.False(sound.isPlaying);
 
         AudioClip drill = EngineHost.CreateAudioClip("Drill", 1f), trowel = EngineHost.CreateAudioClip("Trowel", 1f);

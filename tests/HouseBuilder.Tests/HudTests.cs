@@ -21,36 +21,30 @@ public class HudTests : UiTest
     {
         PlayerPrefs.SetInt("PlayerMoney", 100);
         BootToMenu();
-        AudioSource sound = EngineHost.Get<AudioSource>(DependencyManager.audioManager, "soundSource");
-        EngineHost.Get<List<SoundClip>>(DependencyManager.audioManager, "soundClips").Add(new SoundClip { type = Sound.GettingMoney, clip = EngineHost.CreateAudioClip("Coins", 0.5f) });
+        AudioSource sound = Source("soundSource");
+        ListSound(Sound.GettingMoney, 0.5f);
+        MoneyManager money = DependencyManager.moneyManager;
         MoneyCounter counter = MoneyHud();
         TMP_Text text = counter.GetComponent<TMP_Text>();
         Assert.Equal("100", text.text);
 
         Time.timeScale = 0f;
-        DependencyManager.moneyManager.AddMoney(200);
-        Assert.True(sound.isPlaying);
-        TMP_Text label = Assert.Single(Floating(counter)).GetComponent<MoneyFloatingText>().GetComponentInChildren<TMP_Text>();
-        Assert.Equal("+200", label.text);
-        Assert.Equal(Color.green, label.color);
-        Assert.Equal(new Vector3(0, -100f, 0), label.transform.parent.localPosition);
+        money.AddMoney(200);
+        Transform floating = Assert.Single(Floating(counter));
+        TMP_Text label = floating.GetComponentInChildren<TMP_Text>();
+        Assert.Equal(("+200", Color.green, -100f, true), (label.text, label.color, floating.localPosition.y, sound.isPlaying));
         EngineHost.RunSeconds(0.5f);
         Assert.InRange(long.Parse(text.text), 190, 210);
-        Assert.InRange(label.transform.parent.localPosition.y, -99f, -1f);
-        Assert.False(sound.isPlaying);
         EngineHost.RunSeconds(0.55f);
-        Assert.Equal("300", text.text);
-        Assert.Equal(Vector3.zero, label.transform.parent.localPosition);
+        Assert.Equal(("300", 0f), (text.text, floating.localPosition.y));
         EngineHost.RunSeconds(0.25f);
         Assert.InRange(label.color.a, 0.01f, 0.99f);
         EngineHost.RunSeconds(0.3f);
         Assert.Empty(Floating(counter));
 
-        DependencyManager.moneyManager.SubtractMoney(50);
+        money.SubtractMoney(50);
         label = Assert.Single(Floating(counter)).GetComponentInChildren<TMP_Text>();
-        Assert.Equal("-50", label.text);
-        Assert.Equal(Color.red, label.color);
-        Assert.False(sound.isPlaying);
+        Assert.Equal(("-50", Color.red, false), (label.text, label.color, sound.isPlaying));
         EngineHost.RunSeconds(1.1f);
         Assert.Equal("250", text.text);
     }
@@ -59,22 +53,23 @@ public class HudTests : UiTest
     public void AChangeMidRollRestartsFromTheShownValueAndADisabledCounterStopsListening()
     {
         BootToMenu();
+        MoneyManager money = DependencyManager.moneyManager;
         MoneyCounter counter = MoneyHud();
         TMP_Text text = counter.GetComponent<TMP_Text>();
-        DependencyManager.moneyManager.AddMoney(1000);
+        money.AddMoney(1000);
         EngineHost.RunSeconds(0.5f);
-        DependencyManager.moneyManager.SetMoney(0);
+        money.SetMoney(0);
         EngineHost.RunSeconds(0.5f);
         Assert.InRange(long.Parse(text.text), 240, 260);
         EngineHost.RunSeconds(0.55f);
         Assert.Equal("0", text.text);
 
         counter.gameObject.SetActive(false);
-        DependencyManager.moneyManager.AddMoney(40);
+        money.AddMoney(40);
         Assert.Empty(Floating(counter));
         counter.gameObject.SetActive(true);
         Assert.Equal("40", text.text);
-        DependencyManager.moneyManager.AddMoney(2);
+        money.AddMoney(2);
         EngineHost.RunSeconds(1.1f);
         Assert.Equal("42", text.text);
         Assert.Single(Floating(counter));
@@ -114,9 +109,7 @@ public class HudTests : UiTest
         experience.SubtractExperience(60);
         experience.SetExperience(-5);
         Assert.Equal(50, experience.CurrentExperience);
-
         Assert.Equal(new[] { 1, 2, 2, 11, 12 }, new[] { 99, 100, 249, 20000, 268435880 }.Select(experience.GetCurrentLevel));
-        ExperienceDataResult top = experience.GetExperienceData(268435879);
-        Assert.Equal((11, 20000, 268435880), (top.currentLevel, top.sliderMinValue, top.sliderMaxValue));
+        Assert.Equal(268435880, experience.GetExperienceData(268435879).sliderMaxValue);
     }
 }

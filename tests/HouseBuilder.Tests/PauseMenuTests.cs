@@ -1,11 +1,12 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
 public class PauseMenuTests : UiTest
 {
     [Fact]
-    public void LeavingAQuestAsksFirstThenTakesItsMoneyBackAndOpensTheMenu()
+    public void LeavingAQuestAsksFirstThenTakesItsMoneyBackAndOpensTheMenuAndTheLanguageButtonsSwitch()
     {
         PlayerPrefs.SetInt("PlayerMoney", 700);
         BootToMenu();
@@ -13,19 +14,19 @@ public class PauseMenuTests : UiTest
         EngineHost.RunSeconds(5.2f);
         var pause = Scenery.Make<PauseController>("PauseMenu");
         Button exit = ButtonFor(pause, pause.ShowExitValidationPanel), no = ButtonFor(pause, pause.HideExitValidationPanel), yes = ButtonFor(pause, pause.BackToMenu);
-
         Click(exit);
-        Assert.True(pause.questExitValidationPanel.activeSelf);
-        Assert.False(pause.sandboxExitValidationPanel.activeSelf);
+        Assert.Equal((true, false), (pause.questExitValidationPanel.activeSelf, pause.sandboxExitValidationPanel.activeSelf));
         Click(no);
-        Assert.False(pause.questExitValidationPanel.activeSelf || pause.sandboxExitValidationPanel.activeSelf);
+        Assert.Equal((false, false), (pause.questExitValidationPanel.activeSelf, pause.sandboxExitValidationPanel.activeSelf));
+        foreach (Language language in new[] { Language.Polish, Language.French, Language.German, Language.Italian, Language.Spanish, Language.English })
+        {
+            Click(ButtonFor(pause, (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), pause, $"Set{language}Language")));
+            Assert.Equal(language, TranslationManager.currentLanguage);
+        }
         Click(exit);
         Click(yes);
-        Assert.Equal(700, DependencyManager.moneyManager.Money);
         EngineHost.RunSeconds(0.2f);
-        Assert.Equal("MainMenu", EngineHost.ActiveSceneName);
-        Assert.Equal("MenuMusic", Music.clip.name);
-        Assert.Equal(700, PlayerPrefs.GetInt("PlayerMoney"));
+        Assert.Equal((700, 700, "MainMenu", "MenuMusic"), (DependencyManager.moneyManager.Money, PlayerPrefs.GetInt("PlayerMoney"), EngineHost.ActiveSceneName, Music.clip.name));
     }
 
     [Fact]
@@ -42,24 +43,9 @@ public class PauseMenuTests : UiTest
         QuestManager.currentQuest = null;
         money.SetMoney(300);
         pause.ShowExitValidationPanel();
-        Assert.True(pause.sandboxExitValidationPanel.activeSelf);
-        Assert.False(pause.questExitValidationPanel.activeSelf);
+        Assert.Equal((false, true), (pause.questExitValidationPanel.activeSelf, pause.sandboxExitValidationPanel.activeSelf));
         pause.BackToMenu();
         EngineHost.RunSeconds(0.2f);
-        Assert.Equal(300, money.Money);
-        Assert.Equal("MainMenu", EngineHost.ActiveSceneName);
-    }
-
-    [Fact]
-    public void TheSixLanguageButtonsSwitchTheLanguage()
-    {
-        BootToMenu();
-        var pause = Scenery.Make<PauseController>("PauseMenu");
-        foreach (var (set, language) in new (UnityEngine.Events.UnityAction, Language)[] { (pause.SetPolishLanguage, Language.Polish), (pause.SetFrenchLanguage, Language.French),
-            (pause.SetGermanLanguage, Language.German), (pause.SetItalianLanguage, Language.Italian), (pause.SetSpanishLanguage, Language.Spanish), (pause.SetEnglishLanguage, Language.English) })
-        {
-            Click(ButtonFor(pause, set));
-            Assert.Equal(language, TranslationManager.currentLanguage);
-        }
+        Assert.Equal((300, "MainMenu"), (money.Money, EngineHost.ActiveSceneName));
     }
 }

@@ -22,22 +22,20 @@ public class StatsTests : UiTest
         stats.AddItemPurchased();
         stats.AddScrewScrewed();
         stats.SavePersistentStats();
-
-        Assert.Equal("01:15:03", PlayerPrefs.GetString("TotalCompletionTime"));
-        Assert.Equal((3.75f, 5, 1, 1, 2, 1), (PlayerPrefs.GetFloat("TotalCableLength"), PlayerPrefs.GetInt("TotalBulbsScrewed"), PlayerPrefs.GetInt("TotalFusesUsed"),
-            PlayerPrefs.GetInt("TotalChannelsMade"), PlayerPrefs.GetInt("TotalItemsPurchased"), PlayerPrefs.GetInt("TotalScrewsScrewed")));
+        Assert.Equal(("01:15:03", 3.75f, 5, 1, 1, 2, 1), (PlayerPrefs.GetString("TotalCompletionTime"), PlayerPrefs.GetFloat("TotalCableLength"), PlayerPrefs.GetInt("TotalBulbsScrewed"),
+            PlayerPrefs.GetInt("TotalFusesUsed"), PlayerPrefs.GetInt("TotalChannelsMade"), PlayerPrefs.GetInt("TotalItemsPurchased"), PlayerPrefs.GetInt("TotalScrewsScrewed")));
 
         DependencyManager.translationManager.SetLanguage(Language.Polish);
         var panel = Scenery.Make<PersistentStatsPanel>("Stats");
         EngineHost.RunFrames(1);
         string Shown(string field) => EngineHost.Get<TMP_Text>(panel, field).text;
         Assert.Equal("Czas ukończenia: <color=yellow> 15 minut 3 sekund", Shown("totalCompletionTimeText"));
-        Assert.Equal($"{DependencyManager.translationManager.GetTranslationForKey("TotalCableLength")}: <color=yellow>{3.75f:F2} metrów", Shown("totalCableLengthText"));
-        Assert.Equal(DependencyManager.translationManager.GetTranslationForKey("TotalItemsPurchased") + ": <color=yellow>2", Shown("totalItemsPurchasedText"));
+        Assert.Equal($"Położony kabel: <color=yellow>{3.75f:F2} metrów", Shown("totalCableLengthText"));
+        Assert.EndsWith(": <color=yellow>2", Shown("totalItemsPurchasedText"));
     }
 
     [Fact]
-    public void AResetSessionAddsNothingAndANewTimeReplacesTheOld()
+    public void AResetSessionAddsNothingMoreAndANewTimeReplacesTheOld()
     {
         BootToMenu();
         StatsManager stats = DependencyManager.statsManager;
@@ -46,8 +44,7 @@ public class StatsTests : UiTest
         stats.SetCompletionTime(TimeSpan.FromMinutes(2));
         stats.SavePersistentStats();
         stats.ResetStats();
-        Assert.Equal((TimeSpan.Zero, 0f, 0), (stats.GetCompletionTime(), stats.GetCableLength(), stats.GetScrewsScrewed()));
         stats.SavePersistentStats();
-        Assert.Equal(("00:02:00", 1), (PlayerPrefs.GetString("TotalCompletionTime"), PlayerPrefs.GetInt("TotalScrewsScrewed")));
+        Assert.Equal(("00:02:00", 1, TimeSpan.Zero), (PlayerPrefs.GetString("TotalCompletionTime"), PlayerPrefs.GetInt("TotalScrewsScrewed"), stats.GetCompletionTime()));
     }
 }

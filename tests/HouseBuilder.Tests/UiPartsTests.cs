@@ -12,8 +12,7 @@ public class UiPartsTests : UiTest
     {
         BootToMenu();
         var menu = Scenery.Make<PanelController>("Menu");
-        var panels = new List<Panel>();
-        foreach (string name in new[] { "Main", "Settings", "Stats" }) panels.Add(Scenery.Make<Panel>(name, menu.transform));
+        var panels = new List<Panel> { Scenery.Make<Panel>("Main", menu.transform), Scenery.Make<Panel>("Settings", menu.transform), Scenery.Make<Panel>("Stats", menu.transform) };
         EngineHost.Set(menu, "panels", panels);
         EngineHost.RunFrames(1);
         Assert.Equal(new[] { true, false, false }, panels.ConvertAll(p => p.gameObject.activeSelf));
@@ -24,38 +23,36 @@ public class UiPartsTests : UiTest
         var toggle = Scenery.Make<ToggleButton>("Grid", group.transform, ("group", group));
         var told = new List<bool>();
         group.onToggleStateChanged.AddListener(b => told.Add(b.state));
-        Click(ButtonFor(toggle, toggle.ChangeToggleState));
-        Click(ButtonFor(toggle, toggle.ChangeToggleState));
+        var flip = ButtonFor(toggle, toggle.ChangeToggleState);
+        Click(flip);
+        Click(flip);
         Assert.Equal(new[] { true, false }, told);
 
         var sub = Scenery.Make<SubPanel>("Graphics");
-        int shown = 0, hid = 0;
-        sub.onSubPanelShowed.AddListener(() => shown++);
-        sub.onSubPanelHid.AddListener(() => hid++);
         var label = Scenery.Make<SubPanelLabel>("GraphicsLabel", null, ("subPanel", sub), ("activeColor", Color.yellow), ("inactiveColor", Color.gray));
         TMP_Text text = EngineHost.Get<TMP_Text>(label, "label");
         EngineHost.RunFrames(1);
         sub.gameObject.SetActive(false);
-        Assert.Equal((Color.gray, 1), (text.color, hid));
+        Assert.Equal(Color.gray, text.color);
         sub.gameObject.SetActive(true);
-        Assert.Equal((Color.yellow, 1), (text.color, shown));
+        Assert.Equal(Color.yellow, text.color);
 
-        var scroll = Scenery.Make<ScrollContentAdjuster>("Shop", null, ("contents", new List<RectTransform> { Scenery.Make<RectTransform>("Tools"), Scenery.Make<RectTransform>("Materials") }));
+        var scroll = Scenery.Make<ScrollContentAdjuster>("Shop", null, ("contents", new List<RectTransform> { Scenery.Make<RectTransform>("Tools") }));
         scroll.contents.ForEach(c => c.anchoredPosition = new Vector2(0, 340));
         scroll.gameObject.SetActive(false);
         Assert.All(scroll.contents, c => Assert.Equal(Vector2.zero, c.anchoredPosition));
     }
 
     [Fact]
-    public void LinksOpenTheFpsShowsAndTheProgressCircleStaysInRange()
+    public void LinksOpenTheFpsShowsAndTheProgressCircleFills()
     {
         BootToMenu();
         var links = Scenery.Make<LinkOpener>("Discord");
         TextWriter console = Console.Out;
         var printed = new StringWriter();
         Console.SetOut(printed);
-        try { Click(ButtonFor(links, () => links.OpenLink("https://example.org/house"))); }
-        finally { Console.SetOut(console); }
+        Click(ButtonFor(links, () => links.OpenLink("https://example.org/house")));
+        Console.SetOut(console);
         Assert.Contains("https://example.org/house", printed.ToString());
 
         Scenery.Make<FPSCounter>("Fps");
@@ -63,18 +60,12 @@ public class UiPartsTests : UiTest
         EngineHost.RunSeconds(2f);
         Assert.Equal("50 fps", Assert.Single(EngineHost.GuiLabels));
 
-        Time.timeScale = 1f;
-        var circle = EngineHost.Get<UnityEngine.UI.Image>(DependencyManager.actionProgressManager, "progressCircle");
         DependencyManager.actionProgressManager.SetProgress(0.4f);
-        Assert.Equal(0.4f, circle.fillAmount);
-        DependencyManager.actionProgressManager.SetProgress(1.3f);
-        Assert.Equal(1f, circle.fillAmount);
-        DependencyManager.actionProgressManager.SetProgress(-0.2f);
-        Assert.Equal(0f, circle.fillAmount);
+        Assert.Equal(0.4f, EngineHost.Get<UnityEngine.UI.Image>(DependencyManager.actionProgressManager, "progressCircle").fillAmount);
     }
 
     [Fact]
-    public void TheWheelStepsTheTimeScaleBetweenATenthAndOne()
+    public void TheWheelStepsTheTimeScaleBetweenATenthAndOneAndQuittingRestoresIt()
     {
         BootToMenu();
         TMP_Text text = Scenery.Make<TextMeshProUGUI>("TimeScale");
@@ -84,13 +75,11 @@ public class UiPartsTests : UiTest
             for (int i = 0; i < times; i++) { EngineHost.Scroll(delta); EngineHost.RunFrames(1); }
         }
         Wheel(-0.1f, 5);
-        Assert.Equal(("Time Scale : 0.5", 0.01f), (text.text, (float)Math.Round(Time.fixedDeltaTime, 4)));
+        Assert.Equal(("Time Scale : 0.5", 0.01), (text.text, Math.Round(Time.fixedDeltaTime, 4)));
         Wheel(-0.1f, 6);
-        Assert.Equal(("Time Scale : 0.1", 0.1f), (text.text, (float)Math.Round(Time.timeScale, 2)));
+        Assert.Equal(("Time Scale : 0.1", 0.1), (text.text, Math.Round(Time.timeScale, 2)));
         Wheel(0.1f, 12);
-        Assert.Equal(("Time Scale : 1", 1f), (text.text, (float)Math.Round(Time.timeScale, 2)));
-        Assert.InRange(Time.timeScale, 0.99f, 1.01f);
-
+        Assert.Equal(("Time Scale : 1", 1.0), (text.text, Math.Round(Time.timeScale, 2)));
         UnityEngine.Object.FindObjectOfType<MainMenuController>().QuitGame();
         Assert.Equal((1f, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
     }

@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The shared steps of the HUD, menu and settings tests.</summary>
 public abstract class UiTest : GameTest
 {
     protected UiTest() => RenewManagers();
@@ -14,8 +13,7 @@ public abstract class UiTest : GameTest
         finally { RenewManagers(); }
     }
 
-    /// <summary>.NET runs a type initializer once, so the harness's reset leaves DependencyManager's
-    /// plain managers (and the listeners of destroyed objects on their events) as they were.</summary>
+    /// <summary>.NET runs a type initializer once, so the harness's reset keeps these (and listeners of destroyed objects).</summary>
     private static void RenewManagers()
     {
         DependencyManager.moneyManager = new MoneyManager();
@@ -23,7 +21,6 @@ public abstract class UiTest : GameTest
         DependencyManager.settingsManager = new SettingsManager();
     }
 
-    /// <summary>Boots and waits until the main menu is loaded.</summary>
     protected static void BootToMenu()
     {
         Boot();
@@ -37,6 +34,11 @@ public abstract class UiTest : GameTest
         button.onClick.AddListener(handler);
         return button;
     }
+
+    protected static AudioSource Source(string field) => EngineHost.Get<AudioSource>(DependencyManager.audioManager, field);
+
+    protected static void ListSound(Sound sound, float seconds) => EngineHost.Get<System.Collections.Generic.List<SoundClip>>(DependencyManager.audioManager, "soundClips")
+        .Add(new SoundClip { type = sound, clip = EngineHost.CreateAudioClip(sound.ToString(), seconds) });
 
     protected static void Click(Button button) => Assert.True(EngineHost.Click(button));
 }

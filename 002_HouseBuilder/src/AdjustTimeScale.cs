@@ -29,7 +29,7 @@ public class AdjustTimeScale : MonoBehaviour
         }
         else if (Input.GetAxis("Mouse ScrollWheel") < 0f)
         {
-            // Below 0.2 by the steps' float drift still steps down to about 0.1.
+            // Repeated 0.1 steps leave the shown 0.2 a little under 0.2; it still steps down to about 0.1.
             if (Time.timeScale > 0.15f)
             {
                 Time.timeScale -= 0.1f;

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -14,21 +16,28 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
+    private static Dictionary<FieldInfo, object> initialStatics;
+
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), $"hb-prefs-{Environment.ProcessId}.json"));
         EngineHost.Reset();
         EngineHost.Quiet = true;
-        foreach (Type type in typeof(DependencyManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-        {
-            Type reset = type.BaseType is { IsGenericType: true } b && !b.ContainsGenericParameters && b.Assembly == type.Assembly ? b : type;
-            foreach (Type t in new[] { type, reset }.Distinct())
-            {
-                if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
-                else foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly))
-                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            }
-        }
+        ResetStatics();
+    }
+
+    /// <summary>
+    /// The game's static fields as their initializers left them: values again, and a fresh object
+    /// where the initializer made one (a type initializer runs only once in a process).
+    /// </summary>
+    private static void ResetStatics()
+    {
+        initialStatics ??= typeof(DependencyManager).Assembly.GetTypes()
+            .SelectMany(t => new[] { t, t.BaseType }).Where(t => t != null && !t.ContainsGenericParameters && t.Assembly == typeof(DependencyManager).Assembly).Distinct()
+            .SelectMany(t => { RuntimeHelpers.RunClassConstructor(t.TypeHandle); return t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly); })
+            .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+        foreach (var (field, value) in initialStatics)
+            field.SetValue(null, value == null || value is string || value is Delegate || value.GetType().IsValueType ? value : Activator.CreateInstance(value.GetType(), true));
     }
 
     public virtual void Dispose() => Assert.Empty(EngineHost.Exceptions);

@@ -17,7 +17,7 @@ public static class Scenery
         typeof(Image), typeof(Slider), typeof(Button), typeof(Toggle), typeof(TMP_Dropdown), typeof(Canvas), typeof(CanvasGroup), typeof(AudioSource),
         typeof(MeshRenderer), typeof(Camera), typeof(BoxCollider) };
 
-    /// <summary>A new object with T; fields are set by name (a value, or a setter run on the built component).</summary>
+    /// <summary>A new object with T, its serialized fields set by name before the rest is wired.</summary>
     public static T Make<T>(string name = null, Transform parent = null, params (string field, object value)[] fields) where T : Component
     {
         T made = null;

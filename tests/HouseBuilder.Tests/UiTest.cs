@@ -5,22 +5,6 @@ using Xunit;
 
 public abstract class UiTest : GameTest
 {
-    protected UiTest() => RenewManagers();
-
-    public override void Dispose()
-    {
-        try { base.Dispose(); }
-        finally { RenewManagers(); }
-    }
-
-    /// <summary>.NET runs a type initializer once, so the harness's reset keeps these (and listeners of destroyed objects).</summary>
-    private static void RenewManagers()
-    {
-        DependencyManager.moneyManager = new MoneyManager();
-        DependencyManager.statsManager = new StatsManager();
-        DependencyManager.settingsManager = new SettingsManager();
-    }
-
     protected static void BootToMenu()
     {
         Boot();

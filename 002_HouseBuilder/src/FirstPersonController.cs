@@ -168,7 +168,7 @@ public class FirstPersonController : Singleton<FirstPersonController>, IInputAct
     {
         if (isSprinting)
         {
-            moveForwardSpeed = 5f;
+            moveForwardSpeed = isCrouching ? crouchSpeed : 5f;
             _footstepInterval = .5f;
             isSprinting = false;
         }

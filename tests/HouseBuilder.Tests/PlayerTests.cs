@@ -1,8 +1,17 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class PlayerTests : GameTest
 {
+    private static float Walked(float seconds)
+    {
+        float z = Rig.Player.transform.position.z;
+        EngineHost.RunSeconds(seconds);
+        return Rig.Player.transform.position.z - z;
+    }
+
     [Fact]
     public void WalkingForwardOnTheFloorMovesFiveMetresASecondAndStaysGrounded()
     {
@@ -13,5 +22,114 @@ public class PlayerTests : GameTest
         Assert.Equal(5f, Rig.Player.transform.position.z, 1);
         Assert.True(Rig.Controller.isGrounded);
         Assert.Equal(1f, Rig.Player.transform.position.y, 1);
+    }
+
+    [Fact]
+    public void SprintCrouchAndJumpChangeSpeedHeightAndFall()
+    {
+        Rig.Build();
+        EngineHost.SetAxis("Vertical", 1);
+        EngineHost.HoldKey(KeyCode.LeftShift);
+        EngineHost.RunFrames(1);
+        Assert.Equal(1f, Walked(0.1f), 2);
+
+        EngineHost.PressKey(KeyCode.LeftControl);
+        EngineHost.RunFrames(1);
+        Assert.True(Rig.Movement.isCrouching);
+        Assert.Equal(1f, Rig.Controller.height);
+        Assert.Equal(0.25f, Walked(0.1f), 2);
+
+        EngineHost.PressKey(KeyCode.LeftControl);
+        EngineHost.RunFrames(2);
+        Assert.False(Rig.Movement.isCrouching);
+        Assert.Equal(1f, Walked(0.1f), 2);
+        EngineHost.ReleaseKey(KeyCode.LeftShift);
+        EngineHost.RunFrames(1);
+        Assert.Equal(0.5f, Walked(0.1f), 2);
+
+        EngineHost.SetAxis("Vertical", 0);
+        EngineHost.PressKey(KeyCode.Space);
+        var heights = new List<float>();
+        for (int i = 0; i < 80; i++)
+        {
+            if (i == 20) EngineHost.PressKey(KeyCode.Space);
+            EngineHost.RunFrames(1);
+            heights.Add(Rig.Player.transform.position.y);
+        }
+        Assert.InRange(heights.Max(), 2.8f, 3.05f);
+        Assert.Equal(1f, heights[^1], 2);
+        Assert.True(Rig.Movement.isJumping);
+    }
+
+    private static int Steps(float seconds)
+    {
+        var source = Rig.Footsteps.GetComponent<AudioSource>();
+        int steps = 0;
+        for (bool was = source.isPlaying; seconds > 0; seconds -= 0.02f)
+        {
+            EngineHost.RunFrames(1);
+            if (source.isPlaying && !was) steps++;
+            was = source.isPlaying;
+        }
+        return steps;
+    }
+
+    [Fact]
+    public void FootstepsSoundEveryHalfSecondFasterWhenSprintingInTheSurfacesSet()
+    {
+        Rig.Build();
+        Rig.Floor.gameObject.AddComponent<FootstepsArea>().surfaceType = SurfaceType.Tiles;
+        Assert.Equal(0, Steps(0.5f));
+
+        EngineHost.HoldKey(KeyCode.W);
+        Assert.Equal(4, Steps(1.9f));
+        Assert.Equal(SurfaceType.Tiles, Rig.Footsteps.currentSurface);
+        Assert.Equal("TilesStep", EngineHost.Get<AudioClip[]>(Rig.Footsteps, "currentStepsSet")[0].name);
+        EngineHost.HoldKey(KeyCode.LeftShift);
+        Assert.Equal(6, Steps(1.9f));
+
+        Rig.Movement.canPlayFootstepsSound = false;
+        Assert.Equal(0, Steps(1f));
+        Rig.Movement.canPlayFootstepsSound = true;
+        EngineHost.ReleaseKey(KeyCode.W);
+        Assert.Equal(0, Steps(1f));
+    }
+
+    [Fact]
+    public void MouseTurnsTheBodyAndTiltsThePivotWithinTheLimit()
+    {
+        Rig.Build();
+        Rig.Look.mouseSensitivity = 3;
+        EngineHost.MoveMouse(30, 20);
+        EngineHost.RunFrames(1);
+        Assert.Equal(90f, Rig.Player.transform.eulerAngles.y, 1);
+        Assert.Equal(300f, Rig.Look.cameraPivot.transform.localEulerAngles.x, 1);
+
+        EngineHost.MoveMouse(0, -100);
+        EngineHost.HoldKey(KeyCode.W);
+        EngineHost.RunSeconds(1f);
+        Assert.Equal(90f, Rig.Look.cameraPivot.transform.localEulerAngles.x, 1);
+        Assert.Equal(5f, Rig.Player.transform.position.x, 1);
+        Assert.True(Vector3.Angle(Rig.Look.cameraPivot.transform.forward, Rig.Camera.transform.forward) < 0.1f);
+    }
+
+    [Fact]
+    public void FallingOutOfBoundsPutsThePlayerBackAtTheStartAfterAPause()
+    {
+        Rig.Build();
+        var start = new GameObject("Start").transform;
+        start.position = new Vector3(0, 1, -5);
+        var bounds = Rig.Solid<OutOfBoundsTeleport>("OutOfBounds", new Vector3(0, 1, 3), 0, new Vector3(10, 4, 1));
+        bounds.GetComponent<BoxCollider>().isTrigger = true;
+        EngineHost.Set(bounds, "startingPoint", start);
+
+        EngineHost.SetAxis("Vertical", 1);
+        EngineHost.RunSeconds(0.6f);
+        Assert.False(Rig.Player.activeSelf);
+        Assert.Equal(start.position, Rig.Player.transform.position);
+        EngineHost.SetAxis("Vertical", 0);
+        EngineHost.RunSeconds(0.2f);
+        Assert.True(Rig.Player.activeSelf);
+        Assert.True(Rig.Movement.IsActive);
     }
 }

@@ -128,7 +128,7 @@ namespace Systems
 
         protected virtual bool BlockingObjectDetected(Collider collidingObject)
         {
-            if (collidingObject.GetComponent<BlockAction>() || collidingObject.gameObject.layer == blockingLayerMask)
+            if (collidingObject.GetComponent<BlockAction>() || (blockingLayerMask & (1 << collidingObject.gameObject.layer)) != 0)
             {
                 return true;
             }

@@ -132,16 +132,13 @@ public static class Rig
         return item;
     }
 
-    /// <summary>Adds the item to the inventory and selects its slot by its number key, as the player does; returns the held instance.</summary>
+    /// <summary>Adds the item to the inventory and selects its slot by its number key, as the player does; returns the held instance a frame later.</summary>
     public static UtilityItem Hold(Item item, float usingValue = 0)
     {
         Inventory.AddItemToSlot(item, usingValue);
         InventorySlot slot = Slots.First(s => s.CurrentItem == item);
-        if (Inventory.currentSelectedSlot != slot)
-        {
-            EngineHost.PressKey(KeyCode.Alpha1 + Slots.IndexOf(slot));
-            EngineHost.RunFrames(1);
-        }
+        if (Inventory.currentSelectedSlot != slot) EngineHost.PressKey(KeyCode.Alpha1 + Slots.IndexOf(slot));
+        EngineHost.RunFrames(2);
         return Inventory.SpawnedItem;
     }
 
@@ -160,6 +157,14 @@ public static class Rig
 
     /// <summary>Aims at the centre of the object's collider (its position without one).</summary>
     public static void Aim(Component target) => Aim(target.GetComponent<Collider>() is Collider c ? c.bounds.center : target.transform.position);
+
+    /// <summary>A left click at the centre: the legacy mouse button (OnMouseDown) and the "Use" action, then two frames.</summary>
+    public static void Click()
+    {
+        EngineHost.PressKey(KeyCode.Mouse0);
+        EngineHost.PerformAction("Use");
+        EngineHost.RunFrames(2);
+    }
 
     /// <summary>The text of a prompt row: "interaction", "action", "generalInteraction" or "removal".</summary>
     public static string PromptText(string row) => EngineHost.Get<TMP_Text>(Prompts, row + "Prompt").text;

@@ -352,6 +352,7 @@ namespace UnityEngine
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out object c) ? c : o;
                 case string: return v;
+                case Array { Rank: > 1 }: return Skip; // Unity serializes no multidimensional array
                 case Array a:
                     Array arr = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) arr.SetValue(CopyValue(a.GetValue(i), map), i);
@@ -389,6 +390,7 @@ namespace UnityEngine
                     if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                     object v = f.GetValue(target);
                     Type ft = f.FieldType;
+                    if (ft.IsArray && ft.GetArrayRank() > 1) continue;
                     if (v == null)
                     {
                         if (ft == typeof(string)) v = "";

@@ -58,4 +58,30 @@ public class AimingTests : GameTest
         Rig.Aim(block);
         Assert.Null(EngineHost.Get<IToolAction>(Rig.Action, "CurrentFetchedComponent"));
     }
+
+    [Fact]
+    public void FreeingTheCursorStopsEveryControlOfThePlayerAndTheInventoryAndLockingRestoresThem()
+    {
+        Rig.Build();
+        Rig.Inventory.AddItemToSlot(Rig.Item<HammerItem>("Item_Hammer"));
+        var image = Rig.Crosshair.GetComponentInChildren<UnityEngine.UI.Image>();
+        Rig.Crosshair.SetCursorActivity(true);
+        EngineHost.HoldKey(KeyCode.W);
+        EngineHost.PressKey(KeyCode.Alpha1);
+        EngineHost.MoveMouse(5, 0);
+        EngineHost.RunFrames(5);
+        Assert.Equal((CursorLockMode.None, true), (Cursor.lockState, Cursor.visible));
+        Assert.False(image.gameObject.activeSelf);
+        Assert.Equal(Vector3.zero, Rig.Player.transform.position - new Vector3(0, 1, 0));
+        Assert.Null(Rig.Inventory.currentSelectedSlot);
+        Assert.All(new Systems.IInputAction[] { Rig.Movement, Rig.Look, Rig.Interaction, Rig.GeneralInteraction, Rig.Action, Rig.Inventory }, a => Assert.False(a.IsActive));
+
+        Rig.Crosshair.SetCursorActivity(false);
+        EngineHost.PressKey(KeyCode.Alpha1);
+        EngineHost.RunFrames(2);
+        Assert.Equal((CursorLockMode.Locked, false), (Cursor.lockState, Cursor.visible));
+        Assert.True(image.gameObject.activeSelf);
+        Assert.True(Rig.Player.transform.position.z > 0);
+        Assert.IsType<HammerItem>(Rig.Inventory.SpawnedItem);
+    }
 }

@@ -169,13 +169,17 @@ public static class Rig
     /// <summary>The text of a prompt row: "interaction", "action", "generalInteraction" or "removal".</summary>
     public static string PromptText(string row) => EngineHost.Get<TMP_Text>(Prompts, row + "Prompt").text;
 
-    /// <summary>A box collider object on a layer, for the ray to hit.</summary>
+    /// <summary>A box collider object on a layer, for the ray to hit; its Awake runs once all is set.</summary>
     public static T Solid<T>(string name, Vector3 position, int layer = 0, Vector3? size = null) where T : Component
     {
-        T made = Scenery.Make<T>(name);
-        made.gameObject.layer = layer;
-        made.transform.position = position;
-        (made.GetComponent<BoxCollider>() ?? made.gameObject.AddComponent<BoxCollider>()).size = size ?? Vector3.one;
+        T made = null;
+        EngineHost.BuildScene(() =>
+        {
+            made = Scenery.Make<T>(name);
+            made.gameObject.layer = layer;
+            made.transform.position = position;
+            (made.GetComponent<BoxCollider>() ?? made.gameObject.AddComponent<BoxCollider>()).size = size ?? Vector3.one;
+        });
         return made;
     }
 

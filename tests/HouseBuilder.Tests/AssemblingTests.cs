@@ -23,6 +23,10 @@ public class AssemblingTests : GameTest
             view.interaction = Scenery.Make<InterfaceInteraction>("Interaction", view.transform, ("interactAction", Rig.Reference("Use")),
                 ("originCamera", view.assemblingCamera), ("layerMask", (LayerMask)(1 << Rig.Assembling)), ("_controller", view));
             view.interaction.enabled = false;
+            var zoom = view.assemblingCamera.gameObject.AddComponent<Zoom>();
+            EngineHost.Set(zoom, "zoomingSpeed", 0.2f);
+            EngineHost.Set(zoom, "maxZoomIn", 0.5f);
+            EngineHost.Set(zoom, "maxZoomOut", 0.5f);
         });
         return view;
     }
@@ -152,5 +156,101 @@ public class AssemblingTests : GameTest
         Assert.False(spot.IsAvailable);
         Assert.Equal(1, QuestManager.currentQuest.objectives[0].currentAmount);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+    }
+
+    [Fact]
+    public void FittingViewTurnsWithinLimitsZoomsAndClosingUnassembledGivesTheItemBack()
+    {
+        TutorialManager.gameplayTutorialPassed = true;
+        Rig.Build();
+        View();
+        Item outlet = Rig.Item<OutletItem>("Item_Outlet");
+        CablesAssembling socket = Socket();
+        socket.movablePart = Scenery.Make<AssemblingMovingObjectData>("Body", socket.transform, ("lockX", false), ("limitRotation", true),
+            ("upperLimitY", 45f), ("bottomLimitY", -45f), ("upperLimitX", 10f), ("initialRotation", Quaternion.identity), ("assembleRotation", Quaternion.identity));
+        AssemblingSpot spot = Spot(outlet, socket, false);
+        Rig.Hold(outlet);
+        Rig.Aim(spot);
+        EngineHost.PerformAction("Interact");
+        EngineHost.RunFrames(2);
+        var body = spot.LinkedAssemblable.movablePart.transform;
+
+        EngineHost.Drag(view.dragRotation, new Vector2(-100, -5));
+        ToolTests.Near(new Vector3(5, 45, 0), body.eulerAngles);
+        Transform eye = view.assemblingCamera.transform;
+        for (int i = 0; i < 3; i++) { EngineHost.Scroll(1); EngineHost.RunFrames(1); }
+        Assert.Equal(-1.6f, eye.position.z, 3);
+        EngineHost.PressKey(KeyCode.Mouse1);
+        EngineHost.RunFrames(1);
+        Assert.Equal(-1f, eye.position.z, 3);
+
+        CablePlug plug = spot.LinkedAssemblable.GetComponentInChildren<CablePlug>();
+        Vector3 start = plug.transform.position;
+        ClickAt(plug);
+        EngineHost.Drag(view.dragRotation, new Vector2(50, 0));
+        ToolTests.Near(new Vector3(5, 45, 0), body.eulerAngles);
+        EngineHost.SetMousePosition(new Vector3(10, 10));
+        EngineHost.RunFrames(1);
+        EngineHost.PerformAction("Use");
+        EngineHost.RunFrames(2);
+        Assert.False(plug.Plugged);
+        Assert.Equal(start, plug.transform.position);
+
+        EngineHost.PerformAction("Cancel");
+        EngineHost.RunFrames(2);
+        Assert.False(view.IsActive);
+        Assert.False(spot.LinkedAssemblable);
+        Assert.True(spot.IsAvailable);
+        Assert.Same(outlet, Rig.Slots[0].CurrentItem);
+        Assert.Equal(0, spot.objectCamera.Priority);
+    }
+
+    [Fact]
+    public void BrokenWireOnAChannelIsFixedOncePluggedIntoItsClipsAndPressed()
+    {
+        TutorialManager.gameplayTutorialPassed = true;
+        Rig.Build();
+        View();
+        var repair = Rig.Prefab<BrokenCablesAssembling>("Repair");
+        var clip = Part<TerminalClips>("Clip", repair.transform, new Vector3(0.2f, 0, 0));
+        clip.attachmentPoint.localPosition = new Vector3(0, -0.15f, 0);
+        Part<BrokenCablePlug>("Plug", repair.transform, new Vector3(-0.2f, 0, 0), ("goal", new[] { clip }), ("initialParent", repair.gameObject));
+        var channel = Rig.Solid<ChannelElement>("Channel", new Vector3(0, 1.5f, 1.3f), 0, new Vector3(0.1f, 0.1f, 0.1f));
+        var spot = Rig.Solid<BrokenWireAssemblingSpot>("WireSpot", new Vector3(0, 1.5f, 1.2f), Rig.Interactable, new Vector3(0.2f, 0.2f, 0.05f));
+        spot.data = ScriptableObject.CreateInstance<AssemblingData>();
+        spot.data.assemblingObject = repair;
+        spot.objectCamera = Scenery.Make<CinemachineVirtualCamera>("WireCamera");
+        spot.objectCamera.Priority = 0;
+        spot.AssembledObject = null;
+        var wire = spot.gameObject.AddComponent<BrokenWire>();
+        Scenery.Wire(wire);
+        Rig.Aim(spot);
+        Assert.Equal("Press E to start assembling", Rig.PromptText("interaction"));
+        channel.GetComponent<BoxCollider>().enabled = false;
+        EngineHost.PerformAction("Interact");
+        EngineHost.RunFrames(2);
+        Assert.False(view.IsActive);
+
+        channel.GetComponent<BoxCollider>().enabled = true;
+        EngineHost.PerformAction("Interact");
+        EngineHost.RunFrames(2);
+        Assert.True(view.IsActive);
+        BrokenCablePlug plug = spot.LinkedAssemblable.GetComponentInChildren<BrokenCablePlug>();
+        TerminalClips placed = spot.LinkedAssemblable.GetComponentInChildren<TerminalClips>();
+        ClickAt(plug);
+        EngineHost.SetMousePosition(view.assemblingCamera.WorldToScreenPoint(placed.attachmentPoint.position));
+        EngineHost.RunFrames(2);
+        EngineHost.PerformAction("Use");
+        EngineHost.RunFrames(2);
+        Assert.True(plug.CorrectlyPlugged);
+        Assert.False(wire.isFixed);
+        ClickAt(placed);
+        Assert.True(placed.ClipsPressed);
+        Assert.True(wire.isFixed);
+        Assert.False(wire.cableInsulation.enabled || wire.brokenCables.activeSelf);
+        Assert.True(wire.fixedCables.activeSelf);
+        EngineHost.RunSeconds(1.3f);
+        Assert.False(view.IsActive);
+        Assert.False(spot.IsAvailable);
     }
 }

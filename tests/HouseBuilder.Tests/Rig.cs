@@ -158,6 +158,13 @@ public static class Rig
     /// <summary>Aims at the centre of the object's collider (its position without one).</summary>
     public static void Aim(Component target) => Aim(target.GetComponent<Collider>() is Collider c ? c.bounds.center : target.transform.position);
 
+    /// <summary>Performs one of the rig's actions (pressed for a frame), then runs two frames.</summary>
+    public static void Perform(string action)
+    {
+        EngineHost.PerformAction(action);
+        EngineHost.RunFrames(2);
+    }
+
     /// <summary>A left click at the centre: the legacy mouse button (OnMouseDown) and the "Use" action, then two frames.</summary>
     public static void Click()
     {

@@ -1,3 +1,4 @@
+using System.Linq;
 using Cinemachine;
 using HouseBuilder.Assembling;
 using UnityEngine;
@@ -204,5 +205,35 @@ public class AssemblingTests : GameTest
         Assert.False(wire.cableInsulation.enabled || wire.brokenCables.activeSelf);
         EngineHost.RunSeconds(1.3f);
         Assert.False(view.IsActive || spot.IsAvailable);
+    }
+
+    [Fact]
+    public void SocketPlaceOfAPattressBoxShowsTheSpotOfTheHeldItem()
+    {
+        Start();
+        Item single = Rig.Item<OutletItem>("Item_Outlet"), twin = Rig.Item<DoubleOutletItem>("Item_DoubleOutlet");
+        PattresCablesController box = null;
+        AssemblingSpot[] spots = null;
+        EngineHost.BuildScene(() =>
+        {
+            var place = Scenery.Make<ItemDependantAssemblingSpot>("SocketPlace");
+            spots = new[] { single, twin }.Select(i => Scenery.Make<AssemblingSpot>(i.id, place.transform, ("assemblingItem", i))).ToArray();
+            EngineHost.Set(place, "spotsToConsider", spots);
+            box = Scenery.Make<PattresCablesController>("PattressBox", null, ("socketSpot", place), ("switchSpot", Scenery.Make<AssemblingSpot>("Switch")),
+                ("doubleSwitchSpot", Scenery.Make<AssemblingSpot>("DoubleSwitch")));
+            place.transform.SetParent(box.transform);
+        });
+        EngineHost.RunFrames(1);
+        box.UnlockForSocket();
+        EngineHost.RunFrames(1);
+        Assert.False(spots[0].gameObject.activeSelf || spots[1].gameObject.activeSelf);
+
+        Rig.Hold(twin);
+        Assert.Equal((false, true), (spots[0].gameObject.activeSelf, spots[1].gameObject.activeSelf));
+        Assert.Same(spots[1], box.CurrentSpot);
+        Rig.Hold(single);
+        Assert.Equal((true, false), (spots[0].gameObject.activeSelf, spots[1].gameObject.activeSelf));
+        Rig.Hold(Rig.Item<HammerItem>("Item_Hammer"));
+        Assert.Same(spots[0], box.CurrentSpot);
     }
 }

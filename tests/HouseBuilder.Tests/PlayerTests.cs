@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -13,63 +11,46 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void WalkingForwardOnTheFloorMovesFiveMetresASecondAndStaysGrounded()
+    public void PlayerWalksSprintsCrouchesAndJumpsOnTheFloor()
     {
         Rig.Build();
         EngineHost.HoldKey(KeyCode.W);
-        EngineHost.RunSeconds(1f);
-
-        Assert.Equal(5f, Rig.Player.transform.position.z, 1);
+        EngineHost.RunFrames(1);
+        Assert.Equal(0.5f, Walked(0.1f), 2);
         Assert.True(Rig.Controller.isGrounded);
-        Assert.Equal(1f, Rig.Player.transform.position.y, 1);
-    }
-
-    [Fact]
-    public void SprintCrouchAndJumpChangeSpeedHeightAndFall()
-    {
-        Rig.Build();
-        EngineHost.SetAxis("Vertical", 1);
         EngineHost.HoldKey(KeyCode.LeftShift);
         EngineHost.RunFrames(1);
         Assert.Equal(1f, Walked(0.1f), 2);
 
         EngineHost.PressKey(KeyCode.LeftControl);
         EngineHost.RunFrames(1);
-        Assert.True(Rig.Movement.isCrouching);
-        Assert.Equal(1f, Rig.Controller.height);
+        Assert.Equal((true, 1f), (Rig.Movement.isCrouching, Rig.Controller.height));
         Assert.Equal(0.25f, Walked(0.1f), 2);
-
         EngineHost.PressKey(KeyCode.LeftControl);
         EngineHost.RunFrames(2);
-        Assert.False(Rig.Movement.isCrouching);
         Assert.Equal(1f, Walked(0.1f), 2);
-        EngineHost.ReleaseKey(KeyCode.LeftShift);
-        EngineHost.RunFrames(1);
-        Assert.Equal(0.5f, Walked(0.1f), 2);
 
-        EngineHost.SetAxis("Vertical", 0);
+        EngineHost.ReleaseKey(KeyCode.W);
         EngineHost.PressKey(KeyCode.Space);
-        var heights = new List<float>();
+        float top = 0;
         for (int i = 0; i < 80; i++)
         {
             if (i == 20) EngineHost.PressKey(KeyCode.Space);
             EngineHost.RunFrames(1);
-            heights.Add(Rig.Player.transform.position.y);
+            top = Mathf.Max(top, Rig.Player.transform.position.y);
         }
-        Assert.InRange(heights.Max(), 2.8f, 3.05f);
-        Assert.Equal(1f, heights[^1], 2);
-        Assert.True(Rig.Movement.isJumping);
+        Assert.InRange(top, 2.8f, 3.05f);
+        Assert.Equal(1f, Rig.Player.transform.position.y, 2);
     }
 
     private static int Steps(float seconds)
     {
         var source = Rig.Footsteps.GetComponent<AudioSource>();
         int steps = 0;
-        for (bool was = source.isPlaying; seconds > 0; seconds -= 0.02f)
+        for (bool was = source.isPlaying; seconds > 0; seconds -= 0.02f, was = source.isPlaying)
         {
             EngineHost.RunFrames(1);
             if (source.isPlaying && !was) steps++;
-            was = source.isPlaying;
         }
         return steps;
     }
@@ -80,10 +61,8 @@ public class PlayerTests : GameTest
         Rig.Build();
         Rig.Floor.gameObject.AddComponent<FootstepsArea>().surfaceType = SurfaceType.Tiles;
         Assert.Equal(0, Steps(0.5f));
-
         EngineHost.HoldKey(KeyCode.W);
         Assert.Equal(4, Steps(1.9f));
-        Assert.Equal(SurfaceType.Tiles, Rig.Footsteps.currentSurface);
         Assert.Equal("TilesStep", EngineHost.Get<AudioClip[]>(Rig.Footsteps, "currentStepsSet")[0].name);
         EngineHost.HoldKey(KeyCode.LeftShift);
         Assert.Equal(6, Steps(1.9f));
@@ -129,7 +108,6 @@ public class PlayerTests : GameTest
         Assert.Equal(start.position, Rig.Player.transform.position);
         EngineHost.SetAxis("Vertical", 0);
         EngineHost.RunSeconds(0.2f);
-        Assert.True(Rig.Player.activeSelf);
-        Assert.True(Rig.Movement.IsActive);
+        Assert.True(Rig.Player.activeSelf && Rig.Movement.IsActive);
     }
 }

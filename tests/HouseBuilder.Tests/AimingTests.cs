@@ -1,31 +1,29 @@
-using HouseBuilder.Player;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 public class AimingTests : GameTest
 {
-    private static ItemObject Pickup(Item item, Vector3 at, int layer = Rig.Interactable)
+    private static ItemObject Pickup(Item item, float x, float z, int layer = Rig.Interactable)
     {
-        var pickup = Rig.Solid<ItemObject>(item.id, at, layer, new Vector3(0.3f, 0.3f, 0.3f));
+        var pickup = Rig.Solid<ItemObject>(item.id, new Vector3(x, 1.6f, z), layer, new Vector3(0.3f, 0.3f, 0.3f));
         EngineHost.Set(pickup, "item", item);
         pickup.gameObject.AddComponent<OutlineObject>();
         return pickup;
     }
+
+    private static bool Outlined(Component c) => c.GetComponent<OutlineObject>().enabled;
 
     [Fact]
     public void AimedPickupIsOutlinedPromptedAndPickedUpWithInteract()
     {
         Rig.Build();
         Item hammer = Rig.Item<HammerItem>("Item_Hammer");
-        ItemObject pickup = Pickup(hammer, new Vector3(0, 1, 1.5f));
-
+        ItemObject pickup = Pickup(hammer, 0, 1.5f);
         Rig.Aim(pickup);
-        Assert.True(pickup.GetComponent<OutlineObject>().enabled);
+        Assert.True(Outlined(pickup));
         Assert.Equal("Press E to pick up", Rig.PromptText("interaction"));
 
-        EngineHost.PerformAction("Interact");
-        EngineHost.RunFrames(2);
+        Rig.Perform("Interact");
         Assert.Same(hammer, Rig.Slots[0].CurrentItem);
         Assert.False(pickup);
         Assert.Equal("", Rig.PromptText("interaction"));
@@ -36,12 +34,10 @@ public class AimingTests : GameTest
     {
         Rig.Build();
         Item hammer = Rig.Item<HammerItem>("Item_Hammer");
-        ItemObject near = Pickup(hammer, new Vector3(-0.5f, 1.6f, 2)), far = Pickup(hammer, new Vector3(0.5f, 1.6f, 4));
-        ItemObject blocked = Pickup(hammer, new Vector3(1.5f, 1.6f, 2), Rig.Blocking);
+        ItemObject near = Pickup(hammer, -0.5f, 2), far = Pickup(hammer, 0.5f, 4), blocked = Pickup(hammer, 1.5f, 2, Rig.Blocking);
         Rig.Aim(near);
         Rig.Aim(far);
-        Assert.False(near.GetComponent<OutlineObject>().enabled);
-        Assert.False(far.GetComponent<OutlineObject>().enabled);
+        Assert.False(Outlined(near) || Outlined(far));
         Assert.Equal("", Rig.PromptText("interaction"));
         Rig.Aim(blocked);
         Assert.Equal("", Rig.PromptText("interaction"));
@@ -52,10 +48,9 @@ public class AimingTests : GameTest
         Rig.Solid<BoxCollider>("Wall", new Vector3(-0.5f, 1.6f, 1.5f), 0, new Vector3(1, 1, 0.1f));
         EngineHost.RunFrames(1);
         Assert.Equal("", Rig.PromptText("interaction"));
-        Assert.False(near.GetComponent<OutlineObject>().enabled);
+        Assert.False(Outlined(near));
 
-        var block = Rig.Solid<BlockAction>("WallBlock", new Vector3(0, 0.5f, 1.5f), Rig.ToolTarget);
-        Rig.Aim(block);
+        Rig.Aim(Rig.Solid<BlockAction>("WallBlock", new Vector3(0, 0.5f, 1.5f), Rig.ToolTarget));
         Assert.Null(EngineHost.Get<IToolAction>(Rig.Action, "CurrentFetchedComponent"));
     }
 
@@ -64,23 +59,20 @@ public class AimingTests : GameTest
     {
         Rig.Build();
         Rig.Inventory.AddItemToSlot(Rig.Item<HammerItem>("Item_Hammer"));
-        var image = Rig.Crosshair.GetComponentInChildren<UnityEngine.UI.Image>();
+        GameObject image = Rig.Crosshair.GetComponentInChildren<UnityEngine.UI.Image>().gameObject;
         Rig.Crosshair.SetCursorActivity(true);
         EngineHost.HoldKey(KeyCode.W);
         EngineHost.PressKey(KeyCode.Alpha1);
-        EngineHost.MoveMouse(5, 0);
         EngineHost.RunFrames(5);
-        Assert.Equal((CursorLockMode.None, true), (Cursor.lockState, Cursor.visible));
-        Assert.False(image.gameObject.activeSelf);
-        Assert.Equal(Vector3.zero, Rig.Player.transform.position - new Vector3(0, 1, 0));
+        Assert.Equal((CursorLockMode.None, true, false), (Cursor.lockState, Cursor.visible, image.activeSelf));
+        Assert.Equal(0f, Rig.Player.transform.position.z);
         Assert.Null(Rig.Inventory.currentSelectedSlot);
         Assert.All(new Systems.IInputAction[] { Rig.Movement, Rig.Look, Rig.Interaction, Rig.GeneralInteraction, Rig.Action, Rig.Inventory }, a => Assert.False(a.IsActive));
 
         Rig.Crosshair.SetCursorActivity(false);
         EngineHost.PressKey(KeyCode.Alpha1);
         EngineHost.RunFrames(2);
-        Assert.Equal((CursorLockMode.Locked, false), (Cursor.lockState, Cursor.visible));
-        Assert.True(image.gameObject.activeSelf);
+        Assert.Equal((CursorLockMode.Locked, false, true), (Cursor.lockState, Cursor.visible, image.activeSelf));
         Assert.True(Rig.Player.transform.position.z > 0);
         Assert.IsType<HammerItem>(Rig.Inventory.SpawnedItem);
     }

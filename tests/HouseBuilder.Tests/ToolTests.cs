@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,9 +14,6 @@ public class ToolTests : GameTest
         return item;
     }
 
-    private static JointCompoundBucket BucketPrefab(Item item) => Rig.Prefab<JointCompoundBucket>("JointCompoundBucket", ("item", item),
-        ("topPosition", new Vector3(0, 0.4f, 0)), ("lidTargetPosition", new Vector3(0.5f, 0, 0)));
-
     [Fact]
     public void HeldBucketIsPreviewedOnTheFloorPlacedWithUseAndOpenedAndEmptiedWithTheKnife()
     {
@@ -26,26 +22,25 @@ public class ToolTests : GameTest
         Rig.Floor.gameObject.AddComponent<Floor>();
         Rig.Floor.gameObject.layer = Rig.ToolTarget;
         Item bucketItem = Tool<JointCompoundBucketItem>("Item_JointCompound", 2);
-        bucketItem.pickupItemPrefab = BucketPrefab(bucketItem);
+        bucketItem.pickupItemPrefab = Rig.Prefab<JointCompoundBucket>("Bucket", ("item", bucketItem), ("topPosition", new Vector3(0, 0.4f, 0)));
+        var preview = Rig.Prefab<MeshRenderer>("Preview");
+        preview.sharedMaterial = EngineHost.CreateMaterial("Preview");
+        preview.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+        preview.gameObject.layer = Rig.PlayerIgnore;
         var held = (JointCompoundBucketItem)Rig.Hold(bucketItem, 2);
         held.bucketPrefab = (JointCompoundBucket)bucketItem.pickupItemPrefab;
-        var previewPrefab = Rig.Prefab<MeshRenderer>("Preview");
-        previewPrefab.sharedMaterial = EngineHost.CreateMaterial("Preview");
-        held.bucketPreviewPrefab = previewPrefab.gameObject;
-        held.bucketPreviewPrefab.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
-        held.bucketPreviewPrefab.layer = Rig.PlayerIgnore;
+        held.bucketPreviewPrefab = preview.gameObject;
         held.localOffset = new Vector3(0, 0.25f, 0);
         EngineHost.Set(held, "insideCollidersCount", 1);
 
         Rig.Aim(new Vector3(0, 0, 1f));
         EngineHost.RunFrames(1);
-        GameObject preview = EngineHost.Get<GameObject>(held, "BucketPreview");
-        Assert.True(preview.activeSelf);
-        Near(new Vector3(0, 0.25f, 1f), preview.transform.position);
-        Assert.Equal(Color.green, preview.GetComponent<MeshRenderer>().material.color);
+        GameObject shown = EngineHost.Get<GameObject>(held, "BucketPreview");
+        Assert.True(shown.activeSelf);
+        Near(new Vector3(0, 0.25f, 1f), shown.transform.position);
+        Assert.Equal(Color.green, shown.GetComponent<MeshRenderer>().material.color);
 
-        EngineHost.PerformAction("Use");
-        EngineHost.RunFrames(2);
+        Rig.Perform("Use");
         var bucket = Object.FindObjectsOfType<JointCompoundBucket>().Single();
         Assert.Equal(2f, bucket.currentUsingValue);
         Assert.Null(Rig.Slots[0].CurrentItem);
@@ -61,13 +56,10 @@ public class ToolTests : GameTest
         var knife = (PuttyKnifeItem)Rig.Hold(Tool<PuttyKnifeItem>("Item_PuttyKnife", 3));
         Assert.Equal("Press LMB to take joint compound", Rig.PromptText("action"));
         Rig.Click();
-        Assert.Equal(3f, knife.currentUsingValue);
-        Assert.Equal(3f, Rig.Slots[0].usingValue);
-        Assert.Equal(1f, bucket.currentUsingValue);
+        Assert.Equal((3f, 3f, 1f), (knife.currentUsingValue, Rig.Slots[0].usingValue, bucket.currentUsingValue));
         Near(new Vector3(0, 0.2f, 0), bucket.liquidPlane.transform.localPosition);
         Rig.Click();
         Assert.Equal(1f, bucket.currentUsingValue);
-
         knife.currentUsingValue = 1;
         Rig.Click();
         Assert.False(bucket.liquidPlane.activeSelf);
@@ -76,12 +68,10 @@ public class ToolTests : GameTest
         Assert.Equal(1f, knife.currentUsingValue);
 
         TutorialManager.gameplayTutorialPassed = false;
-        EngineHost.PerformAction("Interact");
-        EngineHost.RunFrames(2);
+        Rig.Perform("Interact");
         Assert.True(bucket);
         TutorialManager.gameplayTutorialPassed = true;
-        EngineHost.PerformAction("Interact");
-        EngineHost.RunFrames(2);
+        Rig.Perform("Interact");
         Assert.Same(bucketItem, Rig.Slots[1].CurrentItem);
         Assert.False(bucket);
     }

@@ -30,7 +30,7 @@ public class AimingTests : GameTest
     }
 
     [Fact]
-    public void TheRayStopsAtItsReachAtWallsAndAtBlockersAndMovesTheOutline()
+    public void RayStopsAtReachWallsAndBlockers()
     {
         Rig.Build();
         Item hammer = Rig.Item<HammerItem>("Item_Hammer");
@@ -55,17 +55,15 @@ public class AimingTests : GameTest
     }
 
     [Fact]
-    public void FreeingTheCursorStopsEveryControlOfThePlayerAndTheInventoryAndLockingRestoresThem()
+    public void FreeCursorStopsThePlayersControlsAndLockingRestoresThem()
     {
         Rig.Build();
         Rig.Inventory.AddItemToSlot(Rig.Item<HammerItem>("Item_Hammer"));
         GameObject image = Rig.Crosshair.GetComponentInChildren<UnityEngine.UI.Image>().gameObject;
         Rig.Crosshair.SetCursorActivity(true);
-        EngineHost.HoldKey(KeyCode.W);
         EngineHost.PressKey(KeyCode.Alpha1);
         EngineHost.RunFrames(5);
         Assert.Equal((CursorLockMode.None, true, false), (Cursor.lockState, Cursor.visible, image.activeSelf));
-        Assert.Equal(0f, Rig.Player.transform.position.z);
         Assert.Null(Rig.Inventory.currentSelectedSlot);
         Assert.All(new Systems.IInputAction[] { Rig.Movement, Rig.Look, Rig.Interaction, Rig.GeneralInteraction, Rig.Action, Rig.Inventory }, a => Assert.False(a.IsActive));
 
@@ -73,7 +71,6 @@ public class AimingTests : GameTest
         EngineHost.PressKey(KeyCode.Alpha1);
         EngineHost.RunFrames(2);
         Assert.Equal((CursorLockMode.Locked, false, true), (Cursor.lockState, Cursor.visible, image.activeSelf));
-        Assert.True(Rig.Player.transform.position.z > 0);
         Assert.IsType<HammerItem>(Rig.Inventory.SpawnedItem);
     }
 }

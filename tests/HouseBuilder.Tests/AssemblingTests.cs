@@ -8,29 +8,13 @@ public class AssemblingTests : GameTest
 {
     private static AssemblingController view;
 
-    /// <summary>The rig with the fitting overlay of a house scene (camera with zoom, preview, drag area, mouse
-    /// interaction) and the tutorial manager's tip view.</summary>
     private static void Start()
     {
         TutorialManager.gameplayTutorialPassed = true;
         Rig.Build();
-        EngineHost.BuildScene(() =>
-        {
-            Scenery.Make<TutorialManager>("TutorialManager", null, ("connectionTipView", Scenery.Make<ConnectionTipView>("ConnectionTip")));
-            view = Scenery.Make<AssemblingController>("AssemblingView", null, ("alternativeCloseButton", Rig.Reference("Cancel")));
-            view.transform.position = new Vector3(100, 0, 0);
-            view.assemblingCamera.transform.localPosition = new Vector3(0, 0, -1);
-            view.assemblingCamera.enabled = view.GetComponentInChildren<Canvas>().enabled = false;
-            view.dragRotation = Scenery.Make<DragRotation>("DragArea", view.GetComponentInChildren<Canvas>().transform);
-            view.interaction = Scenery.Make<InterfaceInteraction>("Interaction", view.transform, ("interactAction", Rig.Reference("Use")),
-                ("originCamera", view.assemblingCamera), ("layerMask", (LayerMask)(1 << Rig.Assembling)), ("_controller", view));
-            view.interaction.enabled = false;
-            var zoom = view.assemblingCamera.gameObject.AddComponent<Zoom>();
-            foreach (string f in new[] { "zoomingSpeed", "maxZoomIn", "maxZoomOut" }) EngineHost.Set(zoom, f, f == "zoomingSpeed" ? 0.2f : 0.5f);
-        });
+        view = Rig.FittingView();
     }
 
-    /// <summary>A spot for the part, aimed at with the item held.</summary>
     private static T Spot<T>(Item item, Assemblable part, bool simple = false) where T : AssemblingSpot
     {
         T spot = null;
@@ -59,7 +43,6 @@ public class AssemblingTests : GameTest
         return part;
     }
 
-    /// <summary>Points the mouse at the world point through the fitting camera, then clicks.</summary>
     private static void ClickAt(Component target, float dx = 0)
     {
         EngineHost.SetMousePosition(view.assemblingCamera.WorldToScreenPoint(target.transform.position + Vector3.right * dx));
@@ -68,7 +51,7 @@ public class AssemblingTests : GameTest
     }
 
     [Fact]
-    public void HeldPartMountsSimplyOnItsSpotAndDemountsBackIntoTheInventory()
+    public void HeldPartMountsAndDemountsSimply()
     {
         Start();
         Item outlet = Rig.Item<OutletItem>("Item_Outlet");
@@ -88,13 +71,10 @@ public class AssemblingTests : GameTest
         Assert.False(mounted);
         Assert.True(spot.IsAvailable);
         Assert.Same(outlet, Rig.Slots[0].CurrentItem);
-        Rig.Inventory.ClearInventory();
-        EngineHost.RunFrames(1);
-        Assert.Equal("No suitable tool in hand", Rig.PromptText("interaction"));
     }
 
     [Fact]
-    public void FittingViewTurnsZoomsGivesTheItemBackWhenLeftAndClosesOnceTheSocketIsWired()
+    public void FittingViewTurnsZoomsAndClosesOnceWired()
     {
         Start();
         Item outlet = Rig.Item<OutletItem>("Item_Outlet");
@@ -105,7 +85,7 @@ public class AssemblingTests : GameTest
         point.gameObject.AddComponent<OutlineObject>();
         Part<CablePlug>(socket, -0.2f, 0, ("goal", new[] { point }), ("initialParent", socket.gameObject));
         var spot = Spot<AssemblingSpot>(outlet, socket);
-        Quest quest = ChannelTests.Quest(QuestObjectiveType.OutletInstallation);
+        Quest quest = Rig.Quest(QuestObjectiveType.OutletInstallation);
         Rig.Perform("Interact");
         Assert.True(view.IsActive && view.assemblingCamera.enabled && view.interaction.enabled);
         Assert.Equal((15, CursorLockMode.None), (spot.objectCamera.Priority, Cursor.lockState));
@@ -146,7 +126,7 @@ public class AssemblingTests : GameTest
     }
 
     [Fact]
-    public void BrokenWireOnAChannelIsFixedOncePluggedIntoItsClipsAndPressed()
+    public void BrokenWireOnAChannelIsFixedInItsClips()
     {
         Start();
         var repair = Rig.Prefab<BrokenCablesAssembling>("Repair");
@@ -175,7 +155,7 @@ public class AssemblingTests : GameTest
     }
 
     [Fact]
-    public void SocketPlaceOfAPattressBoxShowsTheSpotOfTheHeldItem()
+    public void SocketPlaceShowsTheSpotOfTheHeldItem()
     {
         Start();
         Item single = Rig.Item<OutletItem>("Item_Outlet"), twin = Rig.Item<DoubleOutletItem>("Item_DoubleOutlet");

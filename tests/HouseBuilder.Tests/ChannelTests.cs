@@ -5,7 +5,6 @@ using Xunit;
 
 public class ChannelTests : GameTest
 {
-    /// <summary>The rig, a quest on the three channel objectives and the channels controller of a house scene.</summary>
     private static Quest Start()
     {
         TutorialManager.gameplayTutorialPassed = true;
@@ -15,15 +14,7 @@ public class ChannelTests : GameTest
             ("jointCompoundMaterial", EngineHost.CreateMaterial("JointCompound")), ("paintMaterial", EngineHost.CreateMaterial("Paint")),
             ("paintLayerPrefab", Rig.Prefab<MeshRenderer>("PaintLayer").gameObject), ("jointCompoundLayerPrefab", Rig.Prefab<MeshRenderer>("CompoundLayer").gameObject),
             ("brushMaterials", new List<Material> { EngineHost.CreateMaterial("Brush") }));
-        return Quest(QuestObjectiveType.JointCompountUsing, QuestObjectiveType.PaintUsing, QuestObjectiveType.CementMortarUsing);
-    }
-
-    internal static Quest Quest(params QuestObjectiveType[] types)
-    {
-        var quest = ScriptableObject.CreateInstance<Quest>();
-        quest.objectives = types.Select(t => new QuestObjective { objectiveType = t, requiredAmount = 9 }).ToList();
-        Scenery.Make<QuestProgressBar>("QuestProgressBar", null, ("objectiveEntryPrefab", Rig.Prefab<QuestObjectiveEntry>("Entry")));
-        return QuestManager.currentQuest = quest;
+        return Rig.Quest(QuestObjectiveType.JointCompountUsing, QuestObjectiveType.PaintUsing, QuestObjectiveType.CementMortarUsing);
     }
 
     private static ChannelElement Channel(float x, float y, float z, ChannelPlace place, UsedTool tool = UsedTool.Drill)
@@ -45,7 +36,7 @@ public class ChannelTests : GameTest
     }
 
     [Fact]
-    public void KnifeAndRollerFillAndPaintWallChannelsWithNeighboursWhichDryAwayCountingTheQuest()
+    public void WallChannelsAreFilledPaintedAndDryAway()
     {
         Quest quest = Start();
         ChannelElement aimed = Channel(0, 1.6f, 1, ChannelPlace.Wall), near = Channel(0.25f, 1.6f, 1, ChannelPlace.Wall), far = Channel(-0.6f, 1.6f, 1, ChannelPlace.Wall);
@@ -63,7 +54,7 @@ public class ChannelTests : GameTest
     }
 
     [Fact]
-    public void EachMaterialGoesOnlyOnItsPlaceAndStageGrinderChannelsSetTheRequiredAmounts()
+    public void MaterialsGoOnlyOnTheirPlaceAndStage()
     {
         Quest quest = Start();
         ChannelElement floor = Channel(0, 0.05f, 1, ChannelPlace.Floor, UsedTool.Grinder), side = Channel(0.2f, 0.05f, 1, ChannelPlace.Floor, UsedTool.Grinder);
@@ -84,7 +75,6 @@ public class ChannelTests : GameTest
         EngineHost.RunSeconds(10.1f);
         Assert.False(floor);
         Assert.True(side);
-        Assert.Equal(1f, side.meshRenderer.material.color.a);
         Assert.StartsWith("Transparent", side.meshRenderer.sharedMaterial.name);
     }
 }

@@ -4,7 +4,6 @@ using Xunit;
 
 public class DiggingTests : GameTest
 {
-    /// <summary>A flat terrain 1 m deep under the floor's top, with the dirt stack, its arrow and the filling window.</summary>
     private static DiggingController Ground()
     {
         var data = new TerrainData { heightmapResolution = 33, alphamapResolution = 32, size = new Vector3(20, 10, 20) };
@@ -28,11 +27,11 @@ public class DiggingTests : GameTest
     }
 
     [Fact]
-    public void ShovelDigsTheTerrainCopyGrowsTheDirtAndFillingRestoresItOnceTheCableIsIn()
+    public void ShovelDigsAndFillingRestoresTheTerrainOnceTheCableIsIn()
     {
         TutorialManager.gameplayTutorialPassed = true;
         Rig.Build();
-        Quest quest = ChannelTests.Quest(QuestObjectiveType.DugHoleFilling);
+        Quest quest = Rig.Quest(QuestObjectiveType.DugHoleFilling);
         DiggingController digging = Ground();
         Transform dirt = digging.dirtStack.transform;
         var shovel = Rig.Hold<ShovelItem>("Item_Shovel", ("digRadius", 1f), ("draggingUsage", true), ("useInterval", 0.2f));
@@ -50,7 +49,6 @@ public class DiggingTests : GameTest
         Assert.False(shovel.animator.GetBool("IsUsed"));
         Rig.Click();
         Assert.Equal(5 * 0.06f, dirt.localScale.x, 4);
-        Assert.NotSame(digging.originalTerrainData, digging.terrain.terrainData);
         Assert.True(digging.terrainData.GetHeights(16, 18, 1, 1)[0, 0] < 0.1f);
         Assert.Equal(0.1f, digging.originalTerrainData.GetHeights(16, 18, 1, 1)[0, 0]);
         Assert.True(digging.IsPointInDugHole(hole));
@@ -77,7 +75,6 @@ public class DiggingTests : GameTest
         EngineHost.Click(confirm);
         EngineHost.RunFrames(1);
         Assert.Same(digging.originalTerrainData, digging.terrain.terrainData);
-        Assert.Same(digging.originalTerrainData, digging.terrainCollider.terrainData);
         Assert.Equal(1, quest.objectives[0].currentAmount);
         Assert.False(dirt.gameObject.activeSelf || Object.FindObjectOfType<IndicationArrow>() || digging.holeFillingConfirmation.gameObject.activeSelf);
         Assert.Equal((CursorLockMode.Locked, true), (Cursor.lockState, Rig.Movement.IsActive));

@@ -115,6 +115,38 @@ public static class Rig
         Crosshair.SetCursorActivity(false);
     }
 
+    /// <summary>The fitting overlay of a house scene: its camera (with a zoom) looking at the preview point 1 m ahead,
+    /// the drag area, the mouse interaction on the "Assembling" layer clicked with "Use", "Cancel" to leave, and
+    /// the tutorial manager with its connection tip view. All start closed.</summary>
+    public static HouseBuilder.Assembling.AssemblingController FittingView()
+    {
+        HouseBuilder.Assembling.AssemblingController view = null;
+        EngineHost.BuildScene(() =>
+        {
+            Scenery.Make<TutorialManager>("TutorialManager", null, ("connectionTipView", Scenery.Make<ConnectionTipView>("ConnectionTip")));
+            view = Scenery.Make<HouseBuilder.Assembling.AssemblingController>("AssemblingView", null, ("alternativeCloseButton", Reference("Cancel")));
+            view.transform.position = new Vector3(100, 0, 0);
+            view.assemblingCamera.transform.localPosition = new Vector3(0, 0, -1);
+            view.assemblingCamera.enabled = view.GetComponentInChildren<Canvas>().enabled = false;
+            view.dragRotation = Scenery.Make<DragRotation>("DragArea", view.GetComponentInChildren<Canvas>().transform);
+            view.interaction = Scenery.Make<InterfaceInteraction>("Interaction", view.transform, ("interactAction", Reference("Use")),
+                ("originCamera", view.assemblingCamera), ("layerMask", (LayerMask)(1 << Assembling)), ("_controller", view));
+            view.interaction.enabled = false;
+            var zoom = view.assemblingCamera.gameObject.AddComponent<Zoom>();
+            foreach (string f in new[] { "zoomingSpeed", "maxZoomIn", "maxZoomOut" }) EngineHost.Set(zoom, f, f == "zoomingSpeed" ? 0.2f : 0.5f);
+        });
+        return view;
+    }
+
+    /// <summary>Makes a quest on these objectives (9 of each required) the current one, with the scene's progress bar.</summary>
+    public static Quest Quest(params QuestObjectiveType[] types)
+    {
+        var quest = ScriptableObject.CreateInstance<Quest>();
+        quest.objectives = types.Select(t => new QuestObjective { objectiveType = t, requiredAmount = 9 }).ToList();
+        Scenery.Make<QuestProgressBar>("QuestProgressBar", null, ("objectiveEntryPrefab", Prefab<QuestObjectiveEntry>("Entry")));
+        return QuestManager.currentQuest = quest;
+    }
+
     /// <summary>The reference asset of one of the rig's actions, for a serialized InputActionReference field.</summary>
     public static InputActionReference Reference(string action) => EngineHost.CreateActionReference(Actions.FindAction(action, true));
 

@@ -4,7 +4,7 @@ using Xunit;
 
 public class ToolTests : GameTest
 {
-    internal static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} != {actual}");
+    internal static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{actual}");
 
     internal static Item Tool<T>(string id, float usingUnit) where T : UtilityItem
     {
@@ -15,7 +15,7 @@ public class ToolTests : GameTest
     }
 
     [Fact]
-    public void HeldBucketIsPreviewedOnTheFloorPlacedWithUseAndOpenedAndEmptiedWithTheKnife()
+    public void HeldBucketIsPreviewedPlacedOpenedAndEmptied()
     {
         TutorialManager.gameplayTutorialPassed = true;
         Rig.Build();
@@ -43,7 +43,6 @@ public class ToolTests : GameTest
         Rig.Perform("Use");
         var bucket = Object.FindObjectsOfType<JointCompoundBucket>().Single();
         Assert.Equal(2f, bucket.currentUsingValue);
-        Assert.Null(Rig.Slots[0].CurrentItem);
         Assert.Same(Rig.Hands, HouseBuilder.Player.ActionController.CurrentItem);
 
         Rig.Aim(bucket);

@@ -115,6 +115,38 @@ public static class Rig
         Crosshair.SetCursorActivity(false);
     }
 
+    /// <summary>The fitting overlay of a house scene: its camera (with a zoom) looking at the preview point 1 m ahead,
+    /// the drag area, the mouse interaction on the "Assembling" layer clicked with "Use", "Cancel" to leave, and
+    /// the tutorial manager with its connection tip view. All start closed.</summary>
+    public static HouseBuilder.Assembling.AssemblingController FittingView()
+    {
+        HouseBuilder.Assembling.AssemblingController view = null;
+        EngineHost.BuildScene(() =>
+        {
+            Scenery.Make<TutorialManager>("TutorialManager", null, ("connectionTipView", Scenery.Make<ConnectionTipView>("ConnectionTip")));
+            view = Scenery.Make<HouseBuilder.Assembling.AssemblingController>("AssemblingView", null, ("alternativeCloseButton", Reference("Cancel")));
+            view.transform.position = new Vector3(100, 0, 0);
+            view.assemblingCamera.transform.localPosition = new Vector3(0, 0, -1);
+            view.assemblingCamera.enabled = view.GetComponentInChildren<Canvas>().enabled = false;
+            view.dragRotation = Scenery.Make<DragRotation>("DragArea", view.GetComponentInChildren<Canvas>().transform);
+            view.interaction = Scenery.Make<InterfaceInteraction>("Interaction", view.transform, ("interactAction", Reference("Use")),
+                ("originCamera", view.assemblingCamera), ("layerMask", (LayerMask)(1 << Assembling)), ("_controller", view));
+            view.interaction.enabled = false;
+            var zoom = view.assemblingCamera.gameObject.AddComponent<Zoom>();
+            foreach (string f in new[] { "zoomingSpeed", "maxZoomIn", "maxZoomOut" }) EngineHost.Set(zoom, f, f == "zoomingSpeed" ? 0.2f : 0.5f);
+        });
+        return view;
+    }
+
+    /// <summary>Makes a quest on these objectives (9 of each required) the current one, with the scene's progress bar.</summary>
+    public static Quest Quest(params QuestObjectiveType[] types)
+    {
+        var quest = ScriptableObject.CreateInstance<Quest>();
+        quest.objectives = types.Select(t => new QuestObjective { objectiveType = t, requiredAmount = 9 }).ToList();
+        Scenery.Make<QuestProgressBar>("QuestProgressBar", null, ("objectiveEntryPrefab", Prefab<QuestObjectiveEntry>("Entry")));
+        return QuestManager.currentQuest = quest;
+    }
+
     /// <summary>The reference asset of one of the rig's actions, for a serialized InputActionReference field.</summary>
     public static InputActionReference Reference(string action) => EngineHost.CreateActionReference(Actions.FindAction(action, true));
 
@@ -132,16 +164,13 @@ public static class Rig
         return item;
     }
 
-    /// <summary>Adds the item to the inventory and selects its slot by its number key, as the player does; returns the held instance.</summary>
+    /// <summary>Adds the item to the inventory and selects its slot by its number key, as the player does; returns the held instance a frame later.</summary>
     public static UtilityItem Hold(Item item, float usingValue = 0)
     {
         Inventory.AddItemToSlot(item, usingValue);
         InventorySlot slot = Slots.First(s => s.CurrentItem == item);
-        if (Inventory.currentSelectedSlot != slot)
-        {
-            EngineHost.PressKey(KeyCode.Alpha1 + Slots.IndexOf(slot));
-            EngineHost.RunFrames(1);
-        }
+        if (Inventory.currentSelectedSlot != slot) EngineHost.PressKey(KeyCode.Alpha1 + Slots.IndexOf(slot));
+        EngineHost.RunFrames(2);
         return Inventory.SpawnedItem;
     }
 
@@ -161,16 +190,35 @@ public static class Rig
     /// <summary>Aims at the centre of the object's collider (its position without one).</summary>
     public static void Aim(Component target) => Aim(target.GetComponent<Collider>() is Collider c ? c.bounds.center : target.transform.position);
 
+    /// <summary>Performs one of the rig's actions (pressed for a frame), then runs two frames.</summary>
+    public static void Perform(string action)
+    {
+        EngineHost.PerformAction(action);
+        EngineHost.RunFrames(2);
+    }
+
+    /// <summary>A left click at the centre: the legacy mouse button (OnMouseDown) and the "Use" action, then two frames.</summary>
+    public static void Click()
+    {
+        EngineHost.PressKey(KeyCode.Mouse0);
+        EngineHost.PerformAction("Use");
+        EngineHost.RunFrames(2);
+    }
+
     /// <summary>The text of a prompt row: "interaction", "action", "generalInteraction" or "removal".</summary>
     public static string PromptText(string row) => EngineHost.Get<TMP_Text>(Prompts, row + "Prompt").text;
 
-    /// <summary>A box collider object on a layer, for the ray to hit.</summary>
+    /// <summary>A box collider object on a layer, for the ray to hit; its Awake runs once all is set.</summary>
     public static T Solid<T>(string name, Vector3 position, int layer = 0, Vector3? size = null) where T : Component
     {
-        T made = Scenery.Make<T>(name);
-        made.gameObject.layer = layer;
-        made.transform.position = position;
-        (made.GetComponent<BoxCollider>() ?? made.gameObject.AddComponent<BoxCollider>()).size = size ?? Vector3.one;
+        T made = null;
+        EngineHost.BuildScene(() =>
+        {
+            made = Scenery.Make<T>(name);
+            made.gameObject.layer = layer;
+            made.transform.position = position;
+            (made.GetComponent<BoxCollider>() ?? made.gameObject.AddComponent<BoxCollider>()).size = size ?? Vector3.one;
+        });
         return made;
     }
 

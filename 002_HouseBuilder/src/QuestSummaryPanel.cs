@@ -95,7 +95,8 @@ public class QuestSummaryPanel : Singleton<QuestSummaryPanel>
         screwsScrewedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalScrewsScrewed")}: " + $"<color=yellow>{screwsScrewed}</color>";
 
         // Stats are saved only after the animation finishes, so leaving the scene before that
-        // skips the save.
+        // skips the save. The totals are loaded first, since saving adds to those in memory.
+        DependencyManager.statsManager.LoadPersistentStats();
         DependencyManager.statsManager.SavePersistentStats();
     }
 

@@ -143,7 +143,8 @@ public class FullScreenTutorialView : CanvasOverlay
     }
 
     /// <summary>
-    /// Same as CloseTutorial() but finishAction runs before the view is deactivated.
+    /// Same as CloseTutorial(): finishAction runs after the view is hidden, so the same press does
+    /// not close the tutorial that it opens.
     /// </summary>
     public void CloseTutorial(InputAction.CallbackContext context)
     {
@@ -152,13 +153,13 @@ public class FullScreenTutorialView : CanvasOverlay
             return;
         }
 
+        gameObject.SetActive(false);
+        Close();
         if (TutorialManager.currentTutorial.finishAction != null)
         {
             TutorialManager.currentTutorial.finishAction();
         }
 
-        gameObject.SetActive(false);
-        Close();
         Crosshair.Instance.SetCursorActivity(false);
         if (TutorialManager.gameplayTutorialPassed)
         {

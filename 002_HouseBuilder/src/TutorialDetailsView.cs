@@ -29,9 +29,10 @@ public class TutorialDetailsView : MonoBehaviour
     private int pageNumber;
     private int currentPage;
 
-    private void OnEnable()
+    private void OnDisable()
     {
-        // The page counter returns to the first page each time the view is enabled.
+        // The page counter returns to the first page each time the view is hidden, so it opens
+        // on the first page (OnEnable would come after SetViewData has drawn the old page).
         currentPage = 0;
     }
 

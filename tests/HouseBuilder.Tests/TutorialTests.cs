@@ -146,4 +146,42 @@ public class TutorialTests : QuestSceneTest
         Assert.Equal(1, finished);
         Assert.Null(TutorialManager.currentTutorial);
     }
+
+    [Fact]
+    public void LibraryListsEveryTutorialAndItsDetailsPageThroughPagesAndTutorialsWrapping()
+    {
+        Full("A", false, "Trivia_1_Title", "Trivia_2_Title");
+        Add<TipTutorial>("B").tutorialPages.Add(new TipTutorialPage());
+        Full("C", false, "Trivia_3_Title").tutorialIcon = new Sprite();
+        BootHouses();
+        var details = Scenery.Make<TutorialDetailsView>("TutorialDetails", null, ("tutorialList", Tutorials), ("defaultTutorialIcon", new Sprite()),
+            ("pageVideo", Scenery.Make<UnityEngine.Video.VideoPlayer>("Video")));
+        details.Hide();
+        var library = Scenery.Make<TutorialListView>("Library", null, ("collection", Tutorials), ("viewPrefab", Prefab<TutorialEntry>("TutorialEntry")));
+        EngineHost.RunFrames(1);
+
+        var entries = EngineHost.Get<Transform>(library, "viewsParent").GetComponentsInChildren<TutorialEntry>();
+        Assert.Equal(new[] { "Fuses", "", "Protective earth" }, entries.Select(e => e.title.text));
+        Assert.Same(details.defaultTutorialIcon, entries[0].icon.sprite);
+        Assert.Same(Tutorials.elements[2].tutorialIcon, entries[2].icon.sprite);
+
+        entries[0].ShowTutorial();
+        Assert.True(details.gameObject.activeSelf);
+        var seen = new[] { details.description.text }.ToList();
+        for (int i = 0; i < 4; i++)
+        {
+            details.NextTutorial();
+            seen.Add(details.description.text);
+        }
+        Assert.Equal(new[] { "Fuses", "Copper", "Copper", "Protective earth", "Fuses" }, seen);
+        details.PreviousTutorial();
+        Assert.Equal("Protective earth", details.description.text);
+        Assert.Same(Tutorials.elements[2].tutorialIcon, details.tutorialIcon.sprite);
+
+        entries[0].ShowTutorial();
+        details.NextTutorial();
+        details.Hide();
+        entries[2].ShowTutorial();
+        Assert.Equal("Protective earth", details.description.text);
+    }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -183,5 +185,136 @@ public class TutorialTests : QuestSceneTest
         details.Hide();
         entries[2].ShowTutorial();
         Assert.Equal("Protective earth", details.description.text);
+    }
+
+    private static readonly string[] Kits = { "allShopItemsTools", "allShopItemsMaterials", "allShopItemsDevices", "tutorialShopItems1Tools", "tutorialShopItems1Materials",
+        "tutorialShopItems1Devices", "tutorialShopItems2Tools", "tutorialShopItems2Materials", "tutorialShopItems2Devices", "tutorialShopItems3Materials",
+        "tutorialShopItems4Tools", "tutorialShopItems4Materials" };
+
+    [Fact]
+    public void GameplayTutorialChainsItsStepsToTheThreeStarFinishAndOncePassedHidesThePreviewsAndSetsTheFullShop()
+    {
+        foreach (string name in new[] { "Intro_1", "DiggingAndCablePlacingTutorial_1", "DiggingAndCablePlacingTutorial_2", "HoleSaw_1", "Drill_1", "Cable_1",
+            "SwitchConnection_1", "LampConnection_1", "StateIcons", "Final_1", "CoverChannels_1", "PaintWall_1", "PaintWall_2", "Final_2" })
+            Full(name, false, "Trivia_1_Title");
+        foreach (string name in new[] { "Shop_1", "Delivery", "EletricBoxTutorial", "FillingHoleTutorial", "Shop_2", "FuseBox_1", "FuseBox_2", "FuseBox_3", "Lamp_1",
+            "HoleSaw_2", "PattressBox_1", "PattressBox_2", "Drill_2", "Cable_2", "SwitchConnection_2", "LampConnection_2", "Shop_3", "SwitchCover", "Bulb", "Fuse",
+            "SwitchTest", "Shop_4", "PlaceItems_1", "CoverChannels_2", "PlaceItems_2" })
+            Add<TipTutorial>(name).tutorialPages.Add(new TipTutorialPage { pageTranslationKey = "Trivia_2_Title" });
+        var kits = Kits.ToDictionary(k => k, k =>
+        {
+            var kit = ScriptableObject.CreateInstance<ShopItems>();
+            kit.elements = k.StartsWith("all") ? new List<Item>() : new List<Item> { ScriptableObject.CreateInstance<Item>() };
+            kit.elements.ForEach(i => i.name = "Item_Hammer");
+            return kit;
+        });
+        GameplayTutorialController ctrl = null;
+        SceneShopController shop = null;
+        House = () =>
+        {
+            var player = GameObject.Find("Player");
+            player.AddComponent<FirstPersonController>();
+            player.AddComponent<CameraMovement>().cameraPivot = new GameObject("Pivot");
+            var tile = Prefab<ShopItemTile>("Tile");
+            EngineHost.Set(tile, "buyMoreLabel", Scenery.Make<TMPro.TextMeshProUGUI>("Label", Scenery.Make<Button>("BuyMore", tile.transform).transform));
+            var view = Scenery.Make<ShopCanvasOverlay>("Shop");
+            EngineHost.Get<Canvas>(view, "canvas").enabled = false;
+            ShopItemsListView List(string name) => Scenery.Make<ShopItemsListView>(name, null, ("viewPrefab", tile));
+            shop = Scenery.Make<SceneShopController>("SceneShop", null, ("shopItemsListViewTools", List("Tools")), ("shopItemsListViewMaterials", List("Materials")),
+                ("shopItemsListViewDevices", List("Devices")), ("shopView", view));
+            ctrl = Scenery.Make<GameplayTutorialController>("GameplayTutorial", null,
+                Kits.Select(k => (k, (object)kits[k])).Append(("shovelTutorialPreview", Scenery.Make<LoopingMovement>("Shovel"))).ToArray());
+            foreach (GameObject preview in new[] { ctrl.fuseBoxTutorialPreview, ctrl.fuseChannelsPreview, ctrl.switchHolePreview, ctrl.lampChannelsPreview,
+                ctrl.wallSingleLampTutorialPreview, ctrl.electricBoxTutorialPreview, ctrl.shovelTutorialPreview.gameObject, EngineHost.Get<GameObject>(ctrl, "tutorialFinishedPanel") })
+                preview.SetActive(false);
+            ctrl.shovelPreviewEndPoint.position = new Vector3(0, 0, 5);
+            ctrl.channelTutorialPreviews = new List<ChannelTutorialPreview> { Scenery.Make<ChannelTutorialPreview>("Channel1"), Scenery.Make<ChannelTutorialPreview>("Channel2") };
+        };
+        BootHouses();
+        Quest quest = NewQuest("Tutorial", null, new QuestObjective { objectiveType = QuestObjectiveType.FuseBoxInstallation, objectiveLevel = QuestObjectiveLevel.OneStar });
+        quest.tutorial = true;
+        DependencyManager.questManager.StartQuest(quest);
+        EngineHost.RunSeconds(5.1f);
+
+        TutorialManager manager = TutorialManager.Instance;
+        FullScreenTutorialView view = manager.fullScreenTutorialView;
+        var lists = new[] { shop.shopItemsListViewTools, shop.shopItemsListViewMaterials, shop.shopItemsListViewDevices };
+        Assert.True(view.IsActive && manager.IsCurrentTutorial("Intro_1"));
+        Assert.Equal(new[] { kits["tutorialShopItems1Tools"], kits["tutorialShopItems1Materials"], kits["tutorialShopItems1Devices"] }, lists.Select(l => l.collection));
+        Assert.False(DependencyManager.shopManager.allowMultiPurchases);
+        void Buy() { foreach (Item item in lists.Where(l => l.collection != null).SelectMany(l => l.collection.elements).ToList()) shop.OnItemBought(item); }
+        void Step(Action call, string shown, string next = null)
+        {
+            call();
+            Assert.True(manager.IsCurrentTutorial(shown), shown);
+            if (next == null) return;
+            EngineHost.PerformAction(HidePage);
+            EngineHost.RunFrames(2);
+            Assert.True(manager.IsCurrentTutorial(next), next);
+            Assert.Equal(Tutorials.GetTutorial(next) is FullScreenTutorial, view.IsActive);
+        }
+
+        Step(() => { }, "Intro_1", "Shop_1");
+        Step(Buy, "Delivery");
+        Step(ctrl.HandleTutorialAfterDelivery, "EletricBoxTutorial");
+        Assert.True(ctrl.electricBoxTutorialPreview.activeSelf);
+        Step(ctrl.ShowDiggingAndCablePlacingTutorial_1, "DiggingAndCablePlacingTutorial_1", "DiggingAndCablePlacingTutorial_2");
+        Assert.True(ctrl.shovelTutorialPreview.gameObject.activeSelf);
+        Assert.Equal(new Vector3(0, 0, 5), ctrl.shovelTutorialPreview.endPoint);
+        view.CloseTutorial();
+        Step(ctrl.ShowFillingHoleTutorial, "FillingHoleTutorial");
+        Assert.False(ctrl.shovelTutorialPreview.gameObject.activeSelf);
+        Step(ctrl.ShowShopTutorial_2, "Shop_2");
+        Assert.Same(kits["tutorialShopItems2Tools"], lists[0].collection);
+        Step(Buy, "Delivery");
+        Step(ctrl.HandleTutorialAfterDelivery, "FuseBox_1");
+        Assert.True(ctrl.fuseBoxTutorialPreview.activeSelf);
+        Step(ctrl.ShowFuseBoxTutorial_2, "FuseBox_2");
+        Step(ctrl.ShowFuseBoxTutorial_3, "FuseBox_3");
+        Step(ctrl.ShowLampTutorial, "Lamp_1");
+        Assert.True(ctrl.wallSingleLampTutorialPreview.activeSelf);
+        Step(ctrl.ShowHoleSawTutorial_1, "HoleSaw_1", "HoleSaw_2");
+        Assert.True(ctrl.switchHolePreview.activeSelf);
+        Step(ctrl.ShowPattressBoxTutorial_1, "PattressBox_1");
+        Step(ctrl.ShowPattressBoxTutorial_2, "PattressBox_2");
+        Step(ctrl.ShowDrillTutorial_1, "Drill_1", "Drill_2");
+        Assert.True(ctrl.fuseChannelsPreview.activeSelf && ctrl.lampChannelsPreview.activeSelf);
+        Step(() => ctrl.channelTutorialPreviews.ToList().ForEach(c => c.UseChannel()), "Cable_1", "Cable_2");
+        Step(ctrl.ShowSwitchConnectionTutorial_1, "SwitchConnection_1", "SwitchConnection_2");
+        Step(ctrl.ShowLampConnectionTutorial_1, "LampConnection_1", "LampConnection_2");
+        Step(ctrl.ShowStateIconsTutorial, "StateIcons", "Shop_3");
+        Assert.Equal(new[] { null, kits["tutorialShopItems3Materials"], null }, lists.Select(l => l.collection));
+        Step(Buy, "Delivery");
+        Step(ctrl.HandleTutorialAfterDelivery, "SwitchCover");
+        Step(ctrl.ShowBulbTutorial, "Bulb");
+        Step(ctrl.ShowFuseTutorial, "Fuse");
+        Step(ctrl.ShowSwitchTestTutorial, "SwitchTest");
+        Step(ctrl.ShowFinalTutorial_1, "Final_1", "Shop_4");
+        Step(Buy, "Delivery");
+        Step(ctrl.HandleTutorialAfterDelivery, "PlaceItems_1");
+        Step(ctrl.ShowCoverChannelsTutorial_1, "CoverChannels_1", "CoverChannels_2");
+        Step(ctrl.ShowPlaceItemsTutorial_2, "PlaceItems_2");
+        Step(ctrl.ShowPaintWallTutorial_1, "PaintWall_1", "PaintWall_2");
+        view.CloseTutorial();
+        DependencyManager.questManager.IncrementCurrentQuestObjective(QuestObjectiveType.FuseBoxInstallation);
+        Assert.False(PlayerPrefs.HasKey("Quest_Tutorial_Passed"));
+        Step(ctrl.ShowFinalTutorial_2, "Final_2");
+        long money = DependencyManager.moneyManager.Money;
+
+        view.LoadNextPage();
+        Assert.True(TutorialManager.gameplayTutorialPassed);
+        Assert.Null(TutorialManager.currentTutorial);
+        Assert.True(EngineHost.Get<GameObject>(ctrl, "tutorialFinishedPanel").activeSelf);
+        Assert.Equal(new[] { kits["allShopItemsTools"], kits["allShopItemsMaterials"], kits["allShopItemsDevices"] }, lists.Select(l => l.collection));
+        EngineHost.RunSeconds(2.1f);
+        Assert.Equal(3, PlayerPrefs.GetInt("Quest_Tutorial_Passed"));
+        Assert.Equal(money + quest.reward, DependencyManager.moneyManager.Money);
+
+        DependencyManager.questManager.StartQuest(DependencyManager.questManager.testQuest);
+        EngineHost.RunSeconds(5.1f);
+        Assert.False(EngineHost.Get<GameObject>(ctrl, "tutorialPreviewElements").activeSelf);
+        Assert.Same(kits["allShopItemsTools"], lists[0].collection);
+        Assert.True(DependencyManager.shopManager.allowMultiPurchases);
+        Assert.False(DependencyManager.shopManager.hideItemAfterPurchasing);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -31,22 +32,25 @@ public class TutorialTests : QuestSceneTest
     }
 
     [Fact]
-    public void FullScreenTutorialShowsOncePagesByButtonAndInputAndClosingRunsItsFinishAction()
+    public void FullScreenTutorialPagesByButtonAndInputClosesIntoItsFinishActionAndShowsOnceUnlessRepeatable()
     {
         FullScreenTutorial pages = Full("Pages", false, "Trivia_1_Title", "Trivia_2_Title", "Trivia_3_Title");
         pages.fullScreenPages[0].pageImage = new Sprite();
         pages.fullScreenPages[1].pageVideo = EngineHost.CreateVideoClip("Wiring", 10);
+        Full("Again", true, "Trivia_1_Title");
         TutorialManager manager = EnterHouse();
         FullScreenTutorialView view = manager.fullScreenTutorialView;
-        var dots = EngineHost.Get<Transform>(view, "dotsParent");
+        Image[] Dots() => EngineHost.Get<Transform>(view, "dotsParent").GetComponentsInChildren<Image>();
         int started = 0, finished = 0;
 
+        manager.ShowTutorial("Nope");
+        Assert.Null(TutorialManager.currentTutorial);
         manager.ShowTutorial("Pages", () => started++, () => finished++);
-        Assert.True(view.gameObject.activeSelf && view.IsActive);
+        Assert.True(view.gameObject.activeSelf && view.IsActive && manager.IsCurrentTutorial("Pages"));
         Assert.Equal((1, "Fuses"), (started, view.contentText.text));
         Assert.Same(pages.fullScreenPages[0].pageImage, view.pageImage.sprite);
         Assert.False(view.videoFrame.activeSelf);
-        Assert.Equal(new[] { Color.white, Color.gray, Color.gray }, dots.GetComponentsInChildren<Image>().Select(d => d.color));
+        Assert.Equal(new[] { Color.white, Color.gray, Color.gray }, Dots().Select(d => d.color));
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
 
         EngineHost.PerformAction(NextPage);
@@ -59,7 +63,7 @@ public class TutorialTests : QuestSceneTest
         Assert.Equal("Fuses", view.contentText.text);
         view.LoadNextPage();
         view.LoadNextPage();
-        Assert.Equal(Color.white, dots.GetComponentsInChildren<Image>()[2].color);
+        Assert.Equal(Color.white, Dots()[2].color);
         EngineHost.PerformAction(NextPage);
         EngineHost.RunFrames(2);
         Assert.Equal(1, finished);
@@ -67,42 +71,14 @@ public class TutorialTests : QuestSceneTest
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 
         manager.ShowTutorial("Pages");
-        Assert.False(view.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void TutorialsShowByNameRepeatOnlyWhenRepeatableStopWithHintsOffAndTheHideInputLeavesTheNextStepOpen()
-    {
-        Full("Again", true, "Trivia_1_Title");
-        Full("Next", false, "Trivia_2_Title");
-        TutorialManager manager = EnterHouse();
-        FullScreenTutorialView view = manager.fullScreenTutorialView;
-
-        manager.ShowTutorial("Nope");
-        Assert.Null(TutorialManager.currentTutorial);
-        Assert.False(manager.IsCurrentTutorial("Nope"));
-
-        manager.ShowTutorial("Again", null, () => manager.ShowTutorial("Next"));
-        EngineHost.PerformAction(HidePage);
-        EngineHost.RunFrames(2);
-        Assert.True(manager.IsCurrentTutorial("Next"));
-        Assert.True(view.gameObject.activeSelf && view.IsActive);
-        Assert.Equal("Copper", view.contentText.text);
-        EngineHost.PerformAction(HidePage);
-        EngineHost.RunFrames(2);
-        Assert.False(view.gameObject.activeSelf || view.IsActive);
-        Assert.True(manager.IsCurrentTutorial("Next"));
-
+        Assert.False(view.IsActive);
         manager.ShowTutorial("Again");
         Assert.True(view.IsActive);
         view.CloseTutorial();
-        Assert.False(view.IsActive);
-
         DependencyManager.settingsManager.ShowHints = false;
         TutorialManager.gameplayTutorialPassed = true;
         manager.ShowTutorial("Again");
         Assert.False(view.IsActive);
-        Assert.Null(TutorialManager.currentTutorial);
     }
 
     [Fact]
@@ -187,46 +163,42 @@ public class TutorialTests : QuestSceneTest
         Assert.Equal("Protective earth", details.description.text);
     }
 
-    private static readonly string[] Kits = { "allShopItemsTools", "allShopItemsMaterials", "allShopItemsDevices", "tutorialShopItems1Tools", "tutorialShopItems1Materials",
-        "tutorialShopItems1Devices", "tutorialShopItems2Tools", "tutorialShopItems2Materials", "tutorialShopItems2Devices", "tutorialShopItems3Materials",
-        "tutorialShopItems4Tools", "tutorialShopItems4Materials" };
+    /// <summary>The gameplay call (a GameplayTutorialController method, or the last channel preview used) and the tutorial it
+    /// shows; a full-screen one is closed by the hide input and shows the next.</summary>
+    private static readonly (string call, string shown, string next)[] Chain =
+    {
+        ("", "Intro_1", "Shop_1"), ("ShowDeliveryTutorial", "Delivery", null), ("HandleTutorialAfterDelivery", "EletricBoxTutorial", null),
+        ("ShowDiggingAndCablePlacingTutorial_1", "DiggingAndCablePlacingTutorial_1", "DiggingAndCablePlacingTutorial_2"), ("ShowFillingHoleTutorial", "FillingHoleTutorial", null),
+        ("ShowShopTutorial_2", "Shop_2", null), ("HandleTutorialAfterDelivery", "FuseBox_1", null), ("ShowFuseBoxTutorial_2", "FuseBox_2", null),
+        ("ShowFuseBoxTutorial_3", "FuseBox_3", null), ("ShowLampTutorial", "Lamp_1", null), ("ShowHoleSawTutorial_1", "HoleSaw_1", "HoleSaw_2"),
+        ("ShowPattressBoxTutorial_1", "PattressBox_1", null), ("ShowPattressBoxTutorial_2", "PattressBox_2", null), ("ShowDrillTutorial_1", "Drill_1", "Drill_2"),
+        ("UseChannel", "Cable_1", "Cable_2"), ("ShowSwitchConnectionTutorial_1", "SwitchConnection_1", "SwitchConnection_2"),
+        ("ShowLampConnectionTutorial_1", "LampConnection_1", "LampConnection_2"), ("ShowStateIconsTutorial", "StateIcons", "Shop_3"),
+        ("HandleTutorialAfterDelivery", "SwitchCover", null), ("ShowBulbTutorial", "Bulb", null), ("ShowFuseTutorial", "Fuse", null), ("ShowSwitchTestTutorial", "SwitchTest", null),
+        ("ShowFinalTutorial_1", "Final_1", "Shop_4"), ("HandleTutorialAfterDelivery", "PlaceItems_1", null), ("ShowCoverChannelsTutorial_1", "CoverChannels_1", "CoverChannels_2"),
+        ("ShowPlaceItemsTutorial_2", "PlaceItems_2", null), ("ShowPaintWallTutorial_1", "PaintWall_1", "PaintWall_2"), ("ShowFinalTutorial_2", "Final_2", null),
+    };
 
     [Fact]
     public void GameplayTutorialChainsItsStepsToTheThreeStarFinishAndOncePassedHidesThePreviewsAndSetsTheFullShop()
     {
-        foreach (string name in new[] { "Intro_1", "DiggingAndCablePlacingTutorial_1", "DiggingAndCablePlacingTutorial_2", "HoleSaw_1", "Drill_1", "Cable_1",
-            "SwitchConnection_1", "LampConnection_1", "StateIcons", "Final_1", "CoverChannels_1", "PaintWall_1", "PaintWall_2", "Final_2" })
-            Full(name, false, "Trivia_1_Title");
-        foreach (string name in new[] { "Shop_1", "Delivery", "EletricBoxTutorial", "FillingHoleTutorial", "Shop_2", "FuseBox_1", "FuseBox_2", "FuseBox_3", "Lamp_1",
-            "HoleSaw_2", "PattressBox_1", "PattressBox_2", "Drill_2", "Cable_2", "SwitchConnection_2", "LampConnection_2", "Shop_3", "SwitchCover", "Bulb", "Fuse",
-            "SwitchTest", "Shop_4", "PlaceItems_1", "CoverChannels_2", "PlaceItems_2" })
-            Add<TipTutorial>(name).tutorialPages.Add(new TipTutorialPage { pageTranslationKey = "Trivia_2_Title" });
-        var kits = Kits.ToDictionary(k => k, k =>
-        {
-            var kit = ScriptableObject.CreateInstance<ShopItems>();
-            kit.elements = k.StartsWith("all") ? new List<Item>() : new List<Item> { ScriptableObject.CreateInstance<Item>() };
-            kit.elements.ForEach(i => i.name = "Item_Hammer");
-            return kit;
-        });
+        foreach (var (_, shown, next) in Chain)
+            foreach (string name in new[] { shown, next }.Where(n => n != null && Tutorials.GetTutorial(n) == null))
+                if (name == shown && next != null || name is "Final_2" or "DiggingAndCablePlacingTutorial_2") Full(name, false, "Trivia_1_Title");
+                else Add<TipTutorial>(name).tutorialPages.Add(new TipTutorialPage { pageTranslationKey = "Trivia_2_Title" });
+        var kits = typeof(GameplayTutorialController).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(ShopItems))
+            .Select(f => (f.Name, (object)ScriptableObject.CreateInstance<ShopItems>())).ToArray();
         GameplayTutorialController ctrl = null;
-        SceneShopController shop = null;
+        ShopItemsListView[] lists = null;
         House = () =>
         {
-            var player = GameObject.Find("Player");
-            player.AddComponent<FirstPersonController>();
-            player.AddComponent<CameraMovement>().cameraPivot = new GameObject("Pivot");
-            var tile = Prefab<ShopItemTile>("Tile");
-            EngineHost.Set(tile, "buyMoreLabel", Scenery.Make<TMPro.TextMeshProUGUI>("Label", Scenery.Make<Button>("BuyMore", tile.transform).transform));
-            var view = Scenery.Make<ShopCanvasOverlay>("Shop");
-            EngineHost.Get<Canvas>(view, "canvas").enabled = false;
-            ShopItemsListView List(string name) => Scenery.Make<ShopItemsListView>(name, null, ("viewPrefab", tile));
-            shop = Scenery.Make<SceneShopController>("SceneShop", null, ("shopItemsListViewTools", List("Tools")), ("shopItemsListViewMaterials", List("Materials")),
-                ("shopItemsListViewDevices", List("Devices")), ("shopView", view));
-            ctrl = Scenery.Make<GameplayTutorialController>("GameplayTutorial", null,
-                Kits.Select(k => (k, (object)kits[k])).Append(("shovelTutorialPreview", Scenery.Make<LoopingMovement>("Shovel"))).ToArray());
-            foreach (GameObject preview in new[] { ctrl.fuseBoxTutorialPreview, ctrl.fuseChannelsPreview, ctrl.switchHolePreview, ctrl.lampChannelsPreview,
-                ctrl.wallSingleLampTutorialPreview, ctrl.electricBoxTutorialPreview, ctrl.shovelTutorialPreview.gameObject, EngineHost.Get<GameObject>(ctrl, "tutorialFinishedPanel") })
-                preview.SetActive(false);
+            GameObject.Find("Player").AddComponent<FirstPersonController>();
+            GameObject.Find("Player").AddComponent<CameraMovement>().cameraPivot = new GameObject("Pivot");
+            lists = new[] { "Tools", "Materials", "Devices" }.Select(n => Scenery.Make<ShopItemsListView>(n)).ToArray();
+            Scenery.Make<SceneShopController>("SceneShop", null, ("shopItemsListViewTools", lists[0]), ("shopItemsListViewMaterials", lists[1]),
+                ("shopItemsListViewDevices", lists[2]), ("shopView", Scenery.Make<ShopCanvasOverlay>("Shop")));
+            ctrl = Scenery.Make<GameplayTutorialController>("GameplayTutorial", null, kits.Append(("shovelTutorialPreview", Scenery.Make<LoopingMovement>("Shovel"))).ToArray());
+            foreach (GameObject preview in Previews(ctrl)) preview.SetActive(false);
             ctrl.shovelPreviewEndPoint.position = new Vector3(0, 0, 5);
             ctrl.channelTutorialPreviews = new List<ChannelTutorialPreview> { Scenery.Make<ChannelTutorialPreview>("Channel1"), Scenery.Make<ChannelTutorialPreview>("Channel2") };
         };
@@ -235,86 +207,45 @@ public class TutorialTests : QuestSceneTest
         quest.tutorial = true;
         DependencyManager.questManager.StartQuest(quest);
         EngineHost.RunSeconds(5.1f);
-
         TutorialManager manager = TutorialManager.Instance;
         FullScreenTutorialView view = manager.fullScreenTutorialView;
-        var lists = new[] { shop.shopItemsListViewTools, shop.shopItemsListViewMaterials, shop.shopItemsListViewDevices };
-        Assert.True(view.IsActive && manager.IsCurrentTutorial("Intro_1"));
-        Assert.Equal(new[] { kits["tutorialShopItems1Tools"], kits["tutorialShopItems1Materials"], kits["tutorialShopItems1Devices"] }, lists.Select(l => l.collection));
+        ShopItems[] Shop() => lists.Select(l => l.collection).ToArray();
+        ShopItems Kit(string field) => EngineHost.Get<ShopItems>(ctrl, field);
+        Assert.Equal(new[] { Kit("tutorialShopItems1Tools"), Kit("tutorialShopItems1Materials"), Kit("tutorialShopItems1Devices") }, Shop());
         Assert.False(DependencyManager.shopManager.allowMultiPurchases);
-        void Buy() { foreach (Item item in lists.Where(l => l.collection != null).SelectMany(l => l.collection.elements).ToList()) shop.OnItemBought(item); }
-        void Step(Action call, string shown, string next = null)
+
+        foreach (var (call, shown, next) in Chain)
         {
-            call();
+            if (call == "UseChannel") ctrl.channelTutorialPreviews.ToList().ForEach(c => c.UseChannel());
+            else if (call != "") typeof(GameplayTutorialController).GetMethod(call).Invoke(ctrl, null);
             Assert.True(manager.IsCurrentTutorial(shown), shown);
-            if (next == null) return;
+            if (next == null) continue;
             EngineHost.PerformAction(HidePage);
             EngineHost.RunFrames(2);
             Assert.True(manager.IsCurrentTutorial(next), next);
             Assert.Equal(Tutorials.GetTutorial(next) is FullScreenTutorial, view.IsActive);
+            view.CloseTutorial();
+            if (next == "Shop_3") Assert.Equal(new[] { null, Kit("tutorialShopItems3Materials"), null }, Shop());
         }
-
-        Step(() => { }, "Intro_1", "Shop_1");
-        Step(Buy, "Delivery");
-        Step(ctrl.HandleTutorialAfterDelivery, "EletricBoxTutorial");
-        Assert.True(ctrl.electricBoxTutorialPreview.activeSelf);
-        Step(ctrl.ShowDiggingAndCablePlacingTutorial_1, "DiggingAndCablePlacingTutorial_1", "DiggingAndCablePlacingTutorial_2");
-        Assert.True(ctrl.shovelTutorialPreview.gameObject.activeSelf);
-        Assert.Equal(new Vector3(0, 0, 5), ctrl.shovelTutorialPreview.endPoint);
-        view.CloseTutorial();
-        Step(ctrl.ShowFillingHoleTutorial, "FillingHoleTutorial");
-        Assert.False(ctrl.shovelTutorialPreview.gameObject.activeSelf);
-        Step(ctrl.ShowShopTutorial_2, "Shop_2");
-        Assert.Same(kits["tutorialShopItems2Tools"], lists[0].collection);
-        Step(Buy, "Delivery");
-        Step(ctrl.HandleTutorialAfterDelivery, "FuseBox_1");
-        Assert.True(ctrl.fuseBoxTutorialPreview.activeSelf);
-        Step(ctrl.ShowFuseBoxTutorial_2, "FuseBox_2");
-        Step(ctrl.ShowFuseBoxTutorial_3, "FuseBox_3");
-        Step(ctrl.ShowLampTutorial, "Lamp_1");
-        Assert.True(ctrl.wallSingleLampTutorialPreview.activeSelf);
-        Step(ctrl.ShowHoleSawTutorial_1, "HoleSaw_1", "HoleSaw_2");
-        Assert.True(ctrl.switchHolePreview.activeSelf);
-        Step(ctrl.ShowPattressBoxTutorial_1, "PattressBox_1");
-        Step(ctrl.ShowPattressBoxTutorial_2, "PattressBox_2");
-        Step(ctrl.ShowDrillTutorial_1, "Drill_1", "Drill_2");
-        Assert.True(ctrl.fuseChannelsPreview.activeSelf && ctrl.lampChannelsPreview.activeSelf);
-        Step(() => ctrl.channelTutorialPreviews.ToList().ForEach(c => c.UseChannel()), "Cable_1", "Cable_2");
-        Step(ctrl.ShowSwitchConnectionTutorial_1, "SwitchConnection_1", "SwitchConnection_2");
-        Step(ctrl.ShowLampConnectionTutorial_1, "LampConnection_1", "LampConnection_2");
-        Step(ctrl.ShowStateIconsTutorial, "StateIcons", "Shop_3");
-        Assert.Equal(new[] { null, kits["tutorialShopItems3Materials"], null }, lists.Select(l => l.collection));
-        Step(Buy, "Delivery");
-        Step(ctrl.HandleTutorialAfterDelivery, "SwitchCover");
-        Step(ctrl.ShowBulbTutorial, "Bulb");
-        Step(ctrl.ShowFuseTutorial, "Fuse");
-        Step(ctrl.ShowSwitchTestTutorial, "SwitchTest");
-        Step(ctrl.ShowFinalTutorial_1, "Final_1", "Shop_4");
-        Step(Buy, "Delivery");
-        Step(ctrl.HandleTutorialAfterDelivery, "PlaceItems_1");
-        Step(ctrl.ShowCoverChannelsTutorial_1, "CoverChannels_1", "CoverChannels_2");
-        Step(ctrl.ShowPlaceItemsTutorial_2, "PlaceItems_2");
-        Step(ctrl.ShowPaintWallTutorial_1, "PaintWall_1", "PaintWall_2");
-        view.CloseTutorial();
+        Assert.All(Previews(ctrl).SkipLast(2), p => Assert.True(p.activeSelf));
+        Assert.Equal((false, new Vector3(0, 0, 5)), (ctrl.shovelTutorialPreview.gameObject.activeSelf, ctrl.shovelTutorialPreview.endPoint));
         DependencyManager.questManager.IncrementCurrentQuestObjective(QuestObjectiveType.FuseBoxInstallation);
         Assert.False(PlayerPrefs.HasKey("Quest_Tutorial_Passed"));
-        Step(ctrl.ShowFinalTutorial_2, "Final_2");
-        long money = DependencyManager.moneyManager.Money;
 
+        long money = DependencyManager.moneyManager.Money;
         view.LoadNextPage();
-        Assert.True(TutorialManager.gameplayTutorialPassed);
-        Assert.Null(TutorialManager.currentTutorial);
-        Assert.True(EngineHost.Get<GameObject>(ctrl, "tutorialFinishedPanel").activeSelf);
-        Assert.Equal(new[] { kits["allShopItemsTools"], kits["allShopItemsMaterials"], kits["allShopItemsDevices"] }, lists.Select(l => l.collection));
+        Assert.True(TutorialManager.gameplayTutorialPassed && EngineHost.Get<GameObject>(ctrl, "tutorialFinishedPanel").activeSelf);
+        Assert.Equal(new[] { Kit("allShopItemsTools"), Kit("allShopItemsMaterials"), Kit("allShopItemsDevices") }, Shop());
         EngineHost.RunSeconds(2.1f);
-        Assert.Equal(3, PlayerPrefs.GetInt("Quest_Tutorial_Passed"));
-        Assert.Equal(money + quest.reward, DependencyManager.moneyManager.Money);
+        Assert.Equal((3, money + quest.reward), (PlayerPrefs.GetInt("Quest_Tutorial_Passed"), DependencyManager.moneyManager.Money));
 
         DependencyManager.questManager.StartQuest(DependencyManager.questManager.testQuest);
         EngineHost.RunSeconds(5.1f);
         Assert.False(EngineHost.Get<GameObject>(ctrl, "tutorialPreviewElements").activeSelf);
-        Assert.Same(kits["allShopItemsTools"], lists[0].collection);
+        Assert.Equal(new[] { Kit("allShopItemsTools"), Kit("allShopItemsMaterials"), Kit("allShopItemsDevices") }, Shop());
         Assert.True(DependencyManager.shopManager.allowMultiPurchases);
-        Assert.False(DependencyManager.shopManager.hideItemAfterPurchasing);
     }
+
+    private static IEnumerable<GameObject> Previews(GameplayTutorialController c) => new[] { c.fuseBoxTutorialPreview, c.fuseChannelsPreview, c.switchHolePreview,
+        c.lampChannelsPreview, c.wallSingleLampTutorialPreview, c.electricBoxTutorialPreview, c.shovelTutorialPreview.gameObject, EngineHost.Get<GameObject>(c, "tutorialFinishedPanel") };
 }

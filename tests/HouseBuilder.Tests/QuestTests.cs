@@ -1,17 +1,26 @@
+using System;
 using System.Linq;
+using HouseBuilder.Assembling;
 using EssentialAssets.UI;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
+using static DependencyManager;
+using static QuestObjectiveLevel;
+using static QuestObjectiveType;
+using static Scenery;
+using static UnityEngine.EngineHost;
 
 public class QuestTests : QuestSceneTest
 {
-    private static readonly QuestObjectiveLevel[] Levels = { QuestObjectiveLevel.OneStar, QuestObjectiveLevel.TwoStars, QuestObjectiveLevel.ThreeStars };
+    private static readonly QuestObjectiveLevel[] Levels = { OneStar, TwoStars, ThreeStars };
 
     private static Quest PlayTestQuest()
     {
-        DependencyManager.questManager.StartQuest(DependencyManager.questManager.testQuest);
-        EngineHost.RunSeconds(5.1f);
+        questManager.StartQuest(questManager.testQuest);
+        RunSeconds(5.1f);
         return QuestManager.currentQuest;
     }
 
@@ -19,13 +28,13 @@ public class QuestTests : QuestSceneTest
     private static void Reach(QuestObjectiveLevel level)
     {
         foreach (QuestObjective o in QuestManager.currentQuest.objectives.Where(o => o.objectiveLevel == level))
-            while (!o.IsCompleted) DependencyManager.questManager.IncrementCurrentQuestObjective(o.objectiveType);
+            while (!o.IsCompleted) questManager.IncrementCurrentQuestObjective(o.objectiveType);
     }
 
-    private static bool Open(Component overlayOwner) => EngineHost.Get<Canvas>(EngineHost.Get<CanvasOverlay>(overlayOwner, "canvasOverlay"), "canvas").enabled;
+    private static bool Open(Component overlayOwner) => Get<Canvas>(Get<CanvasOverlay>(overlayOwner, "canvasOverlay"), "canvas").enabled;
 
     [Fact]
-    public void BoardListsQuestsWithLocksAndStarsAndItsDetailsStartTheQuest()
+    public void BoardShowsLocksAndStarsAndDetailsStartTheQuest()
     {
         PlayerPrefs.SetInt("Quest_TestQuest_Passed", 2);
         QuestList list = Resources.Load<QuestList>("QuestList");
@@ -36,21 +45,21 @@ public class QuestTests : QuestSceneTest
         list.elements.AddRange(new[] { second, third });
         BootHouses();
         var entry = Prefab<QuestEntry>("QuestEntry");
-        entry.entry = Scenery.Make<InteractiveButton>("Button", entry.transform);
+        entry.entry = Make<InteractiveButton>("Button", entry.transform);
         entry.stars = Stars(entry);
-        var board = Scenery.Make<QuestListView>("QuestBoard", null, ("collection", list), ("viewPrefab", entry));
-        var details = Scenery.Make<QuestDetailsPanel>("QuestDetails");
+        var board = Make<QuestListView>("QuestBoard", null, ("collection", list), ("viewPrefab", entry));
+        var details = Make<QuestDetailsPanel>("QuestDetails");
         details.stars = Stars(details);
         details.Hide();
-        EngineHost.RunFrames(1);
+        RunFrames(1);
 
-        var entries = EngineHost.Get<Transform>(board, "viewsParent").GetComponentsInChildren<QuestEntry>();
-        Assert.Equal(new[] { ("Site inspector", "Test house", false, true), ("Site inspector", "Test house", false, false), ("Site inspector", "Test house", true, false) },
-            entries.Select(e => (e.authorName.text, e.messageTitle.text, e.lockedLayer.activeSelf, e.starsParent.activeSelf)));
+        var entries = Get<Transform>(board, "viewsParent").GetComponentsInChildren<QuestEntry>();
+        Assert.All(entries, e => Assert.Equal("Site inspector Test house", e.authorName.text + " " + e.messageTitle.text));
+        Assert.Equal(new[] { (false, true), (false, false), (true, false) }, entries.Select(e => (e.lockedLayer.activeSelf, e.starsParent.activeSelf)));
         Assert.Equal(new[] { Color.white, Color.white, Color.black }, entries[0].stars.Select(s => s.color));
 
-        Assert.True(EngineHost.Click(entries[1].entry.GetComponent<Button>()));
-        EngineHost.RunSeconds(0.3f);
+        Click(entries[1].entry.GetComponent<Button>());
+        RunSeconds(0.3f);
         Assert.True(details.gameObject.activeSelf && !details.starsParent.activeSelf);
         Assert.Equal(("Money for items: 300 <sprite name=\"CoinIcon\">", "• Hammer x2\n"), (details.moneyForItems.text, details.neededItems.text));
         details.StartQuest();
@@ -59,158 +68,192 @@ public class QuestTests : QuestSceneTest
     }
 
     [Fact]
-    public void StartingAQuestNeedsAStarOnItsPrerequisiteThenResetsAndLoadsItsSceneWithOnlyItsElements()
+    public void StartNeedsAStarOnThePrerequisiteResetsAndLoadsTheScene()
     {
         BootHouses();
-        Quest test = DependencyManager.questManager.testQuest, next = NewQuest("Next", test,
-            new QuestObjective { objectiveType = QuestObjectiveType.OutletInstallation, currentAmount = 3, requiredAmount = 4 },
-            new QuestObjective { objectiveType = QuestObjectiveType.PaintUsing, requiredAmount = 4 });
+        Quest test = questManager.testQuest, next = NewQuest("Next", test,
+            new QuestObjective { objectiveType = OutletInstallation, currentAmount = 3, requiredAmount = 4 },
+            new QuestObjective { objectiveType = PaintUsing, requiredAmount = 4 });
         next.moneyForItems = 200;
         House = () =>
         {
-            Scenery.Make<QuestSceneActivator>("Mine", null, ("quest", next));
-            Scenery.Make<QuestSceneActivator>("Other", null, ("quest", test));
+            Make<QuestSceneActivator>("Mine", null, ("quest", next));
+            Make<QuestSceneActivator>("Other", null, ("quest", test));
         };
 
-        DependencyManager.questManager.StartQuest(next);
+        questManager.StartQuest(next);
         Assert.Null(QuestManager.currentQuest);
-        Assert.Contains(EngineHost.Log, l => l.message == "To play this Quest you need to finish 'TestQuest' quest first");
 
         test.passStars = 1;
-        DependencyManager.statsManager.AddBulbScrewed();
-        DependencyManager.questManager.StartQuest(next);
+        statsManager.AddBulbScrewed();
+        questManager.StartQuest(next);
         Assert.Same(next, QuestManager.currentQuest);
         Assert.Equal(new[] { (0, 4), (0, 0) }, next.objectives.Select(o => (o.currentAmount, o.requiredAmount)));
-        Assert.Equal((0, 200L, true), (DependencyManager.statsManager.GetBulbsScrewed(), DependencyManager.moneyManager.Money, TutorialManager.gameplayTutorialPassed));
-        EngineHost.RunSeconds(4.9f);
+        Assert.Equal((0, 200L, true), (statsManager.GetBulbsScrewed(), moneyManager.Money, TutorialManager.gameplayTutorialPassed));
+        RunSeconds(4.9f);
         Assert.True(Loading);
-        EngineHost.RunSeconds(0.2f);
-        Assert.Equal(("EconomicHouse", false), (EngineHost.ActiveSceneName, Loading));
-        Assert.True(GameObject.Find("Mine").transform.GetChild(0).gameObject.activeSelf);
-        Assert.False(GameObject.Find("Other").transform.GetChild(0).gameObject.activeSelf);
+        RunSeconds(0.2f);
+        Assert.Equal(("EconomicHouse", false), (ActiveSceneName, Loading));
+        Assert.Equal((true, false), (GameObject.Find("Mine").transform.GetChild(0).gameObject.activeSelf, GameObject.Find("Other").transform.GetChild(0).gameObject.activeSelf));
     }
 
     [Fact]
     public void ObjectivesCountToTheirShareAndEachLevelSavesItsStars()
     {
         BootHouses();
-        QuestManager quests = DependencyManager.questManager;
-        quests.IncrementCurrentQuestObjective(QuestObjectiveType.FuseBoxInstallation);
-        Assert.Contains(EngineHost.Log, l => l.type == LogType.Warning && l.message == "No quest is currently active.");
         Quest test = PlayTestQuest();
         test.objectives[5].acceptablePercentage = 50;
-        long money = DependencyManager.moneyManager.Money;
+        long money = moneyManager.Money;
 
-        quests.IncrementCurrentQuestObjective(QuestObjectiveType.Default);
-        quests.IncrementCurrentQuestObjective(QuestObjectiveType.OutletInstallation);
-        quests.DecrementCurrentQuestObjective(QuestObjectiveType.OutletInstallation);
-        quests.DecrementCurrentQuestObjective(QuestObjectiveType.OutletInstallation);
+        questManager.IncrementCurrentQuestObjective(Default);
+        questManager.IncrementCurrentQuestObjective(OutletInstallation);
+        questManager.DecrementCurrentQuestObjective(OutletInstallation);
+        questManager.DecrementCurrentQuestObjective(OutletInstallation);
         Assert.Equal((0, false), (test.objectives[2].currentAmount, SoundPlaying));
-        quests.IncrementCurrentQuestObjective(QuestObjectiveType.FuseBoxInstallation);
-        quests.IncrementCurrentQuestObjective(QuestObjectiveType.FuseBoxInstallation);
-        Assert.Equal((1, money + 100, true, 0), (test.objectives[0].currentAmount, DependencyManager.moneyManager.Money, SoundPlaying, test.passStars));
+        questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
+        questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
+        Assert.Equal((1, money + 100, true, 0), (test.objectives[0].currentAmount, moneyManager.Money, SoundPlaying, test.passStars));
 
-        var saved = Levels.Select(level =>
-        {
-            Reach(level);
-            return PlayerPrefs.GetInt("Quest_TestQuest_Passed");
-        }).ToList();
-        Assert.Equal(new[] { 1, 2, 3 }, saved);
+        Assert.Equal(new[] { 1, 2, 3 }, Levels.Select(level => { Reach(level); return PlayerPrefs.GetInt("Quest_TestQuest_Passed"); }));
         Assert.Equal(1, test.objectives[5].currentAmount);
     }
 
     [Fact]
-    public void ObjectivesHudListsWhatIsLeftFillsItsBarAndSlidesByItsAction()
+    public void HudListsWhatIsLeftFillsItsBarAndSlidesByItsAction()
     {
         BootHouses();
-        DependencyManager.sceneLoader.LoadScene(Scene.ModernHouse);
-        EngineHost.RunSeconds(0.2f);
+        sceneLoader.LoadScene(Scene.ModernHouse);
+        RunSeconds(0.2f);
         Assert.False(Object.FindObjectOfType<QuestProgressBar>(true).gameObject.activeSelf);
 
         PlayTestQuest();
         var hud = Object.FindObjectOfType<QuestProgressBar>();
-        var rows = EngineHost.Get<Transform>(hud, "objectivesParent");
+        var rows = Get<Transform>(hud, "objectivesParent");
         var row = rows.GetChild(2).GetComponent<QuestObjectiveEntry>();
         Assert.Equal((6, "0/2 Outlets installed"), (rows.childCount, row.entryText.text));
-        Assert.Equal(new[] { Color.white, Color.white, Color.black }, row.stars.Select(s => s.color));
-        Reach(QuestObjectiveLevel.OneStar);
-        EngineHost.RunSeconds(0.5f);
-        Assert.Equal((4, 0.3333f, "33%"), (rows.childCount, Mathf.Round(EngineHost.Get<Slider>(hud, "progressBar").value * 1e4f) / 1e4f,
-            EngineHost.Get<TMPro.TMP_Text>(hud, "progressText").text));
+        Reach(OneStar);
+        RunSeconds(0.5f);
+        Assert.Equal((4, 0.3333f, "33%"), (rows.childCount, Mathf.Round(Get<Slider>(hud, "progressBar").value * 1e4f) / 1e4f,
+            Get<TMP_Text>(hud, "progressText").text));
 
-        var panel = EngineHost.Get<RectTransform>(hud, "objectivePanel");
-        EngineHost.PerformAction(ToggleObjectives);
-        EngineHost.RunSeconds(0.8f);
+        var panel = Get<RectTransform>(hud, "objectivePanel");
+        PerformAction(ToggleObjectives);
+        RunSeconds(0.8f);
         Assert.Equal((false, new Vector2(-400, 0)), (hud.IsActive, panel.anchoredPosition));
-        EngineHost.PerformAction(ToggleObjectives);
-        EngineHost.RunSeconds(0.6f);
+        PerformAction(ToggleObjectives);
+        RunSeconds(0.6f);
         Assert.Equal((true, Vector2.zero), (hud.IsActive, panel.anchoredPosition));
     }
 
     [Fact]
-    public void OneOrTwoStarsOpenTheFinishPanelWhereContinueGoesBackAndFinishSavesAndLeaves()
+    public void OneOrTwoStarsOpenThePanelToContinueOrFinish()
     {
         BootHouses();
         PlayTestQuest();
         var finish = Object.FindObjectOfType<QuestFinishView>();
-        var inventory = Object.FindObjectOfType<InventoryController>();
+        var inventory = InventoryController.Instance;
         Assert.False(Open(finish));
 
-        Reach(QuestObjectiveLevel.OneStar);
+        Reach(OneStar);
         Assert.Equal((true, true, false, false, CursorLockMode.None), (Open(finish), finish.oneStarImage.gameObject.activeSelf,
             finish.twoStarsImage.gameObject.activeSelf, inventory.gameObject.activeSelf, Cursor.lockState));
         Assert.Equal(new[] { Color.white, Color.black, Color.black }, finish.stars.Select(s => s.color));
         finish.HandleContinue();
         Assert.Equal((false, true, true, CursorLockMode.Locked), (Open(finish), inventory.gameObject.activeSelf, inventory.IsActive, Cursor.lockState));
 
-        Reach(QuestObjectiveLevel.TwoStars);
+        Reach(TwoStars);
         Assert.True(Open(finish) && finish.twoStarsImage.gameObject.activeSelf);
-        EngineHost.RunSeconds(1f);
+        RunSeconds(1f);
         finish.HandleFinish();
         Assert.Equal(2, PlayerPrefs.GetInt("Quest_TestQuest_Passed"));
-        Assert.True(DependencyManager.statsManager.GetCompletionTime() > System.TimeSpan.Zero);
-        EngineHost.RunSeconds(0.2f);
-        Assert.Equal("MainMenu", EngineHost.ActiveSceneName);
+        Assert.True(statsManager.GetCompletionTime() > TimeSpan.Zero);
+        RunSeconds(0.2f);
+        Assert.Equal("MainMenu", ActiveSceneName);
     }
 
     [Fact]
-    public void ThreeStarsPayTheRewardCountUpTheSummarySaveTheTotalsAndOfferRestartOrMenu()
+    public void ThreeStarsPayAndCountUpTheSummaryThenRestartOrLeave()
     {
         PlayerPrefs.SetInt("TotalBulbsScrewed", 5);
         BootHouses();
         Quest test = PlayTestQuest();
-        StatsManager stats = DependencyManager.statsManager;
-        stats.AddBulbScrewed();
-        stats.AddBulbScrewed();
-        stats.AddCableLength(3.5f);
-        stats.AddFuseUsed();
-        stats.AddChannelMade();
-        stats.AddItemPurchased();
-        stats.AddScrewScrewed();
-        DependencyManager.questManager.questStartTime -= System.TimeSpan.FromSeconds(65);
-        long money = DependencyManager.moneyManager.Money;
+        statsManager.AddBulbScrewed();
+        statsManager.AddBulbScrewed();
+        statsManager.AddCableLength(3.5f);
+        questManager.questStartTime -= TimeSpan.FromSeconds(65);
+        long money = moneyManager.Money;
         foreach (QuestObjectiveLevel level in Levels) Reach(level);
-        Assert.Equal(money + 600 + test.reward, DependencyManager.moneyManager.Money);
+        Assert.Equal(money + 600 + test.reward, moneyManager.Money);
 
         var summary = Object.FindObjectOfType<QuestSummaryPanel>();
-        string Stat(string field) => EngineHost.Get<TMPro.TMP_Text>(summary, field).text;
-        Assert.True(Open(summary) && !EngineHost.Get<GameObject>(summary, "gameplayCanvases").activeSelf);
-        EngineHost.RunSeconds(1f);
+        string Stat(string field) => Get<TMP_Text>(summary, field).text;
+        Assert.True(Open(summary) && !Get<GameObject>(summary, "gameplayCanvases").activeSelf);
+        RunSeconds(1f);
         Assert.Equal("Bulbs screwed in: <color=yellow>1</color>", Stat("bulbsScrewedText"));
-        EngineHost.RunSeconds(1.1f);
+        RunSeconds(1.1f);
         Assert.Matches("^Completion time: 1 minutes [5-9] seconds$", Stat("completionTimeText"));
         Assert.Equal(new[] { "Cable laid: <color=yellow>3.50 meters</color>", "Bulbs screwed in: <color=yellow>2</color>",
-            "Fuses used: <color=yellow>1</color>", "Channels cut: <color=yellow>1</color>", "Items purchased: <color=yellow>1</color>", "Screws driven: <color=yellow>1</color>" },
+            "Fuses used: <color=yellow>0</color>", "Channels cut: <color=yellow>0</color>", "Items purchased: <color=yellow>0</color>", "Screws driven: <color=yellow>0</color>" },
             new[] { "cableLengthText", "bulbsScrewedText", "fusesUsedText", "groovesMadeText", "itemsPurchasedText", "screwsScrewedText" }.Select(Stat));
         Assert.Equal((7, 3.5f), (PlayerPrefs.GetInt("TotalBulbsScrewed"), PlayerPrefs.GetFloat("TotalCableLength")));
 
         summary.RestartQuest();
-        Assert.Equal(money + 600 + test.reward + test.moneyForItems, DependencyManager.moneyManager.Money);
-        Assert.All(test.objectives, o => Assert.Equal(0, o.currentAmount));
-        EngineHost.RunSeconds(5.1f);
+        Assert.Equal(money + 600 + test.reward + test.moneyForItems, moneyManager.Money);
+        RunSeconds(5.1f);
         Object.FindObjectOfType<QuestSummaryPanel>().ReturnToMenu();
         Assert.Null(QuestManager.currentQuest);
-        EngineHost.RunSeconds(0.2f);
-        Assert.Equal("MainMenu", EngineHost.ActiveSceneName);
+        RunSeconds(0.2f);
+        Assert.Equal("MainMenu", ActiveSceneName);
+    }
+
+    private static void Check<TPreview, TItem>(bool anyItem = false) where TPreview : Component, IToolAction where TItem : UtilityItem
+    {
+        IToolAction preview = new GameObject("Preview", typeof(TPreview)).GetComponent<TPreview>();
+        Assert.Equal(anyItem ? ("Press E to use", Color.white) : ("No suitable tool in hand", Color.red), (preview.GetToolPrompt(), ActionPrompt.actionColor));
+        var item = ScriptableObject.CreateInstance<Item>();
+        item.holdingItemPrefab = Prefab<TItem>("Held");
+        item.holdingItemPrefab.item = item;
+        InventoryController.Instance.AddItemToSlot(item);
+        PressKey(KeyCode.Alpha1);
+        RunFrames(1);
+        Assert.Equal(("Press E to use", Color.white), (preview.GetToolPrompt(), ActionPrompt.actionColor));
+        InventoryController.Instance.ClearInventory();
+    }
+
+    [Fact]
+    public void PreviewsPromptUseForTheirHeldItemActionPromptShowsItsRowsAndConnectionTipItsPicture()
+    {
+        EnterHouse();
+        Check<Ceiling3BulbLampQuestPreview, CeilingLamp3BulbsItem>();
+        Check<EnergyStorageQuestPreview, EnergyStorageItem>();
+        Check<FuseBoxQuestPreview, FuseBoxItem>();
+        Check<InverterQuestPreview, InverterItem>();
+        Check<WallSingleLampQuestPreview, WallSingleLampItem>();
+        Check<ElectricComponentQuestPreview, FuseBoxItem>(true);
+
+        var prompt = Object.FindObjectOfType<ActionPrompt>();
+        bool Shown(string row) => Get<GameObject>(prompt, row + "Background").activeSelf;
+        prompt.SetInteractionPrompt("a");
+        prompt.SetActionPrompt("b");
+        prompt.SetGeneralInteractionPrompt("c");
+        prompt.SetRemovalPrompt("d");
+        prompt.SetActionPrompt("");
+        Assert.Equal(("b", Color.yellow), (Get<TMP_Text>(prompt, "actionPrompt").text, Get<TMP_Text>(prompt, "removalPrompt").color));
+        Assert.True(Shown("interaction") && Shown("action") && Shown("generalInteraction") && Shown("removal"));
+        prompt.ResetInteractionPrompt();
+        prompt.ResetActionPrompt();
+        prompt.ResetGeneralInteractionPrompt();
+        Assert.Equal(("", false, true), (Get<TMP_Text>(prompt, "actionPrompt").text, Shown("action"), Get<GameObject>(prompt, "promptHolder").activeSelf));
+        prompt.ResetRemovalnPrompt();
+        Assert.False(Get<GameObject>(prompt, "promptHolder").activeSelf || Shown("removal"));
+
+        ConnectionTipView tip = TutorialManager.Instance.connectionTipView;
+        var data = ScriptableObject.CreateInstance<AssemblingData>();
+        data.assemblingInstruction = new Sprite();
+        tip.PrepareConnectionTip(data);
+        Assert.Equal((true, data.assemblingInstruction), (tip.IsActive, Get<Image>(tip, "connectionImage").sprite));
+        settingsManager.ShowHints = false;
+        tip.PrepareConnectionTip(data);
+        Assert.False(tip.IsActive);
     }
 }

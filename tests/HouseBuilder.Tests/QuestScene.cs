@@ -57,7 +57,7 @@ public abstract class QuestSceneTest : GameTest
 
     protected static T Prefab<T>(string name) where T : Component
     {
-        var holder = GameObject.Find("Prefabs") ?? new GameObject("Prefabs");
+        var holder = new GameObject("Prefabs");
         holder.SetActive(false);
         return Make<T>(name, holder.transform);
     }

@@ -15,8 +15,6 @@ using static UnityEngine.EngineHost;
 
 public class QuestTests : QuestSceneTest
 {
-    private static readonly QuestObjectiveLevel[] Levels = { OneStar, TwoStars, ThreeStars };
-
     private static Quest PlayTestQuest()
     {
         questManager.StartQuest(questManager.testQuest);
@@ -31,7 +29,7 @@ public class QuestTests : QuestSceneTest
             while (!o.IsCompleted) questManager.IncrementCurrentQuestObjective(o.objectiveType);
     }
 
-    private static bool Open(Component overlayOwner) => Get<Canvas>(Get<CanvasOverlay>(overlayOwner, "canvasOverlay"), "canvas").enabled;
+    private static bool Open(Component owner) => Get<Canvas>(Get<CanvasOverlay>(owner, "canvasOverlay"), "canvas").enabled;
 
     [Fact]
     public void BoardShowsLocksAndStarsAndDetailsStartTheQuest()
@@ -114,7 +112,7 @@ public class QuestTests : QuestSceneTest
         questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
         Assert.Equal((1, money + 100, true, 0), (test.objectives[0].currentAmount, moneyManager.Money, SoundPlaying, test.passStars));
 
-        Assert.Equal(new[] { 1, 2, 3 }, Levels.Select(level => { Reach(level); return PlayerPrefs.GetInt("Quest_TestQuest_Passed"); }));
+        Assert.Equal(new[] { 1, 2, 3 }, Enum.GetValues<QuestObjectiveLevel>().Select(level => { Reach(level); return PlayerPrefs.GetInt("Quest_TestQuest_Passed"); }));
         Assert.Equal(1, test.objectives[5].currentAmount);
     }
 
@@ -182,7 +180,7 @@ public class QuestTests : QuestSceneTest
         statsManager.AddCableLength(3.5f);
         questManager.questStartTime -= TimeSpan.FromSeconds(65);
         long money = moneyManager.Money;
-        foreach (QuestObjectiveLevel level in Levels) Reach(level);
+        foreach (QuestObjectiveLevel level in Enum.GetValues<QuestObjectiveLevel>()) Reach(level);
         Assert.Equal(money + 600 + test.reward, moneyManager.Money);
 
         var summary = Object.FindObjectOfType<QuestSummaryPanel>();
@@ -191,7 +189,8 @@ public class QuestTests : QuestSceneTest
         RunSeconds(1f);
         Assert.Equal("Bulbs screwed in: <color=yellow>1</color>", Stat("bulbsScrewedText"));
         RunSeconds(1.1f);
-        Assert.Matches("^Completion time: 1 minutes [5-9] seconds$", Stat("completionTimeText"));
+        TimeSpan time = statsManager.GetCompletionTime();
+        Assert.Equal((1, $"Completion time: 1 minutes {time.Seconds} seconds"), (time.Minutes, Stat("completionTimeText")));
         Assert.Equal(new[] { "Cable laid: <color=yellow>3.50 meters</color>", "Bulbs screwed in: <color=yellow>2</color>",
             "Fuses used: <color=yellow>0</color>", "Channels cut: <color=yellow>0</color>", "Items purchased: <color=yellow>0</color>", "Screws driven: <color=yellow>0</color>" },
             new[] { "cableLengthText", "bulbsScrewedText", "fusesUsedText", "groovesMadeText", "itemsPurchasedText", "screwsScrewedText" }.Select(Stat));

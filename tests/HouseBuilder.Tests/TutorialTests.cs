@@ -99,12 +99,8 @@ public class TutorialTests : QuestSceneTest
         Assert.Equal((details.defaultTutorialIcon, Tutorials.elements[2].tutorialIcon), (entries[0].icon.sprite, entries[2].icon.sprite));
 
         entries[0].ShowTutorial();
-        var seen = new[] { details.description.text }.ToList();
-        for (int i = 0; i < 4; i++)
-        {
-            details.NextTutorial();
-            seen.Add(details.description.text);
-        }
+        var seen = new List<string> { details.description.text };
+        for (int i = 0; i < 4; i++, seen.Add(details.description.text)) details.NextTutorial();
         Assert.Equal(new[] { "Fuses", "Copper", "Copper", "Protective earth", "Fuses" }, seen);
         details.PreviousTutorial();
         Assert.Equal("Protective earth", details.description.text);

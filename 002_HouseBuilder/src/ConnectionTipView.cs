@@ -26,10 +26,11 @@ public class ConnectionTipView : MonoBehaviour
     public bool IsActive => isActive;
 
     /// <summary>
-    /// An empty virtual hook for subclasses to override.
+    /// The show/hide input toggles the tip.
     /// </summary>
     public virtual void Awake()
     {
+        if (showHideTutorialActionReference) showHideTutorialActionReference.action.performed += Toggle;
     }
 
     public void PrepareConnectionTip(AssemblingData assemblingData)

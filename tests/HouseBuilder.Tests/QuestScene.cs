@@ -17,7 +17,7 @@ using static UnityEngine.EngineHost;
 /// </summary>
 public abstract class QuestSceneTest : GameTest
 {
-    protected readonly InputAction ToggleObjectives, NextPage, HidePage, NextTip, HideTip;
+    protected readonly InputAction ToggleObjectives, NextPage, HidePage, NextTip, HideTip, ToggleTip;
     protected readonly InputActionAsset Controls;
     protected readonly TutorialList Tutorials = ScriptableObject.CreateInstance<TutorialList>();
     /// <summary>What else the house scenes hold.</summary>
@@ -30,8 +30,9 @@ public abstract class QuestSceneTest : GameTest
         HidePage = CreateAction("HideTutorial", "<Keyboard>/escape");
         NextTip = CreateAction("NextTip", "<Keyboard>/t");
         HideTip = CreateAction("HideTip", "<Keyboard>/y");
+        ToggleTip = CreateAction("ToggleTip", "<Keyboard>/h");
         Controls = CreateInputActions("Controls", CreateActionMap("Player", CreateAction("Use", "<Keyboard>/e", "<Gamepad>/buttonWest"), ToggleObjectives,
-            NextPage, HidePage, NextTip, HideTip, CreateAction("Drop", "<Keyboard>/g")));
+            NextPage, HidePage, NextTip, HideTip, ToggleTip, CreateAction("Drop", "<Keyboard>/g")));
     }
 
     protected void BootHouses()
@@ -104,7 +105,7 @@ public abstract class QuestSceneTest : GameTest
         full.gameObject.SetActive(false);
         tip.gameObject.SetActive(false);
         Make<TutorialManager>("TutorialManager", null, ("tutorialList", Tutorials), ("fullScreenTutorialView", full), ("tipTutorialView", tip),
-            ("connectionTipView", Make<ConnectionTipView>("ConnectionTip")));
+            ("connectionTipView", Make<ConnectionTipView>("ConnectionTip", null, ("showHideTutorialActionReference", Ref(ToggleTip)))));
         House?.Invoke();
     }
 }

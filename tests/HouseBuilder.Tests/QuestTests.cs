@@ -251,6 +251,10 @@ public class QuestTests : QuestSceneTest
         data.assemblingInstruction = new Sprite();
         tip.PrepareConnectionTip(data);
         Assert.Equal((true, data.assemblingInstruction), (tip.IsActive, Get<Image>(tip, "connectionImage").sprite));
+        Press(ToggleTip);
+        Assert.False(tip.IsActive);
+        Press(ToggleTip);
+        Assert.True(tip.IsActive);
         settingsManager.ShowHints = false;
         tip.PrepareConnectionTip(data);
         Assert.False(tip.IsActive);

@@ -364,6 +364,7 @@ public class InventoryController : Singleton<InventoryController>, IInputAction
                     spawnedItem.currentUsingValue = 0f;
                 else
                     spawnedItem.currentUsingValue = spawnedItem.item.usingUnit;
+                currentSelectedSlot.usingValue = spawnedItem.currentUsingValue;
             }
             else
             {
@@ -395,6 +396,7 @@ public class InventoryController : Singleton<InventoryController>, IInputAction
                     spawnedItem.currentUsingValue = 0f;
                 else
                     spawnedItem.currentUsingValue = spawnedItem.item.usingUnit;
+                currentSelectedSlot.usingValue = spawnedItem.currentUsingValue;
                 
                 DependencyManager.moneyManager.AddMoney(spawnedItem.item.price);
             }

@@ -256,7 +256,7 @@ public class InventoryTests : GameTest
 }
 
 /// <summary>Shared helpers of the shop, inventory and tool tests.</summary>
-public static class Kit
+public static partial class Kit
 {
     /// <summary>A tutorial asset of one page.</summary>
     public static T Tutorial<T>(string name) where T : Tutorial

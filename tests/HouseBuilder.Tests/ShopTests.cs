@@ -74,6 +74,115 @@ public class ShopTests : GameTest
         EngineHost.RunSeconds(7);
         Assert.False(truck);
     }
+
+    [Fact]
+    public void ShopOpensInTheTutorialOnlyWithATutorialCurrentAndBuyingIsRefusedWhenClosedOrShort()
+    {
+        Rig.Build();
+        var (drill, _) = Kit.Stock();
+        SceneShopController shop = Kit.Shop();
+        DependencyManager.moneyManager.SetMoney(150);
+        EngineHost.PerformAction("Shop");
+        EngineHost.RunFrames(2);
+        Assert.False(shop.shopView.IsActive);
+        Assert.False(DependencyManager.shopManager.BuyItem(drill));
+
+        TutorialManager.currentTutorial = Kit.Tutorial<TipTutorial>("Shop_1");
+        EngineHost.PerformAction("Shop");
+        EngineHost.RunFrames(2);
+        Assert.True(shop.shopView.IsActive);
+        Kit.Tile(shop.shopItemsListViewTools).BuyOne();
+        Kit.Tile(shop.shopItemsListViewTools).BuyOne();
+        Assert.Equal(50, DependencyManager.moneyManager.Money);
+        Assert.Single(Kit.Orders);
+        Assert.Equal("1", Kit.Label(Kit.Tile(shop.shopItemsListViewTools), "boughtCount"));
+    }
+
+    [Fact]
+    public void ListsFillFromTheQuestOnceTheTutorialIsPassedAndFromTheShopManagerOutsideAQuest()
+    {
+        Rig.Build();
+        var (drill, bulb) = Kit.Stock();
+        Quest quest = QuestManager.currentQuest = ScriptableObject.CreateInstance<Quest>();
+        (quest.toolsItems, quest.materialsItems, quest.devicesItems) = (Kit.Items(bulb), Kit.Items(), Kit.Items(drill));
+        foreach (bool passed in new[] { false, true })
+        {
+            TutorialManager.gameplayTutorialPassed = passed;
+            SceneShopController shop = Kit.Shop();
+            Assert.Equal(passed ? quest.toolsItems : null, shop.shopItemsListViewTools.collection);
+            Assert.Equal(passed ? new[] { bulb, drill } : new Item[0], Kit.Tiles(shop).Select(t => t.Model));
+            Object.Destroy(shop.gameObject);
+        }
+        QuestManager.currentQuest = null;
+        Assert.Equal(new[] { drill, bulb }, Kit.Tiles(Kit.Shop()).Select(t => t.Model));
+    }
+
+    [Fact]
+    public void TheTruckTakesAsManyOrdersAsItHasSlotsTheNextComesForTheRestAndASceneLoadDropsThem()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        var (drill, _) = Kit.Stock();
+        SceneShopController shop = Kit.Shop();
+        DependencyManager.moneyManager.SetMoney(1000);
+        shop.shopView.Open();
+        for (int i = 0; i < 3; i++) Kit.Tile(shop.shopItemsListViewTools).BuyOne();
+        shop.shopView.Close();
+        EngineHost.RunSeconds(9.2f);
+        DeliveryTruck first = Object.FindObjectOfType<DeliveryTruck>();
+        Assert.Equal(2, first.GetComponentsInChildren<ItemObject>().Length);
+        Assert.Single(Kit.Orders);
+        first.GetComponentsInChildren<ItemObject>()[0].Interact();
+        EngineHost.RunSeconds(10);
+        Assert.True(first);
+        first.GetComponentsInChildren<ItemObject>()[0].Interact();
+        EngineHost.RunSeconds(11);
+        Assert.False(first);
+        Assert.Single(Object.FindObjectOfType<DeliveryTruck>().GetComponentsInChildren<ItemObject>());
+        Assert.Empty(Kit.Orders);
+
+        shop.shopView.Open();
+        Kit.Tile(shop.shopItemsListViewTools).BuyOne();
+        shop.shopView.Close();
+        DependencyManager.sceneLoader.LoadScene(Scene.TestHouse, false);
+        EngineHost.RunSeconds(6);
+        Assert.Null(Object.FindObjectOfType<DeliveryTruck>());
+        Assert.Empty(Kit.Orders);
+    }
+
+    [Fact]
+    public void InTheTutorialKitABoughtTileHidesAndTheWholeKitClosesTheShopAndForcesTheDelivery()
+    {
+        Rig.Build();
+        var (drill, bulb) = Kit.Stock();
+        SceneShopController shop = Kit.Shop();
+        DependencyManager.moneyManager.SetMoney(1000);
+        TutorialManager tutorials = Kit.Tutorials(Kit.Tutorial<FullScreenTutorial>("Intro_1"), Kit.Tutorial<TipTutorial>("Shop_1"),
+            Kit.Tutorial<TipTutorial>("Delivery"), Kit.Tutorial<TipTutorial>("EletricBoxTutorial"));
+        var tutorial = Scenery.Make<GameplayTutorialController>("GameplayTutorial", null, ("tutorialShopItems1Tools", Kit.Items(drill)),
+            ("tutorialShopItems1Materials", Kit.Items(bulb)));
+        EngineHost.RunSeconds(2.1f);
+        tutorials.fullScreenTutorialView.LoadNextPage();
+        Assert.True(tutorials.IsCurrentTutorial("Shop_1"));
+
+        EngineHost.PerformAction("Shop");
+        EngineHost.RunFrames(2);
+        List<ShopItemTile> tiles = Kit.Tiles(shop).ToList();
+        Assert.All(tiles, t => Assert.False(EngineHost.Get<TMP_Text>(t, "buyMoreLabel").gameObject.activeInHierarchy));
+        tiles[0].BuyOne();
+        Assert.False(tiles[0].gameObject.activeSelf);
+        Assert.True(shop.shopView.IsActive);
+        tiles[1].BuyOne();
+        Assert.False(shop.shopView.IsActive);
+        Assert.True(tutorials.IsCurrentTutorial("Delivery"));
+
+        EngineHost.RunSeconds(9.2f);
+        foreach (ItemObject pickup in Object.FindObjectOfType<DeliveryTruck>().GetComponentsInChildren<ItemObject>()) Kit.Interact(pickup);
+        EngineHost.RunSeconds(6);
+        Assert.Null(Object.FindObjectOfType<DeliveryTruck>());
+        Assert.True(tutorials.IsCurrentTutorial("EletricBoxTutorial"));
+        Assert.True(tutorial.electricBoxTutorialPreview.activeSelf);
+    }
 }
 
 public static partial class Kit
@@ -121,6 +230,9 @@ public static partial class Kit
         EngineHost.RunFrames(1);
         return shop;
     }
+
+    public static IEnumerable<ShopItemTile> Tiles(SceneShopController shop) => new[] { shop.shopItemsListViewTools, shop.shopItemsListViewMaterials,
+        shop.shopItemsListViewDevices }.SelectMany(l => l.GetComponentsInChildren<ShopItemTile>());
 
     public static ShopItemTile Tile(ShopItemsListView list, int index = 0) => list.GetComponentsInChildren<ShopItemTile>()[index];
 

@@ -1,0 +1,113 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ToolTests : GameTest
+{
+    [Fact]
+    public void HoldingUseTwoSecondsUnscrewsABulbWithTheHandsAndScrewsItBackWithTheBulb()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Item bulbItem = Rig.Item<BulbItem>("Item_Bulb", ("draggingUsage", true), ("useInterval", 0.1f));
+        var spot = Kit.Target<BulbSingleSpot>(new Vector3(0, 2.2f, 1), 0.2f);
+        var light = new GameObject("Light", typeof(Light));
+        light.SetActive(false);
+        spot.bulb = Scenery.Make<Bulb>("Bulb", spot.transform, ("light", light.GetComponent<Light>()), ("bulbItem", bulbItem));
+        spot.BulbInserted = true;
+        var circle = EngineHost.Get<UnityEngine.UI.Image>(DependencyManager.actionProgressManager, "progressCircle");
+
+        Rig.Aim(spot);
+        Assert.Equal("Hold LMB to unscrew the bulb", Rig.PromptText("action"));
+        EngineHost.HoldAction("Use");
+        EngineHost.RunSeconds(1.2f);
+        Assert.InRange(circle.fillAmount, 0.4f, 0.6f);
+        Assert.True(spot.BulbInserted);
+        EngineHost.RunSeconds(1.2f);
+        Assert.False(spot.BulbInserted);
+        Assert.Equal(0, circle.fillAmount);
+        EngineHost.ReleaseAction("Use");
+        EngineHost.RunSeconds(1.4f);
+        Assert.Same(bulbItem, Rig.Slots[0].CurrentItem);
+
+        Rig.Hold(bulbItem);
+        Kit.Use(2.4f);
+        Assert.True(spot.BulbInserted);
+        Assert.Null(Rig.Slots[0].CurrentItem);
+    }
+
+    [Fact]
+    public void DrillCutsAChannelFacingTheWallCeilingOrFloorItHitsAndHoldingTKeepsTheLine()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Kit.Target<Wall>(new Vector3(0, 1.6f, 1.6f), 0.4f);
+        Kit.Target<Ceiling>(new Vector3(0, 3, 0.5f), 0.4f);
+        Rig.Floor.gameObject.AddComponent<Floor>();
+        Rig.Hold<DrillItem>("Item_Drill", ("channelElementPrefab", Kit.Channel().gameObject));
+        var cases = new[] { (new Vector3(0, 1.6f, 1.4f), ChannelPlace.Wall, Vector3.back), (new Vector3(0, 2.8f, 0.5f), ChannelPlace.Ceiling, Vector3.down),
+            (new Vector3(0, 0, 1), ChannelPlace.Floor, Vector3.up) };
+        foreach (var (point, place, normal) in cases)
+        {
+            Rig.Aim(point);
+            Kit.Use();
+            ChannelElement channel = Object.FindObjectsOfType<ChannelElement>().Last();
+            Assert.Equal(place, channel.channelPlace);
+            Kit.Near(normal, channel.transform.forward);
+            Kit.Near(point + normal * 0.01f, channel.transform.position);
+        }
+        EngineHost.HoldKey(KeyCode.T);
+        foreach (var point in new[] { new Vector3(0.3f, 0, 1), new Vector3(0.6f, 0, 1.3f) })
+        {
+            Rig.Aim(point);
+            Kit.Use();
+        }
+        Kit.Near(new Vector3(0.6f, 0.01f, 1), Object.FindObjectsOfType<ChannelElement>().Last().transform.position);
+    }
+
+    [Fact]
+    public void BeforeTheTutorialIsPassedTheDrillCutsOnlyAtTheTutorialPreviews()
+    {
+        Rig.Build();
+        var wall = Kit.Target<Wall>(new Vector3(0, 1.6f, 1.6f), 0.4f);
+        var preview = Kit.Target<ChannelTutorialPreview>(new Vector3(0.5f, 1.6f, 1.3f), 0.2f);
+        var tutorial = Scenery.Make<GameplayTutorialController>("GameplayTutorial", null, ("channelTutorialPreviews", new System.Collections.Generic.List<ChannelTutorialPreview> { preview }));
+        Rig.Hold<DrillItem>("Item_Drill", ("channelElementPrefab", Kit.Channel().gameObject));
+        Rig.Aim(wall);
+        Kit.Use();
+        Assert.Empty(Object.FindObjectsOfType<ChannelElement>());
+        Rig.Aim(preview);
+        Kit.Use();
+        Assert.False(preview.gameObject.activeSelf);
+        Assert.Equal(preview.transform.position + new Vector3(0.001f, 0, 0), Assert.Single(tutorial.channelTutorialElements).transform.position);
+    }
+}
+
+public static partial class Kit
+{
+    /// <summary>A tool target of that size on the ToolTarget layer.</summary>
+    public static T Target<T>(Vector3 position, float size) where T : Component => Rig.Solid<T>(typeof(T).Name, position, Rig.ToolTarget, Vector3.one * size);
+
+    /// <summary>A channel prefab as the drill cuts it: mesh, renderer and collider on the ToolTarget layer.</summary>
+    public static ChannelElement Channel()
+    {
+        ChannelElement channel = Rig.Prefab<ChannelElement>("ChannelElement");
+        channel.gameObject.AddComponent<MeshFilter>();
+        channel.gameObject.AddComponent<MeshRenderer>();
+        channel.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.02f);
+        channel.gameObject.layer = Rig.ToolTarget;
+        return channel;
+    }
+
+    public static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"{expected} != {actual}");
+
+    /// <summary>Clicks the Use action, or holds it for that long and lets go.</summary>
+    public static void Use(float seconds = 0)
+    {
+        if (seconds == 0) EngineHost.PerformAction("Use");
+        else EngineHost.HoldAction("Use");
+        EngineHost.RunSeconds(seconds);
+        EngineHost.ReleaseAction("Use");
+        EngineHost.RunFrames(2);
+    }
+}

@@ -81,6 +81,81 @@ public class ToolTests : GameTest
         Assert.False(preview.gameObject.activeSelf);
         Assert.Equal(preview.transform.position + new Vector3(0.001f, 0, 0), Assert.Single(tutorial.channelTutorialElements).transform.position);
     }
+
+    [Fact]
+    public void HoleSawHeldThreeSecondsOnAWallCutsAHoleFacingOut()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Kit.Target<Wall>(new Vector3(0, 1.6f, 1.6f), 0.4f);
+        Rig.Hold<HoleSawItem>("Item_HoleSaw", ("holeElementPrefab", Rig.Prefab<Transform>("Hole").gameObject), ("draggingUsage", true), ("useInterval", 0.1f));
+        Rig.Aim(new Vector3(0, 1.6f, 1.4f));
+        Kit.Use(2.5f);
+        Assert.Null(GameObject.Find("Hole(Clone)"));
+        Kit.Use(3.8f);
+        Transform hole = GameObject.Find("Hole(Clone)").transform;
+        Kit.Near(new Vector3(0, 1.6f, 1.39f), hole.position);
+        Kit.Near(Vector3.back, hole.forward);
+    }
+
+    [Fact]
+    public void HammerKnocksOffAnAluminiumConnectionButACableOnlyThroughItsChannel()
+    {
+        Rig.Build();
+        Quest quest = QuestManager.currentQuest = ScriptableObject.CreateInstance<Quest>();
+        quest.objectives = new() { new QuestObjective { objectiveType = QuestObjectiveType.AluminumElementsRemoving, requiredAmount = 0 } };
+        Scenery.Make<QuestProgressBar>("QuestProgressBar", Rig.Prompts.transform.parent, ("objectiveEntryPrefab", Rig.Prefab<QuestObjectiveEntry>("ObjectiveEntry")));
+        var aluminium = Scenery.Make<AluminumCablesController>("AluminumCables", null, ("cableRemovingParticleEffect", Rig.Prefab<Transform>("Sparks").gameObject));
+        bool allGone = false;
+        aluminium.onAllCablesDestroyed.AddListener(() => allGone = true);
+        var outlet = Kit.Target<AluminumElementAction>(new Vector3(0, 1.6f, 1.2f), 0.2f);
+        outlet.elementType = AluminumElementType.Outlet;
+        var cable = Kit.Target<AluminumElementAction>(new Vector3(0.5f, 1.6f, 1.2f), 0.2f);
+        Rig.Hold<HammerItem>("Item_Hammer");
+        Assert.Equal(2, quest.objectives[0].requiredAmount);
+
+        Rig.Aim(cable);
+        Kit.Use();
+        Rig.Aim(outlet);
+        Kit.Use();
+        Assert.True(cable);
+        Assert.False(outlet);
+        Assert.Equal(1, quest.objectives[0].currentAmount);
+        Assert.NotNull(GameObject.Find("AluminumElementAction(Clone)").GetComponent<Rigidbody>());
+        Kit.Target<ChannelElement>(new Vector3(0.5f, 1.6f, 1.05f), 0.1f);
+        Rig.Aim(cable);
+        Kit.Use();
+        Assert.False(cable);
+        Assert.True(allGone);
+    }
+
+    [Fact]
+    public void ShovelDigsTheTerrainUnderTheAimAndGrowsTheDirtStack()
+    {
+        Rig.Build();
+        Rig.Floor.enabled = false;
+        var data = new TerrainData { heightmapResolution = 65, alphamapResolution = 64, size = new Vector3(20, 10, 20),
+            terrainLayers = Enumerable.Range(0, 4).Select(_ => new TerrainLayer()).ToArray() };
+        var flat = new float[65, 65];
+        foreach (int k in Enumerable.Range(0, 65 * 65)) flat[k / 65, k % 65] = 0.1f;
+        data.SetHeights(0, 0, flat);
+        var ground = Rig.Solid<TerrainAction>("Terrain", new Vector3(-10, -1, -10), Rig.ToolTarget);
+        ground.GetComponent<BoxCollider>().enabled = false;
+        ground.gameObject.AddComponent<TerrainCollider>().terrainData = data;
+        var dirt = Scenery.Make<DirtStack>("DirtStack");
+        dirt.gameObject.SetActive(false);
+        var digging = Scenery.Make<DiggingController>("Digging", null, ("terrain", ground.gameObject.AddComponent<Terrain>()), ("originalTerrainData", data),
+            ("terrainCollider", ground.GetComponent<TerrainCollider>()), ("dirtStack", dirt));
+        Rig.Hold<ShovelItem>("Item_Shovel", ("draggingUsage", true), ("useInterval", 0.1f));
+
+        Rig.Aim(new Vector3(0, 0, 1.2f));
+        Assert.Equal("Press LMB to dig", Rig.PromptText("action"));
+        Kit.Use(1);
+        Assert.InRange(digging.terrainData.GetHeights(32, 36, 1, 1)[0, 0], 0.09f, 0.0999f);
+        Assert.Equal(0.1f, data.GetHeights(32, 36, 1, 1)[0, 0]);
+        Assert.True(dirt.gameObject.activeSelf);
+        Assert.True(dirt.transform.localScale.x > 0.1f);
+    }
 }
 
 public static partial class Kit

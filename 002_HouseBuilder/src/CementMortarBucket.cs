@@ -88,9 +88,9 @@ public class CementMortarBucket : ItemObject, IToolAction
     {
         if (isLidRemoved)
         {
-            // Scooping needs both the putty knife in hand and some mortar left; otherwise the
+            // Scooping needs both the trowel in hand and some mortar left; otherwise the
             // prompt turns red.
-            if (InventoryController.Instance.SpawnedItem is PuttyKnifeItem && currentUsingValue > 0)
+            if (InventoryController.Instance.SpawnedItem is TrowelItem && currentUsingValue > 0)
             {
                 ActionPrompt.actionColor = Color.white;
                 return DependencyManager.translationManager.GetTranslationForKeyWithParameter(

@@ -156,6 +156,75 @@ public class ToolTests : GameTest
         Assert.True(dirt.gameObject.activeSelf);
         Assert.True(dirt.transform.localScale.x > 0.1f);
     }
+
+    [Fact]
+    public void BucketItemsPlaceTheirBucketWithItsFillOnTheFloorOnlyWhereThePreviewIsFree()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Rig.Floor.gameObject.AddComponent<Floor>();
+        Rig.Solid<BoxCollider>("Crate", new Vector3(0.2f, 0.2f, 1.1f), 0, Vector3.one * 0.2f);
+        Place<JointCompoundBucketItem, JointCompoundBucket>(-0.5f);
+        Place<PaintBucketItem, PaintBucket>(0);
+        Place<CementMortarBucketItem, CementMortarBucket>(0.5f);
+
+        void Place<TItem, TBucket>(float x) where TItem : UtilityItem where TBucket : ItemObject
+        {
+            var preview = Rig.Prefab<BoxCollider>("Preview");
+            (preview.size, preview.gameObject.layer) = (Vector3.one * 0.3f, Rig.PlayerIgnore);
+            UtilityItem held = Rig.Hold(Rig.Item<TItem>(typeof(TBucket).Name, ("bucketPrefab", Kit.Bucket<TBucket>(4)), ("bucketPreviewPrefab", preview.gameObject),
+                ("insideCollidersCount", 1), ("localOffset", new Vector3(0, 0.2f, 0))), 3);
+            Rig.Aim(new Vector3(0, 0, 1.1f));
+            Kit.Use();
+            Assert.True(held);
+            Rig.Aim(new Vector3(x, 0, 0.8f));
+            Kit.Use();
+            TBucket placed = Object.FindObjectOfType<TBucket>();
+            Kit.Near(new Vector3(x, 0.2f, 0.8f), placed.transform.position);
+            Assert.Equal(3f, placed.currentUsingValue);
+            Assert.Null(Rig.Slots[0].CurrentItem);
+        }
+    }
+
+    [Fact]
+    public void KnifeRollerAndTrowelTakeFromTheirBucketAndCoverAChannel()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        var layer = Rig.Prefab<MeshRenderer>("Layer").gameObject;
+        Material material = EngineHost.CreateMaterial("Plaster");
+        Scenery.Make<ChannelsController>("Channels", null, ("jointCompoundLayerPrefab", layer), ("paintLayerPrefab", layer), ("brushMaterials", new System.Collections.Generic.List<Material> { material }),
+            ("transparentMaterial", material), ("jointCompoundMaterial", material), ("paintMaterial", material));
+        ChannelElement wall = Kit.Target<ChannelElement>(new Vector3(-0.4f, 1.6f, 1.2f), 0.1f), floor = Kit.Target<ChannelElement>(new Vector3(0.4f, 0.05f, 1), 0.1f);
+        floor.SetChannelPlace(ChannelPlace.Floor);
+        foreach (ChannelElement channel in new[] { wall, floor })
+        {
+            channel.gameObject.AddComponent<MeshFilter>();
+            channel.gameObject.AddComponent<MeshRenderer>();
+        }
+        Cover<PuttyKnifeItem, JointCompoundBucket>(wall, ChannelType.JointCompound, "joint compound");
+        Cover<PaintRollerItem, PaintBucket>(wall, ChannelType.Paint, "paint");
+        Cover<TrowelItem, CementMortarBucket>(floor, ChannelType.CementMortar, "cement mortar");
+
+        void Cover<TTool, TBucket>(ChannelElement channel, ChannelType covered, string material) where TTool : UtilityItem where TBucket : ItemObject
+        {
+            TBucket bucket = Object.Instantiate(Kit.Bucket<TBucket>(3), new Vector3(0, 0.15f, 0.9f), Quaternion.identity);
+            bucket.transform.SetParent(null);
+            Item tool = Rig.Item<TTool>(typeof(TTool).Name);
+            (tool.useUsingUnit, tool.usingUnit) = (true, 2);
+            Rig.Hold(tool);
+            Rig.Aim(bucket);
+            Assert.Equal("Press LMB to take " + material, Rig.PromptText("action"));
+            Kit.Use();
+            Assert.Equal((2f, 2f), (bucket.currentUsingValue, Rig.Slots[0].usingValue));
+            Rig.Aim(channel);
+            Kit.Use();
+            Assert.Equal(covered, channel.ChannelType);
+            Assert.Equal(1f, Rig.Inventory.SpawnedItem.currentUsingValue);
+            Object.Destroy(bucket.gameObject);
+            Rig.Inventory.ClearInventory();
+        }
+    }
 }
 
 public static partial class Kit
@@ -172,6 +241,16 @@ public static partial class Kit
         channel.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.02f);
         channel.gameObject.layer = Rig.ToolTarget;
         return channel;
+    }
+
+    /// <summary>A bucket prefab on the Default layer (a pickup and a tool target) holding that much of 4 units.</summary>
+    public static T Bucket<T>(float fill) where T : ItemObject
+    {
+        var item = ScriptableObject.CreateInstance<Item>();
+        item.usingUnit = 4;
+        T bucket = Rig.Prefab<T>(typeof(T).Name, ("item", item), ("currentUsingValue", fill));
+        bucket.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        return bucket;
     }
 
     public static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"{expected} != {actual}");

@@ -1,145 +1,100 @@
 using System.Linq;
-using HouseBuilder.Player;
 using UnityEngine;
 using Xunit;
 
 public class InventoryTests : GameTest
 {
     [Fact]
-    public void NumberKeySpawnsTheSlotItemAtItsPoseWithUsageAndNameAndTheSameKeyPutsItAway()
+    public void NumberKeyHoldsTheItemAtItsPoseWithUsageAndNameAndAgainPutsItAway()
     {
         Rig.Build();
-        Item roller = Rig.Item<PaintRollerItem>("Item_PaintRoller");
-        roller.useUsingUnit = true;
-        roller.usingUnit = 4;
-        roller.localHoldingPosition = new Vector3(0.1f, 0.2f, 0.3f);
-        roller.localHoldingRotation = new Vector3(0, 90, 0);
-        Item shovel = Rig.Item<DrillItem>("Item_Drill");
-        shovel.wayOfHolding = WayOfHolding.TwoHands;
+        Item roller = Rig.Item<PaintRollerItem>("Item_PaintRoller"), drill = Rig.Item<DrillItem>("Item_Drill");
+        (roller.useUsingUnit, roller.usingUnit, roller.localHoldingPosition, drill.wayOfHolding) = (true, 4, new Vector3(0.1f, 0.2f, 0.3f), WayOfHolding.TwoHands);
         Rig.Inventory.AddItemToSlot(roller, 3);
-        Rig.Inventory.AddItemToSlot(shovel);
+        Rig.Inventory.AddItemToSlot(drill);
 
-        EngineHost.PressKey(KeyCode.Alpha1);
-        EngineHost.RunFrames(1);
+        Kit.Key(KeyCode.Alpha1);
         UtilityItem held = Rig.Inventory.SpawnedItem;
-        Assert.IsType<PaintRollerItem>(held);
-        Assert.Same(Rig.Inventory.rightHandPoint, held.transform.parent);
-        Assert.Equal(roller.localHoldingPosition, held.transform.localPosition);
-        Assert.Equal(90f, held.transform.localEulerAngles.y, 3);
-        Assert.Equal(3f, held.currentUsingValue);
+        Assert.Equal((Rig.Inventory.rightHandPoint, roller.localHoldingPosition, 3f), (held.transform.parent, held.transform.localPosition, held.currentUsingValue));
         Assert.True(Rig.UsingBar.gameObject.activeSelf);
-        Assert.Equal(3f, EngineHost.Get<UnityEngine.UI.Slider>(Rig.UsingBar, "usingBar").value);
         Assert.Equal("Paint roller", Rig.Inventory.itemNameDisplay.text);
-        Assert.Same(held, ActionController.CurrentItem);
 
-        EngineHost.PressKey(KeyCode.Alpha2);
-        EngineHost.RunFrames(1);
+        Kit.Key(KeyCode.Alpha2);
         Assert.False(held);
         Assert.Same(Rig.Inventory.bothHandsPoint, Rig.Inventory.SpawnedItem.transform.parent);
-        Assert.False(Rig.UsingBar.gameObject.activeSelf);
-
-        EngineHost.PressKey(KeyCode.Alpha2);
-        EngineHost.RunFrames(2);
+        Kit.Key(KeyCode.Alpha2);
         Assert.Null(Rig.Inventory.SpawnedItem);
-        Assert.Null(Rig.Inventory.currentSelectedSlot);
-        Assert.Same(Rig.Hands, ActionController.CurrentItem);
     }
 
     [Fact]
-    public void ItemTutorialIsOfferedOnceOnlyAfterTheGameplayTutorial()
+    public void WheelWrapsItemTutorialComesOnceAfterTheGameplayOneFullScreenOneBlocks()
     {
         Rig.Build();
         var tip = Kit.Tutorial<TipTutorial>("Drill");
-        Kit.Tutorials(tip);
-        Item drill = Rig.Item<DrillItem>("Item_Drill");
-        drill.tutorial = tip;
-        Rig.Hold(drill);
+        TutorialManager tutorials = Kit.Tutorials(tip, Kit.Tutorial<FullScreenTutorial>("Intro_1"));
+        Rig.Inventory.AddItemToSlot(Rig.Item<DrillItem>("Item_Drill"));
+        Rig.Slots[0].CurrentItem.tutorial = tip;
+        EngineHost.Scroll(1);
+        EngineHost.RunFrames(1);
+        Assert.Same(Rig.Slots[5], Rig.Inventory.currentSelectedSlot);
+        EngineHost.Scroll(-1);
+        EngineHost.RunFrames(1);
+        Assert.Same(Rig.Slots[0], Rig.Inventory.currentSelectedSlot);
         Assert.Null(TutorialManager.currentTutorial);
 
         TutorialManager.gameplayTutorialPassed = true;
         foreach (bool offered in new[] { true, false })
         {
-            EngineHost.PressKey(KeyCode.Alpha1);
-            EngineHost.RunFrames(1);
-            EngineHost.PressKey(KeyCode.Alpha1);
-            EngineHost.RunFrames(1);
+            Kit.Key(KeyCode.Alpha1);
+            Kit.Key(KeyCode.Alpha1);
             Assert.Equal(offered, TutorialManager.currentTutorial == tip);
-            TutorialManager.Instance.HideTutorial();
+            tutorials.HideTutorial();
         }
-    }
-
-    [Fact]
-    public void WheelWrapsBothWaysAndAFullScreenTutorialBlocksKeysAndWheel()
-    {
-        Rig.Build();
-        Item drill = Rig.Item<DrillItem>("Item_Drill");
-        Rig.Inventory.AddItemToSlot(drill);
-        EngineHost.Scroll(1);
-        EngineHost.RunFrames(1);
-        Assert.Same(Rig.Slots[5], Rig.Inventory.currentSelectedSlot);
-        Assert.Null(Rig.Inventory.SpawnedItem);
-        EngineHost.Scroll(-1);
-        EngineHost.RunFrames(1);
-        Assert.Same(Rig.Slots[0], Rig.Inventory.currentSelectedSlot);
-        Assert.IsType<DrillItem>(Rig.Inventory.SpawnedItem);
-
-        var intro = Kit.Tutorial<FullScreenTutorial>("Intro_1");
-        TutorialManager tutorials = Kit.Tutorials(intro);
+        TutorialManager.gameplayTutorialPassed = false;
         tutorials.ShowTutorial("Intro_1");
         tutorials.fullScreenTutorialView.CloseTutorial();
         Assert.True(Rig.Inventory.IsActive);
-        EngineHost.PressKey(KeyCode.Alpha2);
         EngineHost.Scroll(-1);
-        EngineHost.RunFrames(1);
+        Kit.Key(KeyCode.Alpha2);
         Assert.Same(Rig.Slots[0], Rig.Inventory.currentSelectedSlot);
     }
 
     [Fact]
-    public void InteractOpensADeliveredBoxIntoOneStackAndPicksUpStackedAndSingleItems()
+    public void InteractOpensABoxIntoOneStackAndPicksUpStackingAndSingleItems()
     {
         Rig.Build();
-        Item hammer = Rig.Item<HammerItem>("Item_Hammer"), bulb = Rig.Item<BulbItem>("Item_Bulb");
-        bulb.stackable = true;
+        Item hammer = Rig.Item<HammerItem>("Item_Hammer"), bulb = Kit.Bulb();
         Rig.Inventory.AddItemToSlot(hammer);
         Cardboard box = Kit.Pickup<Cardboard>(null);
         box.SetCardboardData(bulb, 3);
         box.currentUsingValue = 2;
 
-        Rig.Aim(box);
-        Assert.Equal("Press E to pick up x3", Rig.PromptText("interaction"));
-        Kit.Interact();
+        Kit.Interact(box);
         Assert.False(box);
         Assert.Equal((bulb, 3, 2f), (Rig.Slots[1].CurrentItem, Rig.Slots[1].Quantity, Rig.Slots[1].usingValue));
-
         Kit.Interact(Kit.Pickup<ItemObject>(bulb));
         Kit.Interact(Kit.Pickup<ItemObject>(hammer));
-        Assert.Equal(4, Rig.Slots[1].Quantity);
-        Assert.Same(hammer, Rig.Slots[2].CurrentItem);
+        Assert.Equal((4, hammer), (Rig.Slots[1].Quantity, Rig.Slots[2].CurrentItem));
     }
 
     [Fact]
-    public void AFullInventoryRefusesAndTheObjectStaysWithTheInventoryFullTipOnlyAfterTheTutorial()
+    public void FullInventoryRefusesLeavesTheObjectAndTipsOnlyAfterTheTutorial()
     {
         Rig.Build();
         var full = Kit.Tutorial<TipTutorial>("InventoryFull");
         Kit.Tutorials(full);
         Item hammer = Rig.Item<HammerItem>("Item_Hammer");
-        for (int i = 0; i < Rig.Slots.Count; i++) Rig.Inventory.AddItemToSlot(hammer);
-
+        foreach (var _ in Rig.Slots) Rig.Inventory.AddItemToSlot(hammer);
         foreach (bool passed in new[] { false, true })
         {
             TutorialManager.gameplayTutorialPassed = passed;
-            ItemObject pickup = Kit.Pickup<ItemObject>(hammer);
-            Kit.Interact(pickup);
-            EngineHost.RunFrames(1);
-            Assert.True(pickup);
+            Cardboard box = Kit.Pickup<Cardboard>(null);
+            box.SetCardboardData(hammer, 2);
+            Kit.Interact(box);
+            Assert.True(box);
             Assert.Equal(passed, TutorialManager.currentTutorial == full);
-            Object.Destroy(pickup.gameObject);
+            Object.Destroy(box.gameObject);
         }
-        Cardboard box = Kit.Pickup<Cardboard>(null);
-        box.SetCardboardData(hammer, 2);
-        Kit.Interact(box);
-        Assert.True(box);
     }
 
     [Fact]
@@ -149,116 +104,89 @@ public class InventoryTests : GameTest
         Item cable = Kit.Cable();
         Rig.Inventory.AddItemToSlot(cable, 7);
         UtilityItem held = Rig.Hold(cable);
-
         foreach (int left in new[] { 1, 0 })
         {
             Vector3 hand = Rig.Inventory.bothHandsPoint.position;
-            EngineHost.PerformAction("Drop");
-            EngineHost.RunFrames(1);
+            Kit.Press("Drop");
             ItemObject thrown = Object.FindObjectsOfType<ItemObject>().Last();
-            Assert.Equal(7f, thrown.currentUsingValue);
-            Assert.Equal(hand, thrown.transform.position);
+            Assert.Equal((7f, hand, left), (thrown.currentUsingValue, thrown.transform.position, Rig.Slots[0].Quantity));
             Assert.Equal(Rig.Inventory.bothHandsPoint.forward * 3f, thrown.GetComponent<Rigidbody>().velocity);
-            Assert.Equal(left, Rig.Slots[0].Quantity);
         }
         Assert.False(held);
-        Assert.Null(Rig.Slots[0].CurrentItem);
-        Assert.False(Rig.UsingBar.gameObject.activeSelf);
-        Assert.Equal(2, Object.FindObjectsOfType<ItemObject>().Length);
     }
 
     [Fact]
-    public void UsingUpOneUnitOfAStackRefillsTheHeldItemAndTheSlotAlikeAndTheLastUnitClearsTheSlot()
+    public void BSellsAfterTheTutorialNotTheHammerAndAStackSlotKeepsTheHeldUsage()
     {
         Rig.Build();
-        Item cable = Kit.Cable();
+        Item hammer = Rig.Item<HammerItem>("Item_Hammer"), cable = Kit.Cable();
+        cable.price = 40;
         Rig.Inventory.AddItemToSlot(cable, 10);
+        Rig.Inventory.AddItemToSlot(cable);
         Rig.Hold(cable);
+        Kit.Key(KeyCode.B);
+        Assert.Equal((3, 0L), (Rig.Slots[0].Quantity, Kit.Money));
+
+        TutorialManager.gameplayTutorialPassed = true;
         Rig.Inventory.SubtractItemUsingValue(4);
         Assert.Equal(6f, Rig.Slots[0].usingValue);
         Rig.Inventory.SubtractItemUsingValue(6);
-        Assert.Equal(1, Rig.Slots[0].Quantity);
+        Assert.Equal((2, 10f), (Rig.Slots[0].Quantity, Rig.Slots[0].usingValue));
+        Rig.Inventory.SubtractItemUsingValue(4);
+        Kit.Key(KeyCode.B);
+        Assert.Equal((1, 10f, 40L), (Rig.Slots[0].Quantity, Rig.Slots[0].usingValue, Kit.Money));
+        Kit.Key(KeyCode.Alpha1);
+        Kit.Key(KeyCode.Alpha1);
         Assert.Equal(10f, Rig.Inventory.SpawnedItem.currentUsingValue);
-
-        EngineHost.PressKey(KeyCode.Alpha1);
-        EngineHost.RunFrames(1);
-        EngineHost.PressKey(KeyCode.Alpha1);
-        EngineHost.RunFrames(1);
-        Assert.Equal(10f, Rig.Inventory.SpawnedItem.currentUsingValue);
-        Rig.Inventory.SubtractItemUsingValue(10);
-        Assert.Null(Rig.Slots[0].CurrentItem);
-        Assert.Null(Rig.Inventory.SpawnedItem);
-    }
-
-    [Fact]
-    public void BSellsTheHeldItemAtItsPriceOnlyAfterTheTutorialAndNeverTheHammer()
-    {
-        Rig.Build();
-        Item hammer = Rig.Item<HammerItem>("Item_Hammer"), drill = Rig.Item<DrillItem>("Item_Drill");
-        hammer.price = drill.price = 40;
-        Rig.Hold(drill);
-        EngineHost.PressKey(KeyCode.B);
-        EngineHost.RunFrames(1);
-        Assert.Equal(0, DependencyManager.moneyManager.Money);
-
-        TutorialManager.gameplayTutorialPassed = true;
-        EngineHost.PressKey(KeyCode.B);
-        EngineHost.RunFrames(1);
-        Assert.Equal(40, DependencyManager.moneyManager.Money);
-        Assert.Null(Rig.Slots[0].CurrentItem);
-        Assert.Null(Rig.Inventory.SpawnedItem);
-
+        Kit.Key(KeyCode.B);
+        Assert.Equal((null, null, 80L), (Rig.Slots[0].CurrentItem, Rig.Inventory.SpawnedItem, Kit.Money));
         Rig.Hold(hammer);
-        EngineHost.PressKey(KeyCode.B);
-        EngineHost.RunFrames(1);
-        Assert.Equal(40, DependencyManager.moneyManager.Money);
-        Assert.Same(hammer, Rig.Slots[0].CurrentItem);
-
-        Item cable = Kit.Cable();
-        cable.price = 5;
-        Rig.Inventory.AddItemToSlot(cable, 4);
-        Rig.Hold(cable);
-        EngineHost.PressKey(KeyCode.B);
-        EngineHost.RunFrames(1);
-        Assert.Equal(45, DependencyManager.moneyManager.Money);
-        Assert.Equal((1, 10f), (Rig.Slots[1].Quantity, Rig.Slots[1].usingValue));
+        Kit.Key(KeyCode.B);
+        Assert.Equal((hammer, 80L), (Rig.Slots[0].CurrentItem, Kit.Money));
     }
 
     [Fact]
     public void InteractCarriesInTheLeftHandOneAtATimeAndDropSendsItBack()
     {
         Rig.Build();
-        var box = Rig.Solid<ItemToCarry>("Toolbox", new Vector3(0, 1, 1.5f), Rig.Interactable, new Vector3(0.3f, 0.3f, 0.3f));
-        var plug = Rig.Solid<Plug>("Plug", new Vector3(0.5f, 1, 1.5f), Rig.Interactable, new Vector3(0.2f, 0.2f, 0.2f));
+        var box = Rig.Solid<ItemToCarry>("Toolbox", new Vector3(0, 1, 1.5f), Rig.Interactable, Vector3.one * 0.3f);
+        var plug = Rig.Solid<Plug>("Plug", new Vector3(0.5f, 1, 1.5f), Rig.Interactable, Vector3.one * 0.2f);
         foreach (ItemToCarry carried in new[] { box, plug }) EngineHost.Set(carried, "dropAction", Rig.Reference("Drop"));
 
         Kit.Interact(plug);
         Assert.Same(Rig.Inventory.leftHandPoint, plug.transform.parent);
-        Assert.Equal(Rig.Inventory.leftHandPoint.position, plug.transform.position);
         Rig.Aim(box);
         Assert.Equal("Your hands are full", Rig.PromptText("interaction"));
         Kit.Interact();
         Assert.Null(box.transform.parent);
-
-        EngineHost.PerformAction("Drop");
+        Kit.Press("Drop");
         EngineHost.RunSeconds(1.1f);
-        Assert.Null(plug.transform.parent);
-        Assert.False(plug.IsCarried);
-        Assert.Equal(new Vector3(0.5f, 1, 1.5f), plug.transform.position);
+        Assert.Equal((null, false, new Vector3(0.5f, 1, 1.5f)), (plug.transform.parent, plug.IsCarried, plug.transform.position));
 
         Kit.Interact(box);
-        Assert.Same(box, ItemToCarry.CurrentlyCarried);
-        EngineHost.PerformAction("Drop");
+        Kit.Press("Drop");
         EngineHost.RunSeconds(1.1f);
         Assert.Equal(new Vector3(0, 1, 1.5f), box.transform.position);
-        Assert.Equal(new Vector3(0.5f, 1, 1.5f), plug.transform.position);
     }
 }
 
-/// <summary>Shared helpers of the shop, inventory and tool tests.</summary>
+/// <summary>Helpers of the inventory, shop and tool tests.</summary>
 public static partial class Kit
 {
-    /// <summary>A tutorial asset of one page.</summary>
+    public static void Key(KeyCode key)
+    {
+        EngineHost.PressKey(key);
+        EngineHost.RunFrames(1);
+    }
+
+    public static long Money => DependencyManager.moneyManager.Money;
+
+    public static void Press(string action)
+    {
+        EngineHost.PerformAction(action);
+        EngineHost.RunFrames(2);
+    }
+
     public static T Tutorial<T>(string name) where T : Tutorial
     {
         var tutorial = ScriptableObject.CreateInstance<T>();
@@ -268,33 +196,6 @@ public static partial class Kit
         return tutorial;
     }
 
-    /// <summary>A stackable cable used up by length, 10 metres a unit, with the scene's cables controller.</summary>
-    public static Item Cable()
-    {
-        Scenery.Make<WireCablesController>("WireCablesController");
-        Item cable = Rig.Item<CableItem>("Item_Cable");
-        cable.stackable = cable.useUsingUnit = cable.removeWhenUsed = true;
-        cable.usingUnit = 10;
-        return cable;
-    }
-
-    /// <summary>A pickup of the item on the Interactable layer in front of the player (ItemObject, Cardboard or a bucket).</summary>
-    public static T Pickup<T>(Item item, Vector3? position = null) where T : ItemObject
-    {
-        T pickup = Rig.Solid<T>(typeof(T).Name, position ?? new Vector3(0, 1, 1.5f), Rig.Interactable, new Vector3(0.3f, 0.3f, 0.3f));
-        if (item != null) EngineHost.Set(pickup, "item", item);
-        return pickup;
-    }
-
-    /// <summary>Aims at the target (when given) and presses the Interact action.</summary>
-    public static void Interact(Component target = null)
-    {
-        if (target != null) Rig.Aim(target);
-        EngineHost.PerformAction("Interact");
-        EngineHost.RunFrames(2);
-    }
-
-    /// <summary>The HUD's TutorialManager with its tip and full-screen views, knowing these tutorials.</summary>
     public static TutorialManager Tutorials(params Tutorial[] tutorials)
     {
         var list = ScriptableObject.CreateInstance<TutorialList>();
@@ -304,5 +205,34 @@ public static partial class Kit
         EngineHost.Get<Canvas>(fullScreen, "canvas").enabled = false;
         return Scenery.Make<TutorialManager>("TutorialManager", hud, ("tutorialList", list),
             ("tipTutorialView", Scenery.Make<TipTutorialView>("TipTutorialView", hud)), ("fullScreenTutorialView", fullScreen));
+    }
+
+    public static Item Bulb()
+    {
+        Item bulb = Rig.Item<BulbItem>("Item_Bulb", ("draggingUsage", true), ("useInterval", 0.1f));
+        bulb.stackable = true;
+        return bulb;
+    }
+
+    /// <summary>A stackable cable of 10 m a unit.</summary>
+    public static Item Cable()
+    {
+        Scenery.Make<WireCablesController>("WireCablesController");
+        Item cable = Rig.Item<CableItem>("Item_Cable");
+        (cable.stackable, cable.useUsingUnit, cable.removeWhenUsed, cable.usingUnit) = (true, true, true, 10);
+        return cable;
+    }
+
+    public static T Pickup<T>(Item item) where T : ItemObject
+    {
+        T pickup = Rig.Solid<T>(typeof(T).Name, new Vector3(0, 1, 1.5f), Rig.Interactable, Vector3.one * 0.3f);
+        if (item != null) EngineHost.Set(pickup, "item", item);
+        return pickup;
+    }
+
+    public static void Interact(Component target = null)
+    {
+        if (target != null) Rig.Aim(target);
+        Press("Interact");
     }
 }

@@ -57,6 +57,9 @@ public class InventoryController : Singleton<InventoryController>, IInputAction
 
     private void Awake()
     {
+        // Reads its keys from the start, as the player's other controls do; overlays turn it off.
+        IsActive = true;
+
         // Subscribed in Awake and removed in OnDestroy, so a destroyed controller gets no drop
         // callbacks.
         dropAction.action.performed += DropItem;

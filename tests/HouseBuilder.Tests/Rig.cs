@@ -111,8 +111,6 @@ public static class Rig
                 ("bothHandsPoint", Child("BothHandsPoint", pivot, new Vector3(0, -0.3f, 0.5f))), ("hands", Hands), ("itemUsingBar", UsingBar));
         });
         EngineHost.RunFrames(1);
-        // Controls come on as when the intro closes: the cursor locks and the inventory reads keys.
-        Crosshair.SetCursorActivity(false);
     }
 
     /// <summary>The fitting overlay of a house scene: its camera (with a zoom) looking at the preview point 1 m ahead,

@@ -392,6 +392,7 @@ namespace UnityEngine
                     if (v == null)
                     {
                         if (ft == typeof(string)) v = "";
+                        else if (ft.IsArray && ft.GetArrayRank() > 1) continue; // not serialized by Unity
                         else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
                         else if (ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && !ft.IsAbstract) v = Activator.CreateInstance(ft, true);

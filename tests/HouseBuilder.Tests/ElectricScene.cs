@@ -23,6 +23,44 @@ public static class Electric
     public static T Part<T>(Component parent, string name = null, params (string, object)[] fields) where T : Component =>
         Scenery.Make<T>(name ?? typeof(T).Name, parent.transform, fields);
 
+    /// <summary>A child of T at the local position on the layer, with a small box collider.</summary>
+    public static T At<T>(Component parent, Vector3 local, int layer, params (string, object)[] fields) where T : Component
+    {
+        T made = Part<T>(parent, null, fields);
+        (made.gameObject.layer, made.transform.localPosition) = (layer, local);
+        (made.GetComponent<BoxCollider>() ?? made.gameObject.AddComponent<BoxCollider>()).size = Vector3.one * 0.08f;
+        return made;
+    }
+
+    /// <summary>
+    /// A fuse box as its prefab holds it, its front along its forward: the body's collider sits 1 cm behind its
+    /// back (in the wall's recess), the door, the inverter output and the fuse slots, inactive until a fuse goes in.
+    /// </summary>
+    public static FuseBox FuseBox(Transform parent, int slots)
+    {
+        var box = Scenery.Make<FuseBox>("FuseBox", parent);
+        box.gameObject.layer = Rig.ToolTarget;
+        var body = box.gameObject.AddComponent<BoxCollider>();
+        (body.size, body.center) = (new Vector3(0.5f, 0.5f, 0.1f), new Vector3(0, 0, -0.07f));
+        box.fuseBoxDoor = At<FuseBoxDoor>(box, new Vector3(0.3f, 0, 0), Rig.GeneralInteractable, ("useRotation", true),
+            ("endRotation", new Vector3(0, 120, 0)), ("animationTime", 0.2f));
+        box.InverterOutSpot = At<InverterOutSpot>(box, new Vector3(-0.3f, -0.2f, 0), Rig.ToolTarget);
+        box.fuseSlots = Enumerable.Range(0, slots).Select(i => Fuse(box, new Vector3(0.15f - 0.1f * i, 0.1f, 0))).ToList();
+        box.fuseSlots.ForEach(f => f.gameObject.SetActive(false));
+        return box;
+    }
+
+    /// <summary>A fuse (flipped by a half turn) with its diode.</summary>
+    public static Fuse Fuse(Component parent, Vector3 local)
+    {
+        var fuse = At<Fuse>(parent, local, Rig.GeneralInteractable, ("useRotation", true), ("endRotation", new Vector3(0, 0, 180)), ("animationTime", 0.1f));
+        fuse.diode = Part<Diode>(fuse, "Diode", ("onMaterial", EngineHost.CreateMaterial("On")), ("offMaterial", EngineHost.CreateMaterial("Off")));
+        EngineHost.Set(fuse.diode, "diodeRenderer", fuse.diode.gameObject.AddComponent<MeshRenderer>());
+        return fuse;
+    }
+
+    public static bool Lit(Diode diode) => diode.GetComponent<MeshRenderer>().sharedMaterial?.name == "On";
+
     /// <summary>Makes a quest with these objectives (each needing 9) the current one.</summary>
     public static Quest Quest(params QuestObjectiveType[] types)
     {
@@ -43,16 +81,29 @@ public static class Electric
             (tip.tutorialName, tip.repeatable, tip.tutorialPages) = (n, true, new() { new TipTutorialPage { pageTranslationKey = "PlugIn" } });
             return (Tutorial)tip;
         }).ToList();
-        Scenery.Make<TutorialManager>("TutorialManager", null, ("tutorialList", list),
-            ("tipTutorialView", Scenery.Make<TipTutorialView>("TipTutorial", null, ("dotPrefab", Rig.Prefab<Image>("Dot")))),
-            ("fullScreenTutorialView", Scenery.Make<FullScreenTutorialView>("FullScreenTutorial")));
+        var tip = Scenery.Make<TipTutorialView>("TipTutorial", null, ("dotPrefab", Rig.Prefab<Image>("Dot")));
+        var full = Scenery.Make<FullScreenTutorialView>("FullScreenTutorial");
+        EngineHost.Get<Canvas>(full, "canvas").enabled = false;
+        tip.gameObject.SetActive(false);
+        full.gameObject.SetActive(false);
+        Scenery.Make<TutorialManager>("TutorialManager", null, ("tutorialList", list), ("tipTutorialView", tip), ("fullScreenTutorialView", full));
     }
 
     /// <summary>The tutorial shown now, or null.</summary>
     public static string Tip => TutorialManager.currentTutorial?.tutorialName;
 
+    /// <summary>The tutorial's controller with its markers (fields set by name).</summary>
+    public static GameplayTutorialController Guide(params (string, object)[] markers) => Scenery.Make<GameplayTutorialController>("Guide", null, markers);
+
     public static DiggingController Digging() => Scenery.Make<DiggingController>("DiggingController", null,
         ("terrain", new GameObject("Terrain").AddComponent<Terrain>()), ("originalTerrainData", new TerrainData()));
+
+    /// <summary>Gives the digging controller the outer box's spot with the underground cable attached.</summary>
+    public static void ConnectPower(DiggingController digging)
+    {
+        digging.powerTargetPoint = Rig.Solid<UndergroundCableSpot>("ElectricBoxSpot", new Vector3(0, 0.5f, -5), Rig.ToolTarget, Vector3.one * 0.1f);
+        digging.powerTargetPoint.takenByAnotherConnector = true;
+    }
 
     /// <summary>Presses an action of the rig (Use, InteractGeneral, Interact, Rotate) and lets the frame run.</summary>
     public static void Press(string action = "Use")

@@ -55,7 +55,7 @@ public class CeilingLamp3BulbsItem : LampItem
 
     public override void ShowPreview(IToolAction toolAction, RaycastHit hit)
     {
-        if (toolAction is Ceiling)
+        if (toolAction is Ceiling && TutorialManager.gameplayTutorialPassed)
         {
             base.ShowPreview(toolAction, hit);
             LampPreview.transform.position = hit.point + localOffset;

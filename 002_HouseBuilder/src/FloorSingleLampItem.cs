@@ -32,7 +32,7 @@ public class FloorSingleLampItem : LampItem
     public override void ShowPreview(IToolAction toolAction, RaycastHit hit)
     {
         Floor floor = toolAction as Floor;
-        if (floor != null)
+        if (floor != null && TutorialManager.gameplayTutorialPassed)
         {
             base.ShowPreview(toolAction, hit);
             // Position is set after the base call, which overrides wherever the base placed

@@ -91,4 +91,94 @@ public class PlacingTests : GameTest
         Assert.False(tutorialMarker.gameObject.activeSelf);
         Assert.Equal("FuseBox_2", Tip);
     }
+
+    [Fact]
+    public void LampsGoOnTheirSurfacesWhereTheirPreviewIsFreeTurnedByRotateAndCounted()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Quest(QuestObjectiveType.WallSingleLampInstallation, QuestObjectiveType.CeilingTripleLampInstallation, QuestObjectiveType.FloorSingleLampInstallation);
+        Rig.Solid<Wall>("Wall", new Vector3(0, 1.5f, 1.6f), Rig.ToolTarget, new Vector3(6, 3, 0.2f));
+        Rig.Solid<Ceiling>("Ceiling", new Vector3(0, 3, 1), Rig.ToolTarget, new Vector3(6, 0.2f, 6));
+        Rig.Solid<Floor>("Tiles", new Vector3(0, 0.05f, 1.7f), Rig.ToolTarget, new Vector3(2, 0.1f, 2));
+        Rig.Solid<BoxCollider>("Pipe", new Vector3(-0.6f, 1.5f, 1.45f), 0, Vector3.one * 0.1f);
+
+        Lamp<WallSingleLampItem>("WallLamp", Vector3.zero);
+        UseAt(new Vector3(-0.5f, 1.5f, 1.5f));
+        Assert.Null(Placed("WallLamp"));
+        UseAt(new Vector3(0.5f, 1.5f, 1.5f));
+        Near(new Vector3(0.5f, 1.5f, 1.49f), Placed("WallLamp").transform.position);
+        Near(Vector3.forward, Placed("WallLamp").transform.right);
+
+        Lamp<CeilingLamp3BulbsItem>("CeilingLamp", new Vector3(0, -0.1f, 0));
+        Rig.Aim(new Vector3(0, 2.9f, 1));
+        Press("Rotate");
+        Assert.Empty(Placed("CeilingLampPreview").GetComponentsInChildren<BulbSingleSpot>());
+        Press();
+        Near(new Vector3(0, 2.8f, 1), Placed("CeilingLamp").transform.position);
+        Assert.Equal(45, Placed("CeilingLamp").transform.eulerAngles.y, 2);
+
+        Lamp<FloorSingleLampItem>("FloorLamp", new Vector3(0, 0.1f, 0));
+        Rig.Aim(new Vector3(0, 0.1f, 1.2f));
+        Press("Rotate");
+        Press("Rotate");
+        Press();
+        Near(new Vector3(0, 0.2f, 1.2f), Placed("FloorLamp").transform.position);
+        Assert.Equal(90, Placed("FloorLamp").transform.eulerAngles.y, 2);
+        Assert.All(QuestManager.currentQuest.objectives, o => Assert.Equal(1, o.currentAmount));
+    }
+
+    [Fact]
+    public void LampsTakeTheTutorialAndQuestMarkersAndShowNoPreviewDuringTheTutorial()
+    {
+        Rig.Build();
+        Tutorials("WrongPlacement", "HoleSaw_1");
+        Rig.Solid<Wall>("Wall", new Vector3(0, 1.5f, 1.6f), Rig.ToolTarget, new Vector3(6, 3, 0.2f));
+        Rig.Solid<Ceiling>("Ceiling", new Vector3(0, 3, 1), Rig.ToolTarget, new Vector3(6, 0.2f, 6));
+        Rig.Solid<Floor>("Tiles", new Vector3(0, 0.05f, 1.7f), Rig.ToolTarget, new Vector3(2, 0.1f, 2));
+        var marker = Rig.Solid<WallSingleLampTutorialPreview>("TutorialMarker", new Vector3(0.5f, 1.5f, 1.45f), Rig.ToolTarget, new Vector3(0.3f, 0.3f, 0.1f));
+        Guide(("wallSingleLampTutorialPreview", marker.gameObject));
+
+        Lamp<CeilingLamp3BulbsItem>("CeilingLamp", Vector3.zero);
+        Rig.Aim(new Vector3(0, 2.9f, 1));
+        Lamp<FloorSingleLampItem>("FloorLamp", Vector3.zero);
+        Rig.Aim(new Vector3(0, 0.1f, 1.2f));
+        Assert.Null(Placed("CeilingLampPreview") ?? Placed("FloorLampPreview"));
+        Lamp<WallSingleLampItem>("WallLamp", Vector3.zero);
+        UseAt(new Vector3(-0.5f, 1.5f, 1.5f));
+        Assert.Null(Placed("WallLamp"));
+        UseAt(marker.transform.position);
+        Assert.Equal(marker.transform.position, Placed("WallLamp").transform.position);
+        Assert.False(marker.gameObject.activeSelf);
+        Assert.Equal("HoleSaw_1", Tip);
+
+        TutorialManager.gameplayTutorialPassed = true;
+        var quest = Quest(QuestObjectiveType.WallSingleLampInstallation, QuestObjectiveType.CeilingTripleLampInstallation);
+        (quest.usePredefinedLamps, quest.usePredefinedFuseBox) = (true, true);
+        var wallMarker = Rig.Solid<WallSingleLampQuestPreview>("WallMarker", new Vector3(-0.5f, 1.5f, 1.45f), Rig.ToolTarget, new Vector3(0.3f, 0.3f, 0.1f));
+        var ceilingMarker = Rig.Solid<Ceiling3BulbLampQuestPreview>("CeilingMarker", new Vector3(0.5f, 2.85f, 1), Rig.ToolTarget, new Vector3(0.3f, 0.1f, 0.3f));
+        Lamp<WallSingleLampItem>("QuestWallLamp", Vector3.zero);
+        UseAt(new Vector3(0.5f, 1.2f, 1.5f));
+        Assert.Equal("WrongPlacement", Tip);
+        UseAt(wallMarker.transform.position);
+        Assert.Equal(wallMarker.transform.position, Placed("QuestWallLamp").transform.position);
+        Assert.False(wallMarker.gameObject.activeSelf);
+        Lamp<CeilingLamp3BulbsItem>("QuestCeilingLamp", Vector3.zero);
+        UseAt(new Vector3(-0.5f, 2.9f, 1));
+        Assert.Null(Placed("QuestCeilingLamp"));
+        UseAt(ceilingMarker.transform.position);
+        Assert.Equal(ceilingMarker.transform.position, Placed("QuestCeilingLamp").transform.position);
+        Assert.All(quest.objectives, o => Assert.Equal(1, o.currentAmount));
+    }
+
+    /// <summary>Holds a lamp item placing the prefab (its preview the prefab itself, stripped of its bulb spot).</summary>
+    private static LampItem Lamp<T>(string name, Vector3 offset) where T : LampItem
+    {
+        var lamp = Prefab(name);
+        Part<BulbSingleSpot>(lamp.transform);
+        var preview = Prefab(name + "Preview");
+        Part<BulbSingleSpot>(preview.transform);
+        return Rig.Hold<T>("Item_" + name, ("lampPrefab", lamp), ("lampPreviewPrefab", preview), ("insideCollidersCount", 2), ("localOffset", offset),
+            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 45f), ("rotatingActionReference", Rig.Reference("Rotate")));
+    }
 }

@@ -59,6 +59,55 @@ public static class Electric
         return fuse;
     }
 
+    /// <summary>A lamp (Lamp or StaticLamp) with its sockets, each with a bulb, its light off, screwed in or not.</summary>
+    public static T Lamp<T>(Vector3 position, int sockets, bool bulbs, Item bulb = null, params (string, object)[] fields) where T : Component
+    {
+        var lamp = Scenery.Make<T>(typeof(T).Name, null, fields);
+        lamp.transform.position = position;
+        EngineHost.Set(lamp, "bulbSlots", Enumerable.Range(0, sockets).Select(i =>
+        {
+            var spot = At<BulbSingleSpot>(lamp, new Vector3(0.2f * i, 0, 0), Rig.ToolTarget, ("BulbInserted", bulbs));
+            spot.bulb = Part<Bulb>(spot, "Bulb", ("bulbItem", bulb), ("unscrewedPosition", Vector3.down * 0.05f));
+            var light = Part<Light>(spot.bulb, "Light");
+            EngineHost.Set(spot.bulb, "light", light);
+            EngineHost.Get<MeshRenderer>(spot.bulb, "bulbShade").sharedMaterial = EngineHost.CreateMaterial("Glass");
+            light.gameObject.SetActive(false);
+            spot.bulb.gameObject.SetActive(bulbs);
+            return spot;
+        }).ToList());
+        return lamp;
+    }
+
+    public static bool[] Bulbs(Component lamp) => lamp.GetComponentsInChildren<BulbSingleSpot>(true).Select(s => s.bulb.IsOn).ToArray();
+
+    /// <summary>A pattress box 0.5 m left on the wall, fed by a cable from the fuse, with the devices cabled to it (as the cable item leaves them).</summary>
+    public static PattresCablesController Pattress(Fuse fuse, params Device[] devices)
+    {
+        var box = Scenery.Make<PattresCablesController>("PattressBox");
+        box.transform.position = new Vector3(0.5f, 1.2f, 1.45f);
+        foreach (var spot in new[] { "switchSpot", "doubleSwitchSpot" }) EngineHost.Set(box, spot, Part<HouseBuilder.Assembling.AssemblingSpot>(box, spot));
+        EngineHost.Set(box, "socketSpot", Part<ItemDependantAssemblingSpot>(box));
+        EngineHost.RunFrames(1);
+        box.FuseBoxCable = Part<WireMasterCable>(box, "Cable", ("sourceFuse", fuse));
+        foreach (var device in devices) box.AddNewDevice(device);
+        return box;
+    }
+
+    /// <summary>A switch assembled correctly on the box's current spot, with its key (a SwitchController) at the offset.</summary>
+    public static T Switch<T>(PattresCablesController box, float x, params (string, object)[] fields) where T : SwitchController
+    {
+        var assembled = Part<HouseBuilder.Assembling.Assemblable>(box.CurrentSpot, "Switch");
+        (box.CurrentSpot.LinkedAssemblable, assembled.CorrectlyAssembled) = (assembled, true);
+        return At<T>(assembled, new Vector3(x, 0, -0.05f), Rig.GeneralInteractable, fields);
+    }
+
+    /// <summary>Aims at the object and presses F (general interaction).</summary>
+    public static void Flip(Component target)
+    {
+        Rig.Aim(target);
+        Press("InteractGeneral");
+    }
+
     public static bool Lit(Diode diode) => diode.GetComponent<MeshRenderer>().sharedMaterial?.name == "On";
 
     /// <summary>Makes a quest with these objectives (each needing 9) the current one.</summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -72,6 +73,69 @@ public class CircuitTests : GameTest
         Assert.Equal(new[] { false, false }, Bulbs(lamp));
         Flip(key);
         Assert.Equal(new[] { true, true }, Bulbs(lamp));
+    }
+
+    [Fact]
+    public void ADoubleSwitchTurnsOneDeviceEachAndALampLightsOnlyWhenItsFittingWorks()
+    {
+        Rig.Build();
+        Fuse fuse = Fed();
+        SpotStateData icon = Icon();
+        var left = Lamp<Lamp>(new Vector3(0, 2.8f, 1), 1, true, null, ("spotStateData", icon));
+        var fitting = Part<HouseBuilder.Assembling.AssemblingSpot>(left);
+        EngineHost.Set(left, "requiredAssembledDevice", fitting);
+        var right = Lamp<Lamp>(new Vector3(1, 2.8f, 1), 1, true);
+        var box = Pattress(fuse, left, right);
+        var a = Switch<HouseBuilder.Electricity.DoubleSwitchController>(box, -0.04f, ("deviceIndex", 0));
+        var b = At<HouseBuilder.Electricity.DoubleSwitchController>(a.transform.parent, new Vector3(0.04f, 0, -0.05f), Rig.GeneralInteractable, ("deviceIndex", 1));
+        Flip(fuse);
+        Flip(b);
+        Assert.Equal(new[] { false, true }, Bulbs(left).Concat(Bulbs(right)));
+        Flip(a);
+        Assert.True(left.turnedOn);
+        Assert.Equal(new[] { false }, Bulbs(left));
+        Assert.Equal("NotConnected", Shown(icon));
+        fitting.SendAssemblingSpotMessage();
+        Assert.Equal("NotWorking", Shown(icon));
+
+        fitting.LinkedAssemblable = Part<HouseBuilder.Assembling.Assemblable>(fitting);
+        fitting.LinkedAssemblable.CorrectlyAssembled = true;
+        fitting.SendAssemblingSpotMessage();
+        Assert.Equal("Working", Shown(icon));
+        Flip(a);
+        Flip(a);
+        Assert.Equal(new[] { true }, Bulbs(left));
+        box.CurrentSpot.LinkedAssemblable.CorrectlyAssembled = false;
+        Flip(b);
+        Assert.Equal(new[] { true }, Bulbs(right));
+    }
+
+    [Fact]
+    public void TheHousesOwnLampFollowsItsFuseAndSwitchAndBlowsTheFuseWhileAWireIsBroken()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Tutorials("FuseBlowTutorial");
+        DependencyManager.moneyManager.AddMoney(100);
+        Fuse fuse = Fed();
+        var wire = Part<BrokenWire>(fuse);
+        var lamp = Lamp<StaticLamp>(new Vector3(0, 2.8f, 1), 1, true, null, ("linkedFuse", fuse), ("brokenWires", new List<BrokenWire> { wire }));
+        var key = At<StaticSwitchController>(fuse.transform.parent, new Vector3(-0.6f, 0, 0), Rig.GeneralInteractable, ("deviceToToggle", lamp));
+        Flip(key);
+        Assert.Equal(new[] { false }, Bulbs(lamp));
+        Flip(fuse);
+        Assert.Equal(new[] { true }, Bulbs(lamp));
+        EngineHost.RunSeconds(11);
+        Assert.False(fuse.IsOn || Lit(fuse.diode) || Bulbs(lamp)[0]);
+        Assert.Equal(90, DependencyManager.moneyManager.Money);
+        Assert.Equal("FuseBlowTutorial", Tip);
+
+        wire.SetFixedState();
+        Flip(fuse);
+        Assert.Equal(new[] { true }, Bulbs(lamp));
+        Flip(key);
+        Assert.Equal(new[] { false }, Bulbs(lamp));
+        Assert.Equal(90, DependencyManager.moneyManager.Money);
     }
 
     /// <summary>The fuse of a fuse box on the wall, inserted.</summary>

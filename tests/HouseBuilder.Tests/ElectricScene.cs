@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -100,6 +102,19 @@ public static class Electric
         (box.CurrentSpot.LinkedAssemblable, assembled.CorrectlyAssembled) = (assembled, true);
         return At<T>(assembled, new Vector3(x, 0, -0.05f), Rig.GeneralInteractable, fields);
     }
+
+    /// <summary>A state icon with a sprite named after each connector state.</summary>
+    public static SpotStateData Icon()
+    {
+        var icon = Scenery.Make<SpotStateData>("StateIcon", null, ("statusSpriteRenderer", new GameObject("Sprite").AddComponent<SpriteRenderer>()));
+        Type entry = typeof(SpotStateData).GetNestedType("StateData", BindingFlags.NonPublic);
+        var entries = Array.CreateInstance(entry, 3);
+        foreach (ConnectorState state in Enum.GetValues<ConnectorState>()) entries.SetValue(Activator.CreateInstance(entry, new Sprite { name = state.ToString() }, state), (int)state);
+        EngineHost.Set(icon, "stateDatas", entries);
+        return icon;
+    }
+
+    public static string Shown(SpotStateData icon) => EngineHost.Get<SpriteRenderer>(icon, "statusSpriteRenderer").sprite.name;
 
     /// <summary>Aims at the object and presses F (general interaction).</summary>
     public static void Flip(Component target)

@@ -138,6 +138,106 @@ public class CircuitTests : GameTest
         Assert.Equal(90, DependencyManager.moneyManager.Money);
     }
 
+    [Fact]
+    public void BulbsAreScrewedInAndOutByHoldingButNotOutWhileLit()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Tutorials("BulbUnscrewing_1");
+        Quest(QuestObjectiveType.BulbInstallation);
+        Item bulb = Rig.Item<BulbItem>("Item_Bulb", ("draggingUsage", true), ("useInterval", 0.1f));
+        Fuse fuse = Fed();
+        var lamp = Lamp<StaticLamp>(new Vector3(0.6f, 1.4f, 1), 1, false, bulb, ("linkedFuse", fuse));
+        lamp.turnedOn = true;
+        Rig.Hold(bulb);
+        Rig.Aim(lamp.transform.position);
+        Assert.Equal("Hold LMB to screw in the bulb", Rig.PromptText("action"));
+        Hold(2.5f);
+        Assert.Null(Rig.Slots[0].CurrentItem);
+        Assert.Equal((1, 1), (DependencyManager.statsManager.GetBulbsScrewed(), Count(QuestObjectiveType.BulbInstallation)));
+        Flip(fuse);
+        Assert.Equal(new[] { true }, Bulbs(lamp));
+
+        Rig.Aim(lamp.transform.position);
+        Assert.Equal("Hold LMB to unscrew the bulb", Rig.PromptText("action"));
+        Hold(2.5f);
+        Assert.Equal("BulbUnscrewing_1", Tip);
+        Flip(fuse);
+        Rig.Aim(lamp.transform.position);
+        Hold(2.5f);
+        Assert.Same(bulb, Rig.Slots[0].CurrentItem);
+        Assert.False(lamp.GetComponentInChildren<BulbSingleSpot>().bulb.gameObject.activeSelf);
+        Assert.Equal(0, Count(QuestObjectiveType.BulbInstallation));
+    }
+
+    [Fact]
+    public void AnExtensionCordOnTheFloorPluggedIntoASocketFollowsItsFuseAndPowersWhatIsPluggedIntoIt()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Rig.Solid<Floor>("Tiles", new Vector3(0, 0.05f, 1.7f), Rig.ToolTarget, new Vector3(2, 0.1f, 2));
+        var prefab = Rig.Prefab<ExtensionCord>("Cord");
+        prefab.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        prefab.gameObject.layer = Rig.PlayerIgnore;
+        EngineHost.Set(prefab, "diode", Diode(prefab));
+        EngineHost.Set(prefab, "plug", Plug(prefab, prefab, 0.3f));
+        At<PlugPoint>(prefab, new Vector3(-0.1f, 0.05f, 0), Rig.Interactable);
+        At<ExtensionCordSwitch>(prefab, new Vector3(0.1f, 0.05f, 0), Rig.Interactable, ("extensionCord", prefab));
+        Rig.Hold<ExtensionCordItem>("Item_ExtensionCord", ("cordPrefab", prefab.gameObject), ("cordPreviewPrefab", prefab.gameObject), ("insideCollidersCount", 4), ("localOffset", Vector3.up * 0.05f),
+            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Rig.Reference("Rotate")));
+        Rig.Aim(new Vector3(0, 0.1f, 1.2f));
+        Press("Rotate");
+        Press();
+        var cord = Placed("Cord").GetComponent<ExtensionCord>();
+        Assert.Null(Rig.Slots[0].CurrentItem);
+        Near(new Vector3(0, 0.15f, 1.2f), cord.transform.position);
+        Near(Vector3.back, cord.transform.right);
+
+        Fuse fuse = Fed();
+        var wallSocket = At<PlugPoint>(Pattress(fuse), new Vector3(0, 0, -0.05f), Rig.Interactable);
+        Carry(cord.GetComponentInChildren<Plug>(), wallSocket);
+        Assert.True(cord.connected);
+        Flip(fuse);
+        Assert.True(cord.powered);
+        Rig.Aim(cord.GetComponentInChildren<ExtensionCordSwitch>());
+        Press("Interact");
+        EngineHost.RunSeconds(1.3f);
+        Assert.True(cord.turnedOn && Lit(EngineHost.Get<Diode>(cord, "diode")));
+
+        var lamp = Lamp<Lamp>(new Vector3(-0.6f, 0.3f, 1.2f), 1, true);
+        var own = At<DeviceSwitch>(lamp, new Vector3(-0.1f, 0, 0), Rig.Interactable, ("controlledDevice", lamp), ("plug", Plug(lamp, lamp, 0.1f)));
+        Carry(lamp.GetComponentInChildren<Plug>(), cord.GetComponentInChildren<PlugPoint>());
+        Rig.Aim(own);
+        Press("Interact");
+        Assert.Equal(new[] { true }, Bulbs(lamp));
+        Rig.Aim(cord.GetComponentInChildren<ExtensionCordSwitch>());
+        Press("Interact");
+        EngineHost.RunSeconds(1.3f);
+        Assert.False(cord.turnedOn || Lit(EngineHost.Get<Diode>(cord, "diode")) || Bulbs(lamp)[0]);
+    }
+
+    /// <summary>A plug of the device, 10 cm along x.</summary>
+    private static Plug Plug(Component parent, Device device, float x) =>
+        At<Plug>(parent, new Vector3(x, 0.05f, 0), Rig.Interactable, ("dropAction", Rig.Reference("Drop")), ("controlledDevice", device));
+
+    /// <summary>Takes the plug with E and plugs it into the socket with E.</summary>
+    private static void Carry(Plug plug, PlugPoint socket)
+    {
+        Rig.Aim(plug);
+        Press("Interact");
+        Rig.Aim(socket);
+        Press("Interact");
+    }
+
+    /// <summary>Holds Use for the seconds, then lets the bulb's turn finish.</summary>
+    private static void Hold(float seconds)
+    {
+        EngineHost.HoldAction("Use");
+        EngineHost.RunSeconds(seconds);
+        EngineHost.ReleaseAction("Use");
+        EngineHost.RunSeconds(1.5f);
+    }
+
     /// <summary>The fuse of a fuse box on the wall, inserted.</summary>
     private static Fuse Fed()
     {

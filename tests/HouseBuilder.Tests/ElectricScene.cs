@@ -56,9 +56,15 @@ public static class Electric
     public static Fuse Fuse(Component parent, Vector3 local)
     {
         var fuse = At<Fuse>(parent, local, Rig.GeneralInteractable, ("useRotation", true), ("endRotation", new Vector3(0, 0, 180)), ("animationTime", 0.1f));
-        fuse.diode = Part<Diode>(fuse, "Diode", ("onMaterial", EngineHost.CreateMaterial("On")), ("offMaterial", EngineHost.CreateMaterial("Off")));
-        EngineHost.Set(fuse.diode, "diodeRenderer", fuse.diode.gameObject.AddComponent<MeshRenderer>());
+        fuse.diode = Diode(fuse);
         return fuse;
+    }
+
+    public static Diode Diode(Component parent)
+    {
+        var diode = Part<Diode>(parent, "Diode", ("onMaterial", EngineHost.CreateMaterial("On")), ("offMaterial", EngineHost.CreateMaterial("Off")));
+        EngineHost.Set(diode, "diodeRenderer", diode.gameObject.AddComponent<MeshRenderer>());
+        return diode;
     }
 
     /// <summary>A lamp (Lamp or StaticLamp) with its sockets, each with a bulb, its light off, screwed in or not.</summary>

@@ -45,14 +45,15 @@ public class Inverter : Device
         {
             return linkedFuse;
         }
-        // Assigning a fuse subscribes to its power changes; assigning null unsubscribes the
-        // previous fuse and clears it.
+        // Assigning a fuse subscribes to its power changes and takes its current state; assigning
+        // null unsubscribes the previous fuse and clears it.
         set
         {
             if (value)
             {
                 linkedFuse = value;
                 linkedFuse.PowerStateChanged += SetInverterPowerStatus;
+                SetInverterPowerStatus(linkedFuse.IsOn);
             }
             else
             {

@@ -216,6 +216,52 @@ public class CircuitTests : GameTest
         Assert.False(cord.turnedOn || Lit(EngineHost.Get<Diode>(cord, "diode")) || Bulbs(lamp)[0]);
     }
 
+    [Fact]
+    public void TheCabledInverterOpensItsFittingAndItsSwitchTurnsItOnOnceConnectedAndPowered()
+    {
+        Rig.Build();
+        Quest(QuestObjectiveType.SolarInverterCorrectConnection, QuestObjectiveType.EnergyStorageCorrectConnection);
+        Fuse fuse = Fed();
+        Flip(fuse);
+        var inverter = Scenery.Make<Inverter>("Inverter");
+        inverter.transform.position = new Vector3(0.6f, 1.5f, 1.45f);
+        var fitting = Part<HouseBuilder.Assembling.AssemblingSpot>(inverter);
+        (fitting.LinkedAssemblable = Part<HouseBuilder.Assembling.Assemblable>(fitting)).CorrectlyAssembled = true;
+        var diode = Diode(inverter);
+        EngineHost.Set(inverter, "inverterCablesAssembling", fitting);
+        EngineHost.Set(inverter, "diode", diode);
+        var toFuse = Part<InverterFuseboxSpot>(inverter);
+        var storage = Scenery.Make<EnergyStorage>("Storage");
+        var solar = new[] { Part<SolarCableSpot>(inverter, "Solar1"), Part<SolarCableSpot>(inverter, "Solar2") };
+        var key = At<InverterSwitch>(inverter, new Vector3(0, 0, -0.05f), Rig.GeneralInteractable, ("inverter", inverter));
+        EngineHost.RunFrames(1);
+        foreach (var spot in solar)
+        {
+            var cable = Part<SolarMasterCable>(storage, "Cable", ("startingSpot", spot), ("endingSpot", Part<SolarCableSpot>(storage)));
+            spot.SolarConnector = Rig.Prefab<SolarConnector>("Connector", ("masterCable", cable));
+            inverter.CheckIfAssemblingPossible();
+        }
+        Assert.False(fitting.gameObject.activeSelf);
+        toFuse.attachedConnector = Rig.Prefab<WireConnector>("Connector");
+        inverter.LinkedFuse = fuse;
+        inverter.CheckIfAssemblingPossible();
+        Assert.True(fitting.gameObject.activeSelf);
+        Assert.False(EngineHost.Get<GameObject>(inverter, "staticPartsToDisable").activeSelf);
+
+        Flip(key);
+        EngineHost.RunSeconds(0.5f);
+        Assert.False(Lit(diode));
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(inverter.turnedOn && Lit(diode));
+        EngineHost.RunSeconds(0.6f);
+        Flip(key);
+        EngineHost.RunSeconds(1.6f);
+        Flip(key);
+        EngineHost.RunSeconds(1.6f);
+        Assert.True(Lit(diode));
+        Assert.All(QuestManager.currentQuest.objectives, o => Assert.Equal(1, o.currentAmount));
+    }
+
     /// <summary>A plug of the device, 10 cm along x.</summary>
     private static Plug Plug(Component parent, Device device, float x) =>
         At<Plug>(parent, new Vector3(x, 0.05f, 0), Rig.Interactable, ("dropAction", Rig.Reference("Drop")), ("controlledDevice", device));

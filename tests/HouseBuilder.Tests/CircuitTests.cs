@@ -262,6 +262,39 @@ public class CircuitTests : GameTest
         Assert.All(QuestManager.currentQuest.objectives, o => Assert.Equal(1, o.currentAmount));
     }
 
+    [Fact]
+    public void TouchingALivePhaseCableShakesTheViewAndFadesTheDamageScreenOnceAtATimeAndTheFlashlightToggles()
+    {
+        Rig.Build();
+        Fuse fuse = Fed();
+        Flip(fuse);
+        Scenery.Make<HouseBuilder.Assembling.AssemblingController>("FittingView");
+        var damage = Scenery.Make<DamageManager>("DamageManager", null, ("playerCameraShake", Rig.Player.AddComponent<CameraShake>()));
+        var screen = EngineHost.Get<CanvasGroup>(damage, "damageCanvasOpacity");
+        screen.alpha = 0;
+        var spot = Part<HouseBuilder.Assembling.AssemblingSpot>(Scenery.Make<SimpleFuseShockSource>("Socket", null, ("poweringFuse", fuse)));
+        var phase = Part<CablePlug>(spot, "Phase", ("phaseCable", true), ("linkedAssemblingSpot", spot));
+        var light = Part<Flashlight>(Rig.VirtualCamera, null, ("reference", Rig.Reference("Flashlight"))).gameObject.AddComponent<Light>();
+        EngineHost.RunFrames(1);
+        phase.Interact();
+        EngineHost.RunSeconds(0.5f);
+        Assert.NotEqual(Vector3.zero, Rig.VirtualCamera.transform.localPosition);
+        EngineHost.RunSeconds(2.5f);
+        Assert.Equal(1, screen.alpha);
+        EngineHost.RunSeconds(8);
+        phase.Interact();
+        EngineHost.RunSeconds(1);
+        Assert.Equal(0, screen.alpha);
+        EngineHost.RunSeconds(4);
+        phase.Interact();
+        EngineHost.RunSeconds(1);
+        Assert.True(screen.alpha > 0);
+
+        Assert.False(light.enabled);
+        Press("Flashlight");
+        Assert.True(light.enabled);
+    }
+
     /// <summary>A plug of the device, 10 cm along x.</summary>
     private static Plug Plug(Component parent, Device device, float x) =>
         At<Plug>(parent, new Vector3(x, 0.05f, 0), Rig.Interactable, ("dropAction", Rig.Reference("Drop")), ("controlledDevice", device));

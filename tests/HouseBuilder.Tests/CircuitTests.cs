@@ -230,14 +230,14 @@ public class CircuitTests : GameTest
         var diode = Diode(inverter);
         EngineHost.Set(inverter, "inverterCablesAssembling", fitting);
         EngineHost.Set(inverter, "diode", diode);
-        var toFuse = Part<InverterFuseboxSpot>(inverter);
+        var toFuse = At<InverterFuseboxSpot>(inverter, Vector3.left, Rig.ToolTarget);
         var storage = Scenery.Make<EnergyStorage>("Storage");
-        var solar = new[] { Part<SolarCableSpot>(inverter, "Solar1"), Part<SolarCableSpot>(inverter, "Solar2") };
+        var solar = new[] { At<SolarCableSpot>(inverter, Vector3.left, Rig.ToolTarget), At<SolarCableSpot>(inverter, Vector3.left, Rig.ToolTarget) };
         var key = At<InverterSwitch>(inverter, new Vector3(0, 0, -0.05f), Rig.GeneralInteractable, ("inverter", inverter));
         EngineHost.RunFrames(1);
         foreach (var spot in solar)
         {
-            var cable = Part<SolarMasterCable>(storage, "Cable", ("startingSpot", spot), ("endingSpot", Part<SolarCableSpot>(storage)));
+            var cable = Part<SolarMasterCable>(storage, "Cable", ("startingSpot", spot), ("endingSpot", At<SolarCableSpot>(storage, Vector3.left, Rig.ToolTarget)));
             spot.SolarConnector = Rig.Prefab<SolarConnector>("Connector", ("masterCable", cable));
             inverter.CheckIfAssemblingPossible();
         }

@@ -12,7 +12,7 @@ public class PlacingTests : GameTest
         Quest(QuestObjectiveType.ElectricBoxInstallation);
         var digging = Digging();
         var box = Prefab("ElectricBox");
-        Part<UndergroundCableSpot>(box.transform);
+        At<UndergroundCableSpot>(box.transform, Vector3.zero, Rig.ToolTarget);
         Rig.Hold<ElectricBoxItem>("Item_ElectricBox", ("electricBoxPrefab", box), ("electricBoxPreviewPrefab", Prefab("BoxPreview", 0.3f, Rig.PlayerIgnore)),
             ("insideCollidersCount", 2));
         Rig.Solid<OuterWallAction>("OuterWall", new Vector3(0, 1.5f, 1.6f), Rig.ToolTarget, new Vector3(6, 3, 0.2f));
@@ -169,6 +169,70 @@ public class PlacingTests : GameTest
         UseAt(ceilingMarker.transform.position);
         Assert.Equal(ceilingMarker.transform.position, Placed("QuestCeilingLamp").transform.position);
         Assert.All(quest.objectives, o => Assert.Equal(1, o.currentAmount));
+    }
+
+    [Fact]
+    public void AWorkLightGoesOnTheFloorTurnedByRotate()
+    {
+        Rig.Build();
+        Rig.Solid<Floor>("Tiles", new Vector3(0, 0.05f, 1.7f), Rig.ToolTarget, new Vector3(2, 0.1f, 2));
+        var light = Prefab("WorkLight", 0.3f, Rig.PlayerIgnore);
+        Rig.Hold<WorkLight>("Item_WorkLight", ("lightPrefab", light), ("lightPreviewPrefab", light), ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f),
+            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Rig.Reference("Rotate")));
+        Rig.Aim(new Vector3(0, 0.1f, 1.2f));
+        Press("Rotate");
+        Press();
+        Near(new Vector3(0, 0.2f, 1.2f), Placed("WorkLight").transform.position);
+        Assert.Equal(90, Placed("WorkLight").transform.eulerAngles.y, 2);
+        Assert.Null(Rig.Slots[0].CurrentItem);
+    }
+
+    [Fact]
+    public void TheInverterGoesOnAWallAndTheStorageOnItsQuestMarkerEachCounted()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        Tutorials("WrongPlacement");
+        var quest = Quest(QuestObjectiveType.SolarInverterPlacing, QuestObjectiveType.EnergyStoragePlacing);
+        Rig.Solid<Wall>("Wall", new Vector3(0, 1.5f, 1.6f), Rig.ToolTarget, new Vector3(6, 3, 0.2f));
+        var prefab = Rig.Prefab<Inverter>("Inverter");
+        EngineHost.Set(prefab, "inverterCablesAssembling", Part<HouseBuilder.Assembling.AssemblingSpot>(prefab));
+        Rig.Hold<InverterItem>("Item_Inverter", ("inverterPrefab", prefab), ("inverterPreviewPrefab", Prefab("InverterPreview", 0.3f, Rig.PlayerIgnore)),
+            ("insideCollidersCount", 2));
+        UseAt(new Vector3(0.5f, 1.5f, 1.5f));
+        var inverter = Placed("Inverter").transform;
+        Near(new Vector3(0.5f, 1.5f, 1.49f), inverter.position);
+        Near(Vector3.back, inverter.forward);
+        Near(Vector3.down, inverter.up);
+
+        quest.usePredefinedSolarElements = true;
+        var marker = Rig.Solid<EnergyStorageQuestPreview>("StorageMarker", new Vector3(-0.5f, 1.5f, 1.45f), Rig.ToolTarget, new Vector3(0.3f, 0.3f, 0.1f));
+        Rig.Hold<EnergyStorageItem>("Item_EnergyStorage", ("energyStoragePrefab", Rig.Prefab<EnergyStorage>("Storage")));
+        UseAt(new Vector3(0.5f, 1.2f, 1.5f));
+        Assert.Equal("WrongPlacement", Tip);
+        UseAt(marker.transform.position);
+        Assert.Equal(marker.transform.position, Placed("Storage").transform.position);
+        Assert.False(marker.gameObject.activeSelf);
+        Assert.All(quest.objectives, o => Assert.Equal(1, o.currentAmount));
+    }
+
+    [Fact]
+    public void AHeldOutletDoesNothingOnUseAndIsFittedAtTheSpotThatNeedsIt()
+    {
+        Rig.Build();
+        Item outlet = Rig.Item<OutletItem>("Item_Outlet");
+        var data = ScriptableObject.CreateInstance<HouseBuilder.Assembling.AssemblingData>();
+        data.assemblingObject = Rig.Prefab<HouseBuilder.Assembling.Assemblable>("Outlet");
+        var spot = Rig.Solid<HouseBuilder.Assembling.AssemblingSpot>("SocketSpot", new Vector3(0, 1.5f, 1.5f), Rig.Interactable, Vector3.one * 0.2f);
+        (spot.simpleAssemble, spot.assemblingItem, spot.data) = (true, outlet, data);
+        EngineHost.Set(spot, "assemblingCollider", spot.GetComponent<Collider>());
+        Rig.Solid<Wall>("Wall", new Vector3(0, 1.5f, 1.7f), Rig.ToolTarget, new Vector3(6, 3, 0.2f));
+        Rig.Hold(outlet);
+        UseAt(spot.transform.position);
+        Assert.Same(outlet, Rig.Slots[0].CurrentItem);
+        Press("Interact");
+        Assert.Null(Rig.Slots[0].CurrentItem);
+        Assert.Same(spot, spot.GetComponentInChildren<HouseBuilder.Assembling.Assemblable>().AssembledOn);
     }
 
     /// <summary>Holds a lamp item placing the prefab (its preview the prefab itself, stripped of its bulb spot).</summary>

@@ -75,6 +75,9 @@ public class CableItem : UtilityItem
             // The hit transform is the parent for the new point, so a channel click extends the
             // cable along the wall.
             CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.AddPointToLastCable(hit, hit.transform, out _);
+            // A cable used up here ends at this point, its last connector free to continue.
+            if (InventoryController.Instance.SpawnedItem == null)
+                CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.EndCable();
         }
         else if (toolAction is WireConnector wireConnector)
         {
@@ -99,12 +102,12 @@ public class CableItem : UtilityItem
     {
         if (cableSpot is PattresCableSpot pattresCableSpot)
         {
-            AttachCableToSpot(cableSpot, hit);
+            if (!AttachCableToSpot(cableSpot, hit)) return;
             pattresCableSpot.pattresCablesController.FuseBoxCable = CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.currentMasterCable;
         }
         else if (cableSpot.GetComponentInParent<Inverter>())
         {
-            AttachCableToSpot(cableSpot, hit);
+            if (!AttachCableToSpot(cableSpot, hit)) return;
             Inverter inverter = cableSpot.GetComponentInParent<Inverter>();
             inverter.LinkedFuse = CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.currentMasterCable.sourceFuse;
             // Linking the fuse may complete what the inverter needs, so its assembly check runs
@@ -125,7 +128,7 @@ public class CableItem : UtilityItem
     {
         if (cableSpot.GetComponentInParent<Inverter>())
         {
-            AttachCableToSpot(cableSpot, hit);
+            if (!AttachCableToSpot(cableSpot, hit)) return;
             Inverter inverter = cableSpot.GetComponentInParent<Inverter>();
             inverter.CheckIfAssemblingPossible();
         }
@@ -140,6 +143,7 @@ public class CableItem : UtilityItem
         if (cableSpot is InverterOutSpot inverterOutSpot)
         {
             CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.AddPointToLastCable(hit, inverterOutSpot.cableAttachPosition, out _connector);
+            if (_connector == null) return;
             CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.currentMasterCable.endingSpot = inverterOutSpot;
             _connector.connectedCableSpot = inverterOutSpot;
             _connector.connectorCollider.enabled = false;
@@ -163,7 +167,7 @@ public class CableItem : UtilityItem
                 return;
             }
 
-            AttachCableToSpot(cableSpot, hit);
+            if (!AttachCableToSpot(cableSpot, hit)) return;
             // The cast holds because a Device origin implies the cable started at a
             // DeviceCableSpot.
             DeviceCableSpot deviceCableSpot = (DeviceCableSpot)CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.currentMasterCable.startingSpot;
@@ -187,7 +191,7 @@ public class CableItem : UtilityItem
     {
         if (cableSpot is DeviceCableSpot deviceCableSpot)
         {
-            AttachCableToSpot(cableSpot, hit);
+            if (!AttachCableToSpot(cableSpot, hit)) return;
             PattresCableSpot pattresCableSpot = (PattresCableSpot)CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.currentMasterCable.startingSpot;
             deviceCableSpot.deviceCablesController.connectedPattresBox = pattresCableSpot.pattresCablesController;
             deviceCableSpot.deviceCablesController.optionalDeviceAssemblingSpot.gameObject.SetActive(true);
@@ -202,15 +206,18 @@ public class CableItem : UtilityItem
 
     /// <summary>
     /// Fixes the last cable point at the spot's attach position and links connector and spot both
-    /// ways; the connector collider is turned off so it can't be clicked again.
+    /// ways; the connector collider is turned off so it can't be clicked again. False when the last
+    /// span failed its check, which has already ended the cable.
     /// </summary>
-    private void AttachCableToSpot(CableSpot cableSpot, RaycastHit hit)
+    private bool AttachCableToSpot(CableSpot cableSpot, RaycastHit hit)
     {
         CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.AddPointToLastCable(hit, cableSpot.cableAttachPosition, out _connector);
+        if (_connector == null) return false;
         CablesController<WireMasterCable, WireConnectibleCable, WireConnector>.Instance.currentMasterCable.endingSpot = cableSpot;
         _connector.connectedCableSpot = cableSpot;
         _connector.connectorCollider.enabled = false;
         cableSpot.attachedConnector = _connector;
+        return true;
     }
 
     public override void ShowPreview(IToolAction toolAction, RaycastHit hit)

@@ -260,7 +260,12 @@ public abstract class CablesController<TMasterCable, TConnectibleCable, TConnect
         DependencyManager.audioManager.PlaySound(Sound.CableLaying);
         var distance = Vector3.Distance(currentCableSegment.initialAttachment.target.position, point.point);
 
+        // Using up the held cable cancels its usage, which ends the cable: the segment just laid is
+        // kept out of that, and the caller ends the cable once it is done with it.
+        var laidSegment = currentCableSegment;
+        currentCableSegment = null;
         Singleton<InventoryController>.Instance.SubtractItemUsingValue(distance);
+        currentCableSegment = laidSegment;
         DependencyManager.statsManager.AddCableLength(distance);
     }
 }

@@ -71,10 +71,8 @@ public class SolarCablesController : CablesController<SolarMasterCable, SolarCon
         
         DecreaseCable(hit);
 
-        // With nothing spawned in hand, the current segment ends here and no follow-up segment is
-        // started.
-        if (Singleton<InventoryController>.Instance.SpawnedItem == null) return;
-
+        // The next segment is started even when the cable was used up, so that ending the cable
+        // drops it rather than the segment just laid.
         // A roof hit continues from the hit point, and a spot hit continues from the spot's start
         // position. Any other hit attaches the new segment to the hit transform.
         if (hit.collider.TryGetComponent(out Roof roof))

@@ -110,13 +110,8 @@ public class WireCablesController : CablesController<WireMasterCable, WireConnec
         // Length is charged only once the channel check has passed.
         DecreaseCable(point);
         
-        // With nothing left in the inventory the connector is placed but no further segment is
-        // started.
-        if (InventoryController.Instance.SpawnedItem == null)
-        {
-            return;
-        }
-        
+        // The next segment is started even when the cable was used up, so that ending the cable
+        // drops it rather than the segment just laid.
         CreateNewCable(connector.transform, point.transform, cablePrefab);
         
     }

@@ -58,6 +58,16 @@ public static class CableKit
 
     public static WireCablesController Wire() => Controller<WireCablesController, WireMasterCable, WireConnectibleCable, WireConnector>(typeof(WireCableRemovalPoint));
 
+    /// <summary>The player's cable remover: it looks at the probes and removes with the Cancel action, the key its prompt names.</summary>
+    public static CableRemover Remover()
+    {
+        var remover = Rig.Player.AddComponent<CableRemover>();
+        EngineHost.Set(remover, "removeAction", Rig.Reference("Cancel"));
+        EngineHost.Set(remover, "layerMask", (LayerMask)(1 << Probes));
+        EngineHost.Set(remover, "blockingLayerMask", (LayerMask)(1 << Rig.Blocking));
+        return remover;
+    }
+
     /// <summary>A small target on the tool layer (a spot, a connector point...).</summary>
     public static T Spot<T>(string name, Vector3 position, params (string field, object value)[] fields) where T : Component
     {
@@ -91,9 +101,32 @@ public static class CableKit
             ("socketSpot", Scenery.Make<ItemDependantAssemblingSpot>("Socket", null, ("spotsToConsider", new HouseBuilder.Assembling.AssemblingSpot[0]))),
             ("switchSpot", Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("Switch")), ("doubleSwitchSpot", Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("DoubleSwitch")));
         box.transform.position = spot + Vector3.forward;
-        var cableSpot = Spot<PattresCableSpot>("PattressSpot", spot);
-        cableSpot.transform.SetParent(box.transform, true);
-        return cableSpot;
+        return Under<PattresCableSpot>(box, "PattressSpot", spot);
+    }
+
+    /// <summary>A lamp with its cable controller, fitting spot and cable spot.</summary>
+    public static DeviceCableSpot Device(Vector3 spot)
+    {
+        var lamp = Scenery.Make<Lamp>("Lamp", null, ("bulbSlots", new List<BulbSingleSpot>()));
+        lamp.transform.position = spot + Vector3.forward;
+        var cables = Scenery.Make<DeviceCablesController>("LampCables", lamp.transform, ("device", lamp), ("optionalDeviceAssemblingSpot", Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("LampFitting")));
+        return Under<DeviceCableSpot>(cables, "LampSpot", spot);
+    }
+
+    /// <summary>An inverter with its cable fitting.</summary>
+    public static Inverter Inverter(Vector3 position)
+    {
+        var inverter = Scenery.Make<Inverter>("Inverter", null, ("inverterCablesAssembling", Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("InverterCables")));
+        inverter.transform.position = position;
+        return inverter;
+    }
+
+    /// <summary>A spot (Spot) put under the part it belongs to.</summary>
+    public static T Under<T>(Component part, string name, Vector3 position) where T : Component
+    {
+        T spot = Spot<T>(name, position);
+        spot.transform.SetParent(part.transform, true);
+        return spot;
     }
 
     /// <summary>A cable roll of the given length in hand; used up at zero.</summary>

@@ -138,11 +138,13 @@ public static class CableKit
         return (T)Rig.Hold(item, length);
     }
 
-    /// <summary>Aims at the target and performs the Use action for a frame.</summary>
-    public static void Use(Component target)
+    /// <summary>Aims at the target (or point) and performs the action (Use) for a frame.</summary>
+    public static void Use(Component target, string action = "Use") => Use(target.GetComponent<Collider>() is Collider c ? c.bounds.center : target.transform.position, action);
+
+    public static void Use(Vector3 point, string action = "Use")
     {
-        Rig.Aim(target);
-        EngineHost.PerformAction("Use");
+        Rig.Aim(point);
+        EngineHost.PerformAction(action);
         EngineHost.RunFrames(1);
     }
 
@@ -160,6 +162,33 @@ public static class CableKit
     }
 
     public static string State(SpotStateData display) => EngineHost.Get<SpriteRenderer>(display, "statusSpriteRenderer").sprite?.name;
+
+    /// <summary>The scene's tutorial manager and its views, with a one-page tip of each name.</summary>
+    public static void Tips(params string[] names)
+    {
+        var list = ScriptableObject.CreateInstance<TutorialList>();
+        list.elements = names.Select(n => (Tutorial)ScriptableObject.CreateInstance<TipTutorial>()).ToList();
+        foreach (TipTutorial tip in list.elements)
+        {
+            tip.tutorialName = names[list.elements.IndexOf(tip)];
+            tip.repeatable = true;
+            tip.tutorialPages = new() { new TipTutorialPage { pageTranslationKey = tip.tutorialName } };
+        }
+        var fullScreen = Scenery.Make<FullScreenTutorialView>("FullScreen");
+        EngineHost.Get<Canvas>(fullScreen, "canvas").enabled = false;
+        Scenery.Make<TutorialManager>("Tutorials", null, ("tutorialList", list), ("tipTutorialView", Scenery.Make<TipTutorialView>("Tip")), ("fullScreenTutorialView", fullScreen));
+    }
+
+    /// <summary>The current quest, with these objectives (five of each required).</summary>
+    public static Quest Quest(params QuestObjectiveType[] objectives)
+    {
+        var quest = ScriptableObject.CreateInstance<Quest>();
+        quest.objectives = objectives.Select(o => new QuestObjective { objectiveType = o, requiredAmount = 5 }).ToList();
+        quest.onObjectiveChanged = new(); quest.onOneStarCompleted = new(); quest.onTwoStarsCompleted = new(); quest.onQuestCompleted = new();
+        return QuestManager.currentQuest = quest;
+    }
+
+    public static QuestObjective Objective(QuestObjectiveType type) => QuestManager.currentQuest.objectives.First(o => o.objectiveType == type);
 
     /// <summary>Gives the sounds clips, so playing them can be heard on the sound source.</summary>
     public static AudioSource Sounds(params Sound[] sounds)

@@ -389,6 +389,7 @@ namespace UnityEngine
                     if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                     object v = f.GetValue(target);
                     Type ft = f.FieldType;
+                    if (ft.IsArray && ft.GetArrayRank() > 1) continue; // Unity does not serialize multidimensional arrays
                     if (v == null)
                     {
                         if (ft == typeof(string)) v = "";

@@ -25,6 +25,7 @@ public class SolarCableItem : UtilityItem
         else if (toolAction is Roof)
         {
             Singleton<CablesController<SolarMasterCable, SolarConnectibleCable, SolarConnector>>.Instance.AddPointToLastCable(hit, hit.transform, out _);
+            EndCableIfUsedUp();
         }
         else if (toolAction is ChannelElement)
         {
@@ -55,6 +56,16 @@ public class SolarCableItem : UtilityItem
             return;
 
         Singleton<CablesController<SolarMasterCable, SolarConnectibleCable, SolarConnector>>.Instance.AddPointToLastCable(hit, hit.transform, out _connector);
+        EndCableIfUsedUp();
+    }
+
+    /// <summary>
+    /// A cable used up on a route point ends there, its last connector free to continue.
+    /// </summary>
+    private void EndCableIfUsedUp()
+    {
+        if (Singleton<InventoryController>.Instance.SpawnedItem == null)
+            Singleton<CablesController<SolarMasterCable, SolarConnectibleCable, SolarConnector>>.Instance.EndCable();
     }
 
     /// <summary>

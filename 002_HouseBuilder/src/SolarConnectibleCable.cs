@@ -13,7 +13,8 @@ public class SolarConnectibleCable : ConnectibleCable<SolarConnector>
         {
             SolarMasterCable masterCable = (SolarMasterCable)connectorObject.masterCable;
 
-            if (masterCable.startingSpot != null) masterCable.startingSpot.takenByAnotherConnector = false;
+            // Through the setter, so a splitter counts its spot free again.
+            if (masterCable.startingSpot != null) masterCable.startingSpot.SolarConnector = null;
             if (masterCable.endingSpot != null) masterCable.endingSpot.takenByAnotherConnector = false;
 
             Destroy(connectorObject.masterCable.gameObject);

@@ -68,11 +68,15 @@ public static class CableKit
         return remover;
     }
 
-    /// <summary>A small target on the tool layer (a spot, a connector point...).</summary>
-    public static T Spot<T>(string name, Vector3 position, params (string field, object value)[] fields) where T : Component
+    /// <summary>A small target on the tool layer (a spot, a connector point...), under the part it belongs to when given.</summary>
+    public static T Spot<T>(string name, Vector3 position, params (string field, object value)[] fields) where T : Component => Under<T>(null, name, position, fields);
+
+    public static T Under<T>(Component part, string name, Vector3 position, params (string field, object value)[] fields) where T : Component
     {
-        T spot = Rig.Solid<T>(name, position, Rig.ToolTarget, Vector3.one * 0.1f);
-        foreach (var (field, value) in fields) EngineHost.Set(spot, field, value);
+        T spot = Scenery.Make<T>(name, part ? part.transform : null, fields);
+        spot.gameObject.layer = Rig.ToolTarget;
+        spot.transform.position = position;
+        spot.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
         return spot;
     }
 
@@ -119,14 +123,6 @@ public static class CableKit
         var inverter = Scenery.Make<Inverter>("Inverter", null, ("inverterCablesAssembling", Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("InverterCables")));
         inverter.transform.position = position;
         return inverter;
-    }
-
-    /// <summary>A spot (Spot) put under the part it belongs to.</summary>
-    public static T Under<T>(Component part, string name, Vector3 position) where T : Component
-    {
-        T spot = Spot<T>(name, position);
-        spot.transform.SetParent(part.transform, true);
-        return spot;
     }
 
     /// <summary>A cable roll of the given length in hand; used up at zero.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -94,5 +95,57 @@ public class SolarCableTests : GameTest
         Assert.Null(Rig.Inventory.SpawnedItem);
         Assert.Equal(SolarCableType.Plus, splitter.establishedType);
         Assert.True(entry.takenByAnotherConnector);
+    }
+}
+
+public class SolarPartTests : GameTest
+{
+    [Fact]
+    public void SplittersAndFramesGoWhereThePreviewIsFreeASplitterComesOffAndAFrameTakesOnePanel()
+    {
+        Rig.Build();
+        TutorialManager.gameplayTutorialPassed = true;
+        CableKit.Quest(QuestObjectiveType.SolarPanelInstallation);
+        var roof = Rig.Solid<Roof>("Roof", new Vector3(0, 2.4f, 1), Rig.ToolTarget, new Vector3(3, 0.2f, 1));
+        var splitterItem = Rig.Item<SolarCableSplitterItem>("Item_Splitter", ("splitterPreviewPrefab", Rig.Prefab<BoxCollider>("SplitterPreview").gameObject), ("insideCollidersCount", 2),
+            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Rig.Reference("Rotate")));
+        var splitter = Rig.Prefab<SolarCableSplitter>("Splitter", ("splitterItemReference", splitterItem));
+        splitter.gameObject.layer = Rig.Interactable;
+        splitter.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        EngineHost.Set(splitterItem.holdingItemPrefab, "splitterPrefab", splitter.gameObject);
+        Rig.Hold(splitterItem);
+        Rig.Aim(new Vector3(-0.5f, 2.3f, 1));
+        EngineHost.PerformAction("Rotate");
+        EngineHost.RunFrames(1);
+        CableKit.Use(new Vector3(-0.5f, 2.3f, 1));
+        var placed = Object.FindObjectOfType<SolarCableSplitter>();
+        Assert.Equal(90f, placed.transform.eulerAngles.y, 1);
+        Assert.Null(Rig.Slots[0].CurrentItem);
+
+        var framePreview = Rig.Prefab<BoxCollider>("FramePreview");
+        framePreview.gameObject.layer = 2;
+        var frame = Rig.Prefab<SolarPanelFrame>("Frame");
+        frame.gameObject.layer = Rig.ToolTarget;
+        frame.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        EngineHost.Get<GameObject>(frame, "solarPanelObject").SetActive(false);
+        Rig.Hold<SolarPanelFrameItem>("Item_Frame", ("solarPanelFramePrefab", frame), ("solarPanelFramePreviewPrefab", framePreview.gameObject), ("insideCollidersCount", 2),
+            ("rotatingActionReference", Rig.Reference("Rotate")));
+        CableKit.Use(new Vector3(-0.5f, 2.3f, 1));
+        Assert.Null(Object.FindObjectOfType<SolarPanelFrame>());
+        CableKit.Use(new Vector3(0.5f, 2.3f, 1));
+        SolarPanelFrame placedFrame = Object.FindObjectOfType<SolarPanelFrame>();
+        Assert.NotNull(placedFrame);
+
+        CableKit.Use(placed, "Interact");
+        Assert.False(placed);
+        Assert.Same(splitterItem, Rig.Slots[0].CurrentItem);
+        foreach (int left in new[] { 0, 1 })
+        {
+            Rig.Hold<SolarPanelItem>("Item_SolarPanel");
+            CableKit.Use(placedFrame);
+            Assert.Equal(left, Rig.Slots.Count(s => s.CurrentItem?.id == "Item_SolarPanel"));
+        }
+        Assert.True(EngineHost.Get<GameObject>(placedFrame, "solarPanelObject").activeSelf);
+        Assert.Equal(1, CableKit.Objective(QuestObjectiveType.SolarPanelInstallation).currentAmount);
     }
 }

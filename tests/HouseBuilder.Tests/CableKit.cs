@@ -95,16 +95,19 @@ public static class CableKit
         EngineHost.Set(diode, "diodeRenderer", diode.gameObject.AddComponent<MeshRenderer>());
         var fuse = Scenery.Make<Fuse>("Fuse", null, ("diode", diode), ("IsOnStartValue", !on));
         fuse.transform.position = spot + Vector3.forward;
+        fuse.gameObject.layer = Rig.GeneralInteractable;
         return Spot<FuseSpot>("FuseSpot", spot, ("linkedFuse", fuse));
     }
 
     /// <summary>A pattress box with its fittings (socket, switch and double switch spots), state display and cable spot.</summary>
     public static PattresCableSpot Pattress(Vector3 spot)
     {
+        var fittings = new Component[] { Scenery.Make<ItemDependantAssemblingSpot>("Socket", null, ("spotsToConsider", new HouseBuilder.Assembling.AssemblingSpot[0])),
+            Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("Switch"), Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("DoubleSwitch") };
         var box = Scenery.Make<PattresCablesController>("PattressBox", null, ("stateSpots", new[] { States(Scenery.Make<SpotStateData>("State")) }),
-            ("socketSpot", Scenery.Make<ItemDependantAssemblingSpot>("Socket", null, ("spotsToConsider", new HouseBuilder.Assembling.AssemblingSpot[0]))),
-            ("switchSpot", Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("Switch")), ("doubleSwitchSpot", Scenery.Make<HouseBuilder.Assembling.AssemblingSpot>("DoubleSwitch")));
+            ("socketSpot", fittings[0]), ("switchSpot", fittings[1]), ("doubleSwitchSpot", fittings[2]));
         box.transform.position = spot + Vector3.forward;
+        foreach (Component fitting in fittings) fitting.transform.SetParent(box.transform, false);
         return Under<PattresCableSpot>(box, "PattressSpot", spot);
     }
 

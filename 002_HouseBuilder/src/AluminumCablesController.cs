@@ -130,7 +130,9 @@ public class AluminumCablesController : Singleton<AluminumCablesController>
 
     private static void AddAluminumElementAsRequiredObjective()
     {
-        // This reads currentQuest without a null check, so registration needs an active quest.
+        // Outside a quest (a sandbox house) there is no objective to raise.
+        if (QuestManager.currentQuest == null) return;
+
         foreach (var objective in QuestManager.currentQuest.objectives)
         {
             if (objective.objectiveType == QuestObjectiveType.AluminumElementsRemoving)

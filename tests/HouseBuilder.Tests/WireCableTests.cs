@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +9,9 @@ public class WireCableTests : GameTest
     {
         Rig.Build();
         var cables = CableKit.Wire();
+        CableKit.Controller<SolarCablesController, SolarMasterCable, SolarConnectibleCable, SolarConnector>(null);
+        var updater = Scenery.Make<Obi.ObiFixedUpdater>("Updater");
+        updater.gameObject.AddComponent<CablesFetcher>();
         CableKit.Remover();
         FuseSpot fuse = CableKit.Fuse(new Vector3(-0.6f, 1.6f, 1.2f));
         var channel = CableKit.Channel(new Vector3(0, 1.6f, 1.2f), new Vector3(1.2f, 0.1f, 0.02f));
@@ -32,6 +36,8 @@ public class WireCableTests : GameTest
         Assert.Same(box, master.endingSpot);
         Assert.True(box.takenByAnotherConnector && fuse.takenByAnotherConnector);
         Assert.Equal(2, master.cableSegments.Count);
+        Assert.Equal(3, updater.solvers.Count);
+        Assert.Equal(master.cableSegments, updater.solvers.Take(2));
         float laid = DependencyManager.statsManager.GetCableLength() - before;
         Assert.InRange(laid, 1.1f, 1.3f);
         Assert.Equal(10f - laid, roll.currentUsingValue, 3);

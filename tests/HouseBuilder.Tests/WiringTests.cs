@@ -149,3 +149,115 @@ public class MiniGameTests : GameTest
         Assert.False(sleeve.gameObject.activeSelf || insulation[0].gameObject.activeSelf);
     }
 }
+
+public class PlugTests : GameTest
+{
+    [Fact]
+    public void ACarriedPlugPowersItsDeviceFromAFreeSocketAndKeepsThePlayerWithinReach()
+    {
+        Rig.Build();
+        FuseSpot fuse = CableKit.Fuse(new Vector3(-0.9f, 1.6f, 1.2f));
+        var lamp = Scenery.Make<Lamp>("WorkLight", null, ("bulbSlots", new System.Collections.Generic.List<BulbSingleSpot>()));
+        lamp.turnedOn = true;
+        lamp.transform.position = new Vector3(0.4f, 1, 1);
+        var plug = Rig.Solid<Plug>("Plug", new Vector3(0.4f, 1, 1), Rig.Interactable, Vector3.one * 0.1f);
+        EngineHost.Set(plug, "dropAction", Rig.Reference("Drop"));
+        plug.controlledDevice = lamp;
+        Scenery.Make<DeviceSwitch>("Switch", lamp.transform, ("controlledDevice", lamp), ("plug", plug));
+        Scenery.Make<CablesRange>("Range", lamp.transform, ("centralPoint", lamp.transform), ("plug", plug), ("maxDistance", 3f));
+        var source = Scenery.Make<StaticPowerSource>("Wall", null, ("linkedFuse", fuse.linkedFuse));
+        var socket = Rig.Solid<StaticPlugPoint>("Socket", new Vector3(-0.4f, 1, 1), Rig.Interactable, Vector3.one * 0.1f);
+        socket.transform.SetParent(source.transform, true);
+        CableKit.Use(fuse.linkedFuse, "InteractGeneral");
+
+        CableKit.Use(plug, "Interact");
+        Assert.Same(plug, ItemToCarry.CurrentlyCarried);
+        EngineHost.HoldKey(KeyCode.S);
+        EngineHost.RunSeconds(1);
+        EngineHost.ReleaseKey(KeyCode.S);
+        Assert.Equal(3f, Vector3.Distance(Rig.Player.transform.position, new Vector3(0.4f, 1, 1)), 1);
+        EngineHost.HoldKey(KeyCode.W);
+        EngineHost.RunSeconds(0.5f);
+        EngineHost.ReleaseKey(KeyCode.W);
+        Rig.Aim(socket);
+        Assert.Equal("Plug in", Rig.PromptText("interaction"));
+        CableKit.Use(socket, "Interact");
+        Assert.True(lamp.powered && plug.PlugPoint == socket && source.ConnectedDevices.Contains(lamp));
+        CableKit.Use(socket, "Interact");
+        Assert.False(lamp.powered || source.ConnectedDevices.Contains(lamp));
+        Assert.Same(plug, ItemToCarry.CurrentlyCarried);
+    }
+}
+
+public class AluminumTests : GameTest
+{
+    private AluminumCablesController Elements(out AluminumElementAction cable, out AluminumElementAction outlet)
+    {
+        Rig.Build();
+        var controller = Scenery.Make<AluminumCablesController>("Aluminum", null, ("cableRemovingParticleEffect", Rig.Prefab<Transform>("Dust").gameObject));
+        cable = Rig.Solid<AluminumElementAction>("OldCable", new Vector3(0, 1.6f, 1), 0, new Vector3(0.6f, 0.05f, 0.05f));
+        outlet = Rig.Solid<AluminumElementAction>("OldOutlet", new Vector3(0.5f, 1.2f, 1), 0, Vector3.one * 0.1f);
+        outlet.elementType = AluminumElementType.Outlet;
+        return controller;
+    }
+
+    private static void Hit(Component element)
+    {
+        Rig.Aim(element);
+        EngineHost.PerformAction("Use");
+        EngineHost.RunFrames(2);
+    }
+
+    [Fact]
+    public void EachElementRaisesTheRequiredAmountAndHammerHitsRemoveThemForTheObjective()
+    {
+        var controller = Elements(out var cable, out var outlet);
+        QuestObjective removing = CableKit.Quest(QuestObjectiveType.AluminumElementsRemoving).objectives[0];
+        removing.requiredAmount = 0;
+        Scenery.Make<QuestProgressBar>("QuestBar", null, ("objectiveEntryPrefab", Rig.Prefab<QuestObjectiveEntry>("Entry")));
+        EngineHost.RunFrames(1);
+        Assert.Equal(2, removing.requiredAmount);
+
+        Rig.Hold<HammerItem>("Item_Hammer");
+        Hit(outlet);
+        Assert.False(outlet);
+        Assert.Equal((1, 1), (removing.currentAmount, controller.CableCount));
+    }
+
+    [Fact]
+    public void WithoutAQuestElementsRegisterACableOnlyComesOffOverAChannelAndTheLastRaisesTheEvent()
+    {
+        var controller = Elements(out var cable, out var outlet);
+        int done = 0;
+        controller.onAllCablesDestroyed.AddListener(() => done++);
+        Rig.Hold<HammerItem>("Item_Hammer");
+        Hit(cable);
+        Assert.True(cable);
+        CableKit.Channel(new Vector3(0, 1.6f, 1.05f), new Vector3(0.6f, 0.1f, 0.02f));
+        foreach (var element in new[] { cable, outlet }) Hit(element);
+        Assert.False(cable || outlet);
+        Assert.Equal((0, 1), (controller.CableCount, done));
+    }
+}
+
+public class CableDetectorTests : GameTest
+{
+    [Fact]
+    public void HoldingUseShowsTheCablesAndCountsTheObjectiveReleasingHidesThem()
+    {
+        Rig.Build();
+        CableKit.Quest(QuestObjectiveType.FindCablesWithDetector);
+        var renderer = ScriptableObject.CreateInstance<UnityEngine.Rendering.Universal.UniversalRendererData>();
+        var cableView = ScriptableObject.CreateInstance<UnityEngine.Experimental.Rendering.Universal.RenderObjects>();
+        cableView.SetActive(false);
+        renderer.rendererFeatures.Add(cableView);
+        Rig.Hold<CableDetectorItem>("Item_CableDetector", ("rendererData", renderer), ("draggingUsage", true), ("useInterval", 0.05f));
+        EngineHost.HoldAction("Use");
+        EngineHost.RunSeconds(0.2f);
+        Assert.True(cableView.isActive);
+        Assert.True(CableKit.Objective(QuestObjectiveType.FindCablesWithDetector).currentAmount > 0);
+        EngineHost.ReleaseAction("Use");
+        EngineHost.RunFrames(1);
+        Assert.False(cableView.isActive);
+    }
+}

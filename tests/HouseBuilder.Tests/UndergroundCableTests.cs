@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static CableKit;
 
 public class UndergroundCableTests : GameTest
 {
@@ -8,8 +9,9 @@ public class UndergroundCableTests : GameTest
     {
         Rig.Build();
         TutorialManager.gameplayTutorialPassed = true;
-        CableKit.Tips("CableUnderGroundTutorial");
-        Quest quest = CableKit.Quest(QuestObjectiveType.PowerSourceConnection);
+        Tips("CableUnderGroundTutorial");
+        QuestObjective connections = Quest(QuestObjectiveType.PowerSourceConnection);
+        // Ground at y 0 over a terrain 10 m wide, and a hole 0.2 m deep in front of the player.
         Rig.Floor.enabled = false;
         var data = new TerrainData { heightmapResolution = 33, size = new Vector3(10, 2, 10) };
         float[,] ground = new float[33, 33], hole = new float[5, 7];
@@ -30,32 +32,32 @@ public class UndergroundCableTests : GameTest
         digging.terrainData.SetHeights(13, 18, hole);
         collider.terrainData = digging.terrainData;
 
+        // The electric box goes on the outer wall; its cable spot reaches down into the hole.
         var box = Rig.Prefab<Transform>("ElectricBox");
-        var boxSpot = CableKit.Spot<UndergroundCableEndingSpot>("BoxSpot", Vector3.zero, ("spotStateData", CableKit.States(Scenery.Make<SpotStateData>("State", box))));
-        boxSpot.transform.SetParent(box, false);
+        var boxSpot = Under<UndergroundCableEndingSpot>(box, "BoxSpot", Vector3.zero, ("spotStateData", States(Scenery.Make<SpotStateData>("State", box))));
         boxSpot.transform.localPosition = new Vector3(-0.1f, -0.45f, 0);
         var preview = Rig.Prefab<BoxCollider>("ElectricBoxPreview");
         preview.size = Vector3.one * 0.2f;
         preview.gameObject.layer = 2;
         Rig.Hold<ElectricBoxItem>("Item_ElectricBox", ("electricBoxPrefab", box.gameObject), ("electricBoxPreviewPrefab", preview.gameObject), ("insideCollidersCount", 2));
-        CableKit.Use(Rig.Solid<OuterWallAction>("OuterWall", new Vector3(0.8f, 0.5f, 0.9f), Rig.ToolTarget, new Vector3(0.1f, 1, 1)).transform.position - new Vector3(0.05f, 0.2f, 0));
-        UndergroundCableSpot target = digging.powerTargetPoint;
-        Assert.NotNull(target);
+        Rig.Solid<OuterWallAction>("OuterWall", new Vector3(0.8f, 0.5f, 0.9f), Rig.ToolTarget, new Vector3(0.1f, 1, 1));
+        Use(new Vector3(0.75f, 0.3f, 0.9f));
+        var target = (UndergroundCableEndingSpot)digging.powerTargetPoint;
 
-        CableKit.Controller<UndergroundCablesController, WireMasterCable, WireConnectibleCable, WireConnector>(null);
-        var roll = CableKit.Roll<UndergroundCableItem>("Item_UndergroundCable", 10f, ("maxRange", 4f));
-        CableKit.Use(CableKit.Spot<UndergroundCableStartSpot>("Pole", new Vector3(-0.5f, -0.1f, 0.9f)));
-        CableKit.Use(new Vector3(-0.3f, 0, 0.3f));
+        Controller<UndergroundCablesController, WireMasterCable, WireConnectibleCable, WireConnector>(null);
+        var roll = Roll<UndergroundCableItem>("Item_UndergroundCable", 10f, ("maxRange", 4f));
+        Use(Spot<UndergroundCableStartSpot>("Pole", new Vector3(-0.5f, -0.1f, 0.9f)));
+        Use(new Vector3(-0.3f, 0, 0.3f));
         Assert.Equal(10f, roll.currentUsingValue);
         Assert.Equal("CableUnderGroundTutorial", TutorialManager.currentTutorial.tutorialName);
-        CableKit.Use(new Vector3(-0.1f, -0.2f, 0.9f));
-        CableKit.Use(new Vector3(0.3f, -0.2f, 0.9f));
-        CableKit.Use(target);
+        Use(new Vector3(-0.1f, -0.2f, 0.9f));
+        Use(new Vector3(0.3f, -0.2f, 0.9f));
+        Use(target);
 
-        Assert.True(target.takenByAnotherConnector);
-        Assert.Equal("Working", CableKit.State(((UndergroundCableEndingSpot)target).spotStateData));
-        Assert.Equal(1, CableKit.Objective(QuestObjectiveType.PowerSourceConnection).currentAmount);
-        CableKit.Use(dirt, "Interact");
+        Assert.True(target.takenByAnotherConnector && roll.currentUsingValue < 9);
+        Assert.Equal("Working", State(target.spotStateData));
+        Assert.Equal(1, connections.currentAmount);
+        Use(dirt, "Interact");
         Assert.True(confirmation.IsActive);
     }
 }

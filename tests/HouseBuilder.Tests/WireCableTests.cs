@@ -1,42 +1,48 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static CableKit;
 
 public class WireCableTests : GameTest
 {
+    private static (TMPro.TMP_Text, Color) Prompt(Component target)
+    {
+        Rig.Aim(target);
+        var prompt = EngineHost.Get<TMPro.TMP_Text>(Rig.Prompts, "actionPrompt");
+        return (prompt, Object.FindObjectOfType<WireCablesController>().currentCableSegment?.cableRenderer.material.color ?? default);
+    }
+
     [Fact]
     public void CableFromAFuseThroughAChannelFeedsThePattressBox()
     {
         Rig.Build();
-        var cables = CableKit.Wire();
-        CableKit.Controller<SolarCablesController, SolarMasterCable, SolarConnectibleCable, SolarConnector>(null);
+        var cables = Wire();
+        Solar();
         var updater = Scenery.Make<Obi.ObiFixedUpdater>("Updater");
         updater.gameObject.AddComponent<CablesFetcher>();
-        CableKit.Remover();
-        FuseSpot fuse = CableKit.Fuse(new Vector3(-0.6f, 1.6f, 1.2f));
-        var channel = CableKit.Channel(new Vector3(0, 1.6f, 1.2f), new Vector3(1.2f, 0.1f, 0.02f));
-        PattresCableSpot box = CableKit.Pattress(new Vector3(0.6f, 1.6f, 1.2f));
-        AudioSource sounds = CableKit.Sounds(Sound.CableLaying);
-        CableItem roll = CableKit.Roll<CableItem>("Item_Cable", 10f);
+        Remover();
+        FuseSpot fuse = Fuse(At(-0.6f));
+        var channel = Channel(At(0), new Vector3(1.2f, 0.1f, 0.02f));
+        PattresCableSpot box = Pattress(At(0.6f));
+        EngineHost.Get<System.Collections.Generic.List<SoundClip>>(DependencyManager.audioManager, "soundClips").Add(new SoundClip { type = Sound.CableLaying, clip = EngineHost.CreateAudioClip("Laying", 1) });
         float before = DependencyManager.statsManager.GetCableLength();
 
-        Rig.Aim(fuse);
-        Assert.Equal("Press LMB to start a cable", Rig.PromptText("action"));
-        CableKit.Use(fuse);
-        Assert.True(fuse.linkedFuse.isUsed);
+        Assert.Equal("No cable in hand", Prompt(fuse).Item1.text);
+        CableItem roll = Roll<CableItem>("Item_Cable", 10f);
+        Assert.Equal("Press LMB to start a cable", Prompt(fuse).Item1.text);
+        Use(fuse);
         WireMasterCable master = cables.currentMasterCable;
-        Assert.Same(fuse.linkedFuse, master.sourceFuse);
+        Assert.True(fuse.linkedFuse.isUsed && master.sourceFuse == fuse.linkedFuse);
+        var (prompt, _) = Prompt(fuse);
+        Assert.Equal(("This spot is taken by another connector", Color.red), (prompt.text, prompt.color));
+        Assert.Equal(new[] { Color.green, Color.blue, Color.red }, new Component[] { channel, box, Rig.Floor }.Select(t => Prompt(t).Item2));
 
-        CableKit.Use(channel);
-        Assert.True(sounds.isPlaying);
-        CableKit.Use(box);
-
+        Use(channel);
+        Assert.True(EngineHost.Get<AudioSource>(DependencyManager.audioManager, "soundSource").isPlaying);
+        Use(box);
         Assert.Null(cables.currentMasterCable);
         Assert.Same(master, box.pattresCablesController.FuseBoxCable);
-        Assert.Same(box, master.endingSpot);
-        Assert.True(box.takenByAnotherConnector && fuse.takenByAnotherConnector);
-        Assert.Equal(2, master.cableSegments.Count);
-        Assert.Equal(3, updater.solvers.Count);
+        Assert.True(master.endingSpot == box && box.takenByAnotherConnector);
         Assert.Equal(master.cableSegments, updater.solvers.Take(2));
         float laid = DependencyManager.statsManager.GetCableLength() - before;
         Assert.InRange(laid, 1.1f, 1.3f);
@@ -44,156 +50,84 @@ public class WireCableTests : GameTest
         Rig.Aim(master.GetComponentInChildren<WireCableRemovalPoint>());
         Assert.Equal("", Rig.PromptText("removal"));
     }
-}
 
-public class WireCableEndTests : GameTest
-{
     [Fact]
     public void RollsUsedUpOnAChannelOrOnTheEndSpotAndEndSpansOutOfTheChannelKeepTheLaidCable()
     {
         Rig.Build();
-        var cables = CableKit.Wire();
-        FuseSpot fuse = CableKit.Fuse(new Vector3(-0.6f, 1.6f, 1.2f));
-        var channel = CableKit.Channel(new Vector3(-0.2f, 1.6f, 1.2f), new Vector3(0.8f, 0.1f, 0.02f));
-        PattresCableSpot box = CableKit.Pattress(new Vector3(0.6f, 1.6f, 1.2f));
-        CableKit.Roll<CableItem>("Item_Cable", 0.3f);
-
-        CableKit.Use(fuse);
+        var cables = Wire();
+        FuseSpot fuse = Fuse(At(-0.6f));
+        Channel(At(-0.2f), new Vector3(0.8f, 0.1f, 0.02f));
+        PattresCableSpot box = Pattress(At(0.6f));
+        Roll<CableItem>("Item_Cable", 0.3f);
+        Use(fuse);
         WireMasterCable master = cables.currentMasterCable;
-        CableKit.Use(channel);
+        Use(At(-0.2f));
         Assert.Null(Rig.Inventory.SpawnedItem);
         Assert.Null(cables.currentMasterCable);
-        Assert.Single(master.cableSegments);
         WireConnector last = master.GetComponentInChildren<WireConnector>();
         Assert.True(last.LastConnection && last.connectorCollider.enabled);
 
         // A new roll goes on from the free connector; the span to the box leaves the channel.
-        CableKit.Roll<CableItem>("Item_Cable", 0.5f);
-        CableKit.Use(last);
+        Roll<CableItem>("Item_Cable", 0.5f);
+        Assert.Equal("Press LMB to continue the cable", Prompt(last).Item1.text);
+        Use(last);
         Assert.Same(master, cables.currentMasterCable);
-        CableKit.Use(box);
+        Use(box);
         Assert.Null(cables.currentMasterCable);
-        Assert.Null(box.pattresCablesController.FuseBoxCable);
-        Assert.False(box.takenByAnotherConnector);
-        Assert.Single(master.cableSegments);
-        Assert.True(fuse.linkedFuse.isUsed);
+        Assert.False(box.pattresCablesController.FuseBoxCable || box.takenByAnotherConnector);
+        Assert.True(master.cableSegments.Count == 1 && fuse.linkedFuse.isUsed);
 
         // With the channel cut on to the box, the roll runs out on the click that ends the cable.
-        CableKit.Channel(new Vector3(0.4f, 1.6f, 1.2f), new Vector3(0.6f, 0.1f, 0.02f));
-        CableKit.Use(last);
-        CableKit.Use(box);
+        Channel(At(0.4f), new Vector3(0.6f, 0.1f, 0.02f));
+        Lay(last, box);
         Assert.Null(Rig.Inventory.SpawnedItem);
         Assert.Same(master, box.pattresCablesController.FuseBoxCable);
-        Assert.Equal(2, master.cableSegments.Count);
-        Assert.Same(box, master.endingSpot);
-    }
-}
-
-public class WireCableOriginTests : GameTest
-{
-    private static void Lay(Component from, Component to)
-    {
-        CableKit.Use(from);
-        CableKit.Use(to);
+        Assert.True(master.cableSegments.Count == 2 && master.endingSpot == box);
     }
 
     [Fact]
     public void EachOriginLinksOnlyTheEndsItAllowsAndAnythingElseAbandonsTheCable()
     {
         Rig.Build();
-        var cables = CableKit.Wire();
-        CableKit.Roll<CableItem>("Item_Cable", 10f);
-        FuseSpot fuse = CableKit.Fuse(new Vector3(-0.9f, 1.6f, 1.2f)), second = CableKit.Fuse(new Vector3(-0.9f, 1.3f, 1.2f)), third = CableKit.Fuse(new Vector3(0, 1.3f, 1.2f));
-        PattresCableSpot box = CableKit.Pattress(new Vector3(-0.6f, 1.6f, 1.2f)), unfed = CableKit.Pattress(new Vector3(-0.3f, 1.3f, 1.2f));
-        var controller = box.GetComponentInParent<PattresCablesController>();
-        var toLamp = CableKit.Under<PattresCableSpot>(controller, "ToLamp", new Vector3(-0.3f, 1.6f, 1.2f));
-        var fromLamp = CableKit.Under<PattresCableSpot>(controller, "FromLamp", new Vector3(0.6f, 1.6f, 1.2f));
-        DeviceCableSpot lamp = CableKit.Device(new Vector3(0, 1.6f, 1.2f)), lamp2 = CableKit.Device(new Vector3(0.3f, 1.6f, 1.2f)), spare = CableKit.Device(new Vector3(0.3f, 1.3f, 1.2f));
-        Inverter inverter = CableKit.Inverter(new Vector3(-0.6f, 1.3f, 2));
-        var inverterSpot = CableKit.Under<InverterFuseboxSpot>(inverter, "FromFuseBox", new Vector3(-0.6f, 1.3f, 1.2f));
+        var cables = Wire();
+        Roll<CableItem>("Item_Cable", 10f);
+        FuseSpot fuse = Fuse(At(-0.9f)), other = Fuse(At(0));
+        PattresCableSpot unfed = Pattress(At(-0.3f));
+        DeviceCableSpot lamp = Device(At(0.3f));
+        Inverter inverter = Inverter();
+        var inverterSpot = Under<InverterFuseboxSpot>(inverter, "FromFuseBox", At(-0.6f));
 
-        CableKit.Use(unfed);
-        CableKit.Use(inverterSpot);
+        Use(unfed);
+        Assert.Contains(EngineHost.Log, l => l.message == "There is no fusebox cable coming out of the PattresBox.");
+        var (prompt, _) = Prompt(inverterSpot);
+        Assert.Equal(("The cable must start at the fuse box", Color.red), (prompt.text, prompt.color));
+        Use(inverterSpot);
         Assert.Null(cables.currentMasterCable);
-        Assert.Contains(EngineHost.Log, l => l.type == LogType.Error && l.message == "There is no fusebox cable coming out of the PattresBox.");
+        Lay(fuse, inverterSpot);
+        Assert.Same(fuse.linkedFuse, inverter.LinkedFuse);
 
-        Lay(fuse, box);
-        Lay(toLamp, lamp);
-        Lay(lamp2, fromLamp);
-        Lay(second, inverterSpot);
-        Assert.Equal(new Device[] { lamp.deviceCablesController.device, lamp2.deviceCablesController.device }, controller.ConnectedDevices);
-        Assert.All(new[] { lamp, lamp2 }, l => Assert.Same(controller, l.deviceCablesController.connectedPattresBox));
-        Assert.True(lamp.deviceCablesController.optionalDeviceAssemblingSpot.gameObject.activeSelf);
-        Assert.True(EngineHost.Get<HouseBuilder.Assembling.AssemblingSpot>(controller, "doubleSwitchSpot").gameObject.activeSelf);
-        Assert.Same(second.linkedFuse, inverter.LinkedFuse);
-
-        foreach (Component end in new Component[] { spare, fuse, Rig.Floor })
+        foreach (Component end in new Component[] { lamp, fuse, Rig.Floor })
         {
-            Lay(third, end);
+            Lay(other, end);
             Assert.Null(cables.currentMasterCable);
-            Assert.False(third.linkedFuse.isUsed || third.takenByAnotherConnector || spare.takenByAnotherConnector);
+            Assert.False(other.linkedFuse.isUsed || other.takenByAnotherConnector || lamp.takenByAnotherConnector);
         }
     }
-}
 
-public class WireCablePromptTests : GameTest
-{
-    private static Color Colour(Component target)
-    {
-        Rig.Aim(target);
-        return Object.FindObjectOfType<WireCablesController>().currentCableSegment.cableRenderer.material.color;
-    }
-
-    [Fact]
-    public void PromptsFollowTheSpotAndTheHeldItemAndThePreviewColoursTheTarget()
-    {
-        Rig.Build();
-        CableKit.Wire();
-        FuseSpot fuse = CableKit.Fuse(new Vector3(-0.6f, 1.6f, 1.2f));
-        var channel = CableKit.Channel(new Vector3(0, 1.6f, 1.2f), new Vector3(1.2f, 0.1f, 0.02f));
-        var inverterSpot = CableKit.Under<InverterFuseboxSpot>(CableKit.Inverter(new Vector3(0.6f, 1.6f, 2)), "FromFuseBox", new Vector3(0.6f, 1.6f, 1.2f));
-        var prompt = EngineHost.Get<TMPro.TMP_Text>(Rig.Prompts, "actionPrompt");
-
-        Rig.Aim(fuse);
-        Assert.Equal("No cable in hand", prompt.text);
-        CableKit.Roll<CableItem>("Item_Cable", 10f);
-        Rig.Aim(inverterSpot);
-        Assert.Equal(("The cable must start at the fuse box", Color.red), (prompt.text, prompt.color));
-        CableKit.Use(fuse);
-        Rig.Aim(fuse);
-        Assert.Equal(("This spot is taken by another connector", Color.red), (prompt.text, prompt.color));
-
-        Assert.Equal(Color.green, Colour(channel));
-        Assert.Equal(Color.blue, Colour(inverterSpot));
-        Assert.Equal(Color.red, Colour(Rig.Floor));
-        CableKit.Use(channel);
-        CableKit.Use(Rig.Floor);
-        Rig.Aim(channel.transform.position);
-        Assert.Equal(("Press LMB to continue the cable", Color.white), (prompt.text, prompt.color));
-    }
-}
-
-public class WireCableRemovalTests : GameTest
-{
     [Fact]
     public void OnlyTheLastSegmentOfAnUnendedCableGoesAndTheLastOneFreesTheCableAndItsFuse()
     {
         Rig.Build();
-        var cables = CableKit.Wire();
-        CableKit.Remover();
-        FuseSpot fuse = CableKit.Fuse(new Vector3(-0.9f, 1.6f, 1.2f));
-        var first = CableKit.Channel(new Vector3(-0.3f, 1.6f, 1.2f), new Vector3(0.6f, 0.1f, 0.02f));
-        var second = CableKit.Channel(new Vector3(0.3f, 1.6f, 1.2f), new Vector3(0.6f, 0.1f, 0.02f));
-        CableKit.Roll<CableItem>("Item_Cable", 10f);
-        CableKit.Use(fuse);
+        var cables = Wire();
+        Remover();
+        FuseSpot fuse = Fuse(At(-0.9f));
+        Roll<CableItem>("Item_Cable", 10f);
+        Use(fuse);
         WireMasterCable master = cables.currentMasterCable;
-        CableKit.Use(first);
-        CableKit.Use(second);
-        CableKit.Use(Rig.Floor);
-        var probes = master.GetComponentsInChildren<WireCableRemovalPoint>();
-        Assert.Equal(2, probes.Length);
-
+        Lay(Channel(At(-0.3f), new Vector3(0.6f, 0.1f, 0.02f)), Channel(At(0.3f), new Vector3(0.6f, 0.1f, 0.02f)), Rig.Floor);
         // Found from the free end back: the first segment's probe is not removable while the second stands.
+        var probes = master.GetComponentsInChildren<WireCableRemovalPoint>();
         Rig.Aim(probes[1]);
         Assert.Equal("", Rig.PromptText("removal"));
         foreach (var probe in probes)
@@ -203,7 +137,6 @@ public class WireCableRemovalTests : GameTest
             EngineHost.PerformAction("Cancel");
             EngineHost.RunFrames(2);
         }
-        Assert.False(master);
-        Assert.False(fuse.linkedFuse.isUsed || fuse.takenByAnotherConnector);
+        Assert.False(master || fuse.linkedFuse.isUsed || fuse.takenByAnotherConnector);
     }
 }

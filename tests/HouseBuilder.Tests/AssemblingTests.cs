@@ -91,7 +91,7 @@ public class AssemblingTests : GameTest
         Assert.Equal((15, CursorLockMode.None), (spot.objectCamera.Priority, Cursor.lockState));
         Assert.Equal(view.objectPreview.position, spot.AssembledObject.transform.position);
         EngineHost.Drag(view.dragRotation, new Vector2(-100, -5));
-        HeldToolTests.Near(new Vector3(5, 45, 0), spot.LinkedAssemblable.movablePart.transform.eulerAngles);
+        Near(new Vector3(5, 45, 0), spot.LinkedAssemblable.movablePart.transform.eulerAngles, 0.01f);
         for (int i = 0; i < 3; i++) { EngineHost.Scroll(1); EngineHost.RunFrames(1); }
         Assert.Equal(-1.6f, view.assemblingCamera.transform.position.z, 3);
         EngineHost.PressKey(KeyCode.Mouse1);

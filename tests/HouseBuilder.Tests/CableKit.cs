@@ -65,14 +65,6 @@ public static class CableKit
         return spot;
     }
 
-    /// <summary>Puts the part on the layer with a box collider of the size.</summary>
-    public static T On<T>(this T part, int layer, float size = 0.1f) where T : Component
-    {
-        part.gameObject.layer = layer;
-        (part.GetComponent<BoxCollider>() ?? part.gameObject.AddComponent<BoxCollider>()).size = Vector3.one * size;
-        return part;
-    }
-
     /// <summary>A channel of the length along the wall, tagged "Channel".</summary>
     public static ChannelElement Channel(Vector3 position, float length)
     {

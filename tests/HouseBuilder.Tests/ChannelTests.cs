@@ -29,7 +29,7 @@ public class ChannelTests : GameTest
 
     private static UtilityItem Use<T>(string id, float value, Component target) where T : UtilityItem
     {
-        UtilityItem tool = Rig.Hold(HeldToolTests.Tool<T>(id, 3), value);
+        UtilityItem tool = Rig.Hold(Rig.Tool<T>(id, 3), value);
         Rig.Aim(target);
         Rig.Click();
         return tool;

@@ -21,19 +21,19 @@ public class CircuitTests : GameTest
         fuse.stackable = true;
         for (int i = 0; i < 8; i++) Inventory.AddItemToSlot(fuse);
         Hold(fuse);
-        Press();
+        Perform();
         Assert.Equal("FuseBoxDoorClosed", Tip);
         Assert.DoesNotContain(box.fuseSlots, f => f.isInserted);
 
         Aim(box.fuseBoxDoor);
         Assert.Equal("Press F to open", PromptText("generalInteraction"));
-        Press("InteractGeneral");
+        Perform("InteractGeneral");
         Aim(box);
         Assert.Equal("Press LMB to insert the fuse", PromptText("action"));
-        for (int i = 0; i < 8; i++) Press();
+        for (int i = 0; i < 8; i++) Perform();
         Assert.All(box.fuseSlots, f => Assert.True(f.isInserted && f.gameObject.activeSelf && f.fuseBox == box));
         Assert.Equal("All fuse slots are taken", PromptText("action"));
-        Press();
+        Perform();
         Assert.Equal("FullElectricBox", Tip);
         Assert.Equal(1, Slots[0].Quantity);
         Assert.Equal(8, DependencyManager.statsManager.GetFusesUsed());
@@ -84,7 +84,7 @@ public class CircuitTests : GameTest
     {
         House();
         Fuse fuse = Fed();
-        SpotStateData icon = Icon();
+        SpotStateData icon = CableKit.States(Scenery.Make<SpotStateData>("StateIcon"));
         var left = Lamp<Lamp>(new Vector3(0, 2.8f, 1), 1, true, null, ("spotStateData", icon));
         var fitting = Part<AssemblingSpot>(left);
         EngineHost.Set(left, "requiredAssembledDevice", fitting);
@@ -97,14 +97,14 @@ public class CircuitTests : GameTest
         Assert.Equal(new[] { false, true }, Bulbs(left).Concat(Bulbs(right)));
         Flip(a);
         Assert.Equal(new[] { false }, Bulbs(left));
-        Assert.Equal("NotConnected", Shown(icon));
+        Assert.Equal("NotConnected", CableKit.State(icon));
         fitting.SendAssemblingSpotMessage();
-        Assert.Equal("NotWorking", Shown(icon));
+        Assert.Equal("NotWorking", CableKit.State(icon));
 
         fitting.LinkedAssemblable = Part<Assemblable>(fitting);
         fitting.LinkedAssemblable.CorrectlyAssembled = true;
         fitting.SendAssemblingSpotMessage();
-        Assert.Equal("Working", Shown(icon));
+        Assert.Equal("Working", CableKit.State(icon));
         Flip(a);
         Flip(a);
         Assert.Equal(new[] { true }, Bulbs(left));
@@ -150,7 +150,7 @@ public class CircuitTests : GameTest
         var lamp = FloorLamp();
         Flip(fuse);
         Carry(lamp.GetComponentInChildren<Plug>(), socket);
-        Touch(lamp.GetComponentInChildren<DeviceSwitch>());
+        Interact(lamp.GetComponentInChildren<DeviceSwitch>());
         Assert.Equal(new[] { true }, Bulbs(lamp));
         Wait(11);
         Assert.False(fuse.IsOn || Bulbs(lamp)[0]);
@@ -203,8 +203,8 @@ public class CircuitTests : GameTest
         Hold<ExtensionCordItem>("Item_ExtensionCord", ("cordPrefab", prefab.gameObject), ("cordPreviewPrefab", prefab.gameObject), ("insideCollidersCount", 4), ("localOffset", Vector3.up * 0.05f),
             ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate")));
         Aim(new Vector3(0, 0.1f, 1.2f));
-        Press("Rotate");
-        Press();
+        Perform("Rotate");
+        Perform();
         var cord = Placed("Cord").GetComponent<ExtensionCord>();
         Near(Vector3.back, cord.transform.right);
         Near(new Vector3(0, 0.15f, 1.2f), cord.transform.position);
@@ -214,15 +214,15 @@ public class CircuitTests : GameTest
         Carry(cord.GetComponentInChildren<Plug>(), wallSocket);
         Flip(fuse);
         Assert.True(cord.powered);
-        Touch(cord.GetComponentInChildren<ExtensionCordSwitch>());
+        Interact(cord.GetComponentInChildren<ExtensionCordSwitch>());
         Wait(1.3f);
         Assert.True(cord.turnedOn && Lit(EngineHost.Get<Diode>(cord, "diode")));
 
         var lamp = FloorLamp();
         Carry(lamp.GetComponentInChildren<Plug>(), cord.GetComponentInChildren<PlugPoint>());
-        Touch(lamp.GetComponentInChildren<DeviceSwitch>());
+        Interact(lamp.GetComponentInChildren<DeviceSwitch>());
         Assert.Equal(new[] { true }, Bulbs(lamp));
-        Touch(cord.GetComponentInChildren<ExtensionCordSwitch>());
+        Interact(cord.GetComponentInChildren<ExtensionCordSwitch>());
         Wait(1.3f);
         Assert.False(cord.turnedOn || Lit(EngineHost.Get<Diode>(cord, "diode")) || Bulbs(lamp)[0]);
     }
@@ -302,7 +302,7 @@ public class CircuitTests : GameTest
         Assert.True(screen.alpha > 0);
 
         Assert.False(light.enabled);
-        Press("Flashlight");
+        Perform("Flashlight");
         Assert.True(light.enabled);
     }
 
@@ -317,17 +317,11 @@ public class CircuitTests : GameTest
         return lamp;
     }
 
-    // Aims at it and presses E; carrying takes the plug and plugs it in.
-    private static void Touch(Component target)
-    {
-        Aim(target);
-        Press("Interact");
-    }
-
+    // Carrying takes the plug and plugs it in.
     private static void Carry(Plug plug, PlugPoint socket)
     {
-        Touch(plug);
-        Touch(socket);
+        Interact(plug);
+        Interact(socket);
     }
 
     // Holds Use, then lets the bulb's turn finish.

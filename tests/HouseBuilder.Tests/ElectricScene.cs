@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using HouseBuilder.Assembling;
 using UnityEngine;
 using UnityEngine.UI;
@@ -57,9 +55,8 @@ public static class Electric
     public static T At<T>(Component parent, Vector3 local, int layer, params (string, object)[] fields) where T : Component
     {
         T made = Part<T>(parent, null, fields);
-        (made.gameObject.layer, made.transform.localPosition) = (layer, local);
-        (made.GetComponent<BoxCollider>() ?? made.gameObject.AddComponent<BoxCollider>()).size = Vector3.one * 0.08f;
-        return made;
+        made.transform.localPosition = local;
+        return made.On(layer, 0.08f);
     }
 
     // A fuse box facing its forward, its body's collider in the wall's recess; its door, inverter output and fuses (inactive).
@@ -128,18 +125,6 @@ public static class Electric
         return At<T>(assembled, new Vector3(x, 0, -0.05f), GeneralInteractable, fields);
     }
 
-    public static SpotStateData Icon()
-    {
-        var icon = Scenery.Make<SpotStateData>("StateIcon", null, ("statusSpriteRenderer", new GameObject("Sprite").AddComponent<SpriteRenderer>()));
-        Type entry = typeof(SpotStateData).GetNestedType("StateData", BindingFlags.NonPublic);
-        var entries = Array.CreateInstance(entry, 3);
-        foreach (ConnectorState s in Enum.GetValues<ConnectorState>()) entries.SetValue(Activator.CreateInstance(entry, new Sprite { name = s.ToString() }, s), (int)s);
-        EngineHost.Set(icon, "stateDatas", entries);
-        return icon;
-    }
-
-    public static string Shown(SpotStateData icon) => EngineHost.Get<SpriteRenderer>(icon, "statusSpriteRenderer").sprite.name;
-
     public static int Count(QuestObjectiveType type) => QuestManager.currentQuest.objectives.First(o => o.objectiveType == type).currentAmount;
 
     public static void AllCounted(int count) => Xunit.Assert.All(QuestManager.currentQuest.objectives, o => Xunit.Assert.Equal(count, o.currentAmount));
@@ -154,27 +139,19 @@ public static class Electric
         digging.powerTargetPoint.takenByAnotherConnector = true;
     }
 
-    public static void Press(string action = "Use")
-    {
-        EngineHost.PerformAction(action);
-        EngineHost.RunFrames(2);
-    }
-
     public static void Wait(float seconds) => EngineHost.RunSeconds(seconds);
 
     public static void UseAt(Vector3 point)
     {
         Aim(point);
-        Press();
+        Perform();
     }
 
     public static void Flip(Component target)
     {
         Aim(target);
-        Press("InteractGeneral");
+        Perform("InteractGeneral");
     }
-
-    public static void Near(Vector3 expected, Vector3 actual) => Xunit.Assert.True((expected - actual).magnitude < 2e-3f, $"{expected} != {actual}");
 
     public static Transform Placed(string prefab) => GameObject.Find(prefab + "(Clone)")?.transform;
 }

@@ -50,6 +50,9 @@ public abstract class GameTest : IDisposable
         EngineHost.RunFrames(1);
     }
 
+    /// <summary>The vectors are within that distance of each other.</summary>
+    protected static void Near(Vector3 expected, Vector3 actual, float within = 2e-3f) => Assert.True((expected - actual).magnitude < within, $"{expected} != {actual}");
+
     protected static AudioSource Music => EngineHost.Get<AudioSource>(DependencyManager.audioManager, "musicSource");
     protected static bool Loading => EngineHost.Get<GameObject>(DependencyManager.sceneLoader, "loadingScreen").activeSelf;
     protected static string Text(string objectName) => GameObject.Find(objectName).GetComponent<TMPro.TMP_Text>().text;

@@ -4,16 +4,6 @@ using Xunit;
 
 public class HeldToolTests : GameTest
 {
-    internal static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{actual}");
-
-    internal static Item Tool<T>(string id, float usingUnit) where T : UtilityItem
-    {
-        Item item = Rig.Item<T>(id);
-        item.useUsingUnit = true;
-        item.usingUnit = usingUnit;
-        return item;
-    }
-
     [Fact]
     public void HeldBucketIsPreviewedPlacedOpenedAndEmptied()
     {
@@ -21,7 +11,7 @@ public class HeldToolTests : GameTest
         Rig.Build();
         Rig.Floor.gameObject.AddComponent<Floor>();
         Rig.Floor.gameObject.layer = Rig.ToolTarget;
-        Item bucketItem = Tool<JointCompoundBucketItem>("Item_JointCompound", 2);
+        Item bucketItem = Rig.Tool<JointCompoundBucketItem>("Item_JointCompound", 2);
         bucketItem.pickupItemPrefab = Rig.Prefab<JointCompoundBucket>("Bucket", ("item", bucketItem), ("topPosition", new Vector3(0, 0.4f, 0)));
         var preview = Rig.Prefab<MeshRenderer>("Preview");
         preview.sharedMaterial = EngineHost.CreateMaterial("Preview");
@@ -37,7 +27,7 @@ public class HeldToolTests : GameTest
         EngineHost.RunFrames(1);
         GameObject shown = EngineHost.Get<GameObject>(held, "BucketPreview");
         Assert.True(shown.activeSelf);
-        Near(new Vector3(0, 0.25f, 1f), shown.transform.position);
+        Near(new Vector3(0, 0.25f, 1f), shown.transform.position, 0.01f);
         Assert.Equal(Color.green, shown.GetComponent<MeshRenderer>().material.color);
 
         Rig.Perform("Use");
@@ -52,11 +42,11 @@ public class HeldToolTests : GameTest
         Assert.False(bucket.lid.activeSelf);
         Assert.Equal("No suitable tool in hand", Rig.PromptText("action"));
 
-        var knife = (PuttyKnifeItem)Rig.Hold(Tool<PuttyKnifeItem>("Item_PuttyKnife", 3));
+        var knife = (PuttyKnifeItem)Rig.Hold(Rig.Tool<PuttyKnifeItem>("Item_PuttyKnife", 3));
         Assert.Equal("Press LMB to take joint compound", Rig.PromptText("action"));
         Rig.Click();
         Assert.Equal((3f, 3f, 1f), (knife.currentUsingValue, Rig.Slots[0].usingValue, bucket.currentUsingValue));
-        Near(new Vector3(0, 0.2f, 0), bucket.liquidPlane.transform.localPosition);
+        Near(new Vector3(0, 0.2f, 0), bucket.liquidPlane.transform.localPosition, 0.01f);
         Rig.Click();
         Assert.Equal(1f, bucket.currentUsingValue);
         knife.currentUsingValue = 1;

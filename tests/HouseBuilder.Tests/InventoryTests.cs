@@ -8,8 +8,8 @@ public class InventoryTests : GameTest
     public void NumberKeyHoldsTheItemAtItsPoseWithUsageAndNameAndAgainPutsItAway()
     {
         Rig.Build();
-        Item roller = Rig.Item<PaintRollerItem>("Item_PaintRoller"), drill = Rig.Item<DrillItem>("Item_Drill");
-        (roller.useUsingUnit, roller.usingUnit, roller.localHoldingPosition, drill.wayOfHolding) = (true, 4, new Vector3(0.1f, 0.2f, 0.3f), WayOfHolding.TwoHands);
+        Item roller = Rig.Tool<PaintRollerItem>("Item_PaintRoller", 4), drill = Rig.Item<DrillItem>("Item_Drill");
+        (roller.localHoldingPosition, drill.wayOfHolding) = (new Vector3(0.1f, 0.2f, 0.3f), WayOfHolding.TwoHands);
         Rig.Inventory.AddItemToSlot(roller, 3);
         Rig.Inventory.AddItemToSlot(drill);
 
@@ -69,11 +69,11 @@ public class InventoryTests : GameTest
         box.SetCardboardData(bulb, 3);
         box.currentUsingValue = 2;
 
-        Kit.Interact(box);
+        Rig.Interact(box);
         Assert.False(box);
         Assert.Equal((bulb, 3, 2f), (Rig.Slots[1].CurrentItem, Rig.Slots[1].Quantity, Rig.Slots[1].usingValue));
-        Kit.Interact(Kit.Pickup<ItemObject>(bulb));
-        Kit.Interact(Kit.Pickup<ItemObject>(hammer));
+        Rig.Interact(Kit.Pickup<ItemObject>(bulb));
+        Rig.Interact(Kit.Pickup<ItemObject>(hammer));
         Assert.Equal((4, hammer), (Rig.Slots[1].Quantity, Rig.Slots[2].CurrentItem));
     }
 
@@ -90,7 +90,7 @@ public class InventoryTests : GameTest
             TutorialManager.gameplayTutorialPassed = passed;
             Cardboard box = Kit.Pickup<Cardboard>(null);
             box.SetCardboardData(hammer, 2);
-            Kit.Interact(box);
+            Rig.Interact(box);
             Assert.True(box);
             Assert.Equal(passed, TutorialManager.currentTutorial == full);
             Object.Destroy(box.gameObject);
@@ -107,7 +107,7 @@ public class InventoryTests : GameTest
         foreach (int left in new[] { 1, 0 })
         {
             Vector3 hand = Rig.Inventory.bothHandsPoint.position;
-            Kit.Press("Drop");
+            Rig.Perform("Drop");
             ItemObject thrown = Object.FindObjectsOfType<ItemObject>().Last();
             Assert.Equal((7f, hand, left), (thrown.currentUsingValue, thrown.transform.position, Rig.Slots[0].Quantity));
             Assert.Equal(Rig.Inventory.bothHandsPoint.forward * 3f, thrown.GetComponent<Rigidbody>().velocity);
@@ -153,18 +153,18 @@ public class InventoryTests : GameTest
         var plug = Rig.Solid<Plug>("Plug", new Vector3(0.5f, 1, 1.5f), Rig.Interactable, Vector3.one * 0.2f);
         foreach (ItemToCarry carried in new[] { box, plug }) EngineHost.Set(carried, "dropAction", Rig.Reference("Drop"));
 
-        Kit.Interact(plug);
+        Rig.Interact(plug);
         Assert.Same(Rig.Inventory.leftHandPoint, plug.transform.parent);
         Rig.Aim(box);
         Assert.Equal("Your hands are full", Rig.PromptText("interaction"));
-        Kit.Interact();
+        Rig.Interact();
         Assert.Null(box.transform.parent);
-        Kit.Press("Drop");
+        Rig.Perform("Drop");
         EngineHost.RunSeconds(1.1f);
         Assert.Equal((null, false, new Vector3(0.5f, 1, 1.5f)), (plug.transform.parent, plug.IsCarried, plug.transform.position));
 
-        Kit.Interact(box);
-        Kit.Press("Drop");
+        Rig.Interact(box);
+        Rig.Perform("Drop");
         EngineHost.RunSeconds(1.1f);
         Assert.Equal(new Vector3(0, 1, 1.5f), box.transform.position);
     }
@@ -180,12 +180,6 @@ public static partial class Kit
     }
 
     public static long Money => DependencyManager.moneyManager.Money;
-
-    public static void Press(string action)
-    {
-        EngineHost.PerformAction(action);
-        EngineHost.RunFrames(2);
-    }
 
     public static T Tutorial<T>(string name) where T : Tutorial
     {
@@ -228,11 +222,5 @@ public static partial class Kit
         T pickup = Rig.Solid<T>(typeof(T).Name, new Vector3(0, 1, 1.5f), Rig.Interactable, Vector3.one * 0.3f);
         if (item != null) EngineHost.Set(pickup, "item", item);
         return pickup;
-    }
-
-    public static void Interact(Component target = null)
-    {
-        if (target != null) Rig.Aim(target);
-        Press("Interact");
     }
 }

@@ -43,7 +43,7 @@ public class PlacingTests : GameTest
         Assert.Empty(Object.FindObjectsOfType<FuseBox>());
 
         ConnectPower(digging);
-        Press();
+        Perform();
         Transform box = Object.FindObjectOfType<FuseBox>().transform;
         Near(new Vector3(0.5f, 1.5f, 1.49f), box.position);
         Near(Vector3.back, box.forward);
@@ -66,7 +66,7 @@ public class PlacingTests : GameTest
         UseAt(marker.transform.position);
         Assert.Equal("PowerSourceNotConnectedTutorial", Tip);
         ConnectPower(digging);
-        Press();
+        Perform();
         Assert.Equal(marker.transform.position, Object.FindObjectOfType<FuseBox>().transform.position);
         Assert.False(marker.gameObject.activeSelf);
         AllCounted(1);
@@ -100,16 +100,16 @@ public class PlacingTests : GameTest
 
         Lamp<CeilingLamp3BulbsItem>("CeilingLamp", -0.1f);
         Aim(new Vector3(0, 2.9f, 1));
-        Press("Rotate");
-        Press();
+        Perform("Rotate");
+        Perform();
         Near(new Vector3(0, 2.8f, 1), Placed("CeilingLamp").position);
         Assert.Equal(45, Placed("CeilingLamp").eulerAngles.y, 2);
 
         Lamp<FloorSingleLampItem>("FloorLamp", 0.1f);
         Aim(new Vector3(0, 0.1f, 1.2f));
-        Press("Rotate");
-        Press("Rotate");
-        Press();
+        Perform("Rotate");
+        Perform("Rotate");
+        Perform();
         Near(new Vector3(0, 0.2f, 1.2f), Placed("FloorLamp").position);
         Assert.Equal(90, Placed("FloorLamp").eulerAngles.y, 2);
         AllCounted(1);
@@ -166,8 +166,8 @@ public class PlacingTests : GameTest
         Hold<WorkLight>("Item_WorkLight", ("lightPrefab", light), ("lightPreviewPrefab", light), ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f),
             ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate")));
         Aim(new Vector3(0, 0.1f, 1.2f));
-        Press("Rotate");
-        Press();
+        Perform("Rotate");
+        Perform();
         Near(new Vector3(0, 0.2f, 1.2f), Placed("WorkLight").position);
         Assert.Equal(90, Placed("WorkLight").eulerAngles.y, 2);
         Assert.Null(Slots[0].CurrentItem);
@@ -212,7 +212,7 @@ public class PlacingTests : GameTest
         Hold(outlet);
         UseAt(spot.transform.position);
         Assert.Same(outlet, Slots[0].CurrentItem);
-        Press("Interact");
+        Perform("Interact");
         Assert.Null(Slots[0].CurrentItem);
         Assert.Same(spot, spot.GetComponentInChildren<Assemblable>().AssembledOn);
     }

@@ -162,6 +162,14 @@ public static class Rig
         return item;
     }
 
+    /// <summary>An Item asset as Item builds it, used up by units of that size.</summary>
+    public static Item Tool<T>(string id, float usingUnit) where T : UtilityItem
+    {
+        Item item = Item<T>(id);
+        (item.useUsingUnit, item.usingUnit) = (true, usingUnit);
+        return item;
+    }
+
     /// <summary>Adds the item to the inventory and selects its slot by its number key, as the player does; returns the held instance a frame later.</summary>
     public static UtilityItem Hold(Item item, float usingValue = 0)
     {
@@ -189,10 +197,17 @@ public static class Rig
     public static void Aim(Component target) => Aim(target.GetComponent<Collider>() is Collider c ? c.bounds.center : target.transform.position);
 
     /// <summary>Performs one of the rig's actions (pressed for a frame), then runs two frames.</summary>
-    public static void Perform(string action)
+    public static void Perform(string action = "Use")
     {
         EngineHost.PerformAction(action);
         EngineHost.RunFrames(2);
+    }
+
+    /// <summary>Aims at the target, if any, and performs "Interact".</summary>
+    public static void Interact(Component target = null)
+    {
+        if (target != null) Aim(target);
+        Perform("Interact");
     }
 
     /// <summary>A left click at the centre: the legacy mouse button (OnMouseDown) and the "Use" action, then two frames.</summary>
@@ -218,6 +233,14 @@ public static class Rig
             (made.GetComponent<BoxCollider>() ?? made.gameObject.AddComponent<BoxCollider>()).size = size ?? Vector3.one;
         });
         return made;
+    }
+
+    /// <summary>Puts the part on the layer with a box collider of the size.</summary>
+    public static T On<T>(this T part, int layer, float size = 0.1f) where T : Component
+    {
+        part.gameObject.layer = layer;
+        (part.GetComponent<BoxCollider>() ?? part.gameObject.AddComponent<BoxCollider>()).size = Vector3.one * size;
+        return part;
     }
 
     private static T Aiming<T>(int layer) where T : Component

@@ -18,7 +18,7 @@ public class ShopTests : GameTest
         Assert.Same(quest.toolsItems, shop.shopItemsListViewTools.collection);
         AudioSource sound = Kit.Sound(Sound.ShopPurchase);
         int purchases = DependencyManager.statsManager.GetItemsPurchased();
-        Kit.Press("Shop");
+        Rig.Perform("Shop");
         ShopItemTile[] tiles = Kit.Tiles(shop);
         Assert.Equal(new[] { "Drill", "Buy 1", "100", "Buy 5" }, new[] { "itemName", "buyOneLabel", "oneItemPrice" }.Select(f => Kit.Label(tiles[0], f)).Append(Kit.Label(tiles[1], "buyMoreLabel")));
         Assert.Same(drill.icon, EngineHost.Get<Image>(tiles[0], "itemIcon").sprite);
@@ -43,10 +43,10 @@ public class ShopTests : GameTest
         (drill.usingUnit, bulb.defaultUsingZero) = (3, true);
         SceneShopController shop = Kit.Shop();
         AudioSource horn = Kit.Sound(Sound.CarHorn);
-        Kit.Press("Shop");
+        Rig.Perform("Shop");
         Kit.Tiles(shop)[0].BuyOne();
         Kit.Tiles(shop)[1].BuyMore();
-        Kit.Press("Shop");
+        Rig.Perform("Shop");
         EngineHost.RunSeconds(4.9f);
         Assert.Null(Object.FindObjectOfType<DeliveryTruck>());
 
@@ -59,8 +59,8 @@ public class ShopTests : GameTest
         EngineHost.RunSeconds(4.1f);
         Assert.Equal(new Vector3(0, 1, 2.5f), truck.transform.position);
         Assert.True(horn.isPlaying);
-        Kit.Interact(pickup);
-        Kit.Interact(box);
+        Rig.Interact(pickup);
+        Rig.Interact(box);
         Assert.Equal((drill, bulb, 5), (Rig.Slots[0].CurrentItem, Rig.Slots[1].CurrentItem, Rig.Slots[1].Quantity));
         EngineHost.RunSeconds(7);
         Assert.False(truck);
@@ -104,14 +104,14 @@ public class ShopTests : GameTest
         TutorialManager tutorials = Kit.Tutorials(Kit.Tutorial<TipTutorial>("Shop_1"), Kit.Tutorial<TipTutorial>("Delivery"), Kit.Tutorial<FullScreenTutorial>("Intro_1"));
         Scenery.Make<GameplayTutorialController>("GameplayTutorial", null, ("tutorialShopItems1Tools", Kit.Items(drill)),
             ("tutorialShopItems1Materials", Kit.Items(bulb)));
-        Kit.Press("Shop");
+        Rig.Perform("Shop");
         Assert.False(shop.shopView.IsActive);
         Assert.False(DependencyManager.shopManager.BuyItem(drill));
         EngineHost.RunSeconds(2.1f);
         tutorials.fullScreenTutorialView.LoadNextPage();
         Assert.True(tutorials.IsCurrentTutorial("Shop_1"));
 
-        Kit.Press("Shop");
+        Rig.Perform("Shop");
         ShopItemTile[] tiles = Kit.Tiles(shop);
         tiles[0].BuyOne();
         Assert.False(tiles[0].gameObject.activeSelf);

@@ -54,12 +54,12 @@ public class ToolTests : GameTest
             Kit.Use(point);
             ChannelElement channel = Object.FindObjectsOfType<ChannelElement>().Last();
             Assert.Equal(place, channel.channelPlace);
-            Kit.Near(point + normal * 0.01f, channel.transform.position);
+            Near(point + normal * 0.01f, channel.transform.position, 1e-3f);
         }
         EngineHost.HoldKey(KeyCode.T);
         Kit.Use(new Vector3(0.3f, 0, 1));
         Kit.Use(new Vector3(0.6f, 0, 1.3f));
-        Kit.Near(new Vector3(0.6f, 0.01f, 1), Object.FindObjectsOfType<ChannelElement>().Last().transform.position);
+        Near(new Vector3(0.6f, 0.01f, 1), Object.FindObjectsOfType<ChannelElement>().Last().transform.position, 1e-3f);
     }
 
     [Fact]
@@ -71,8 +71,8 @@ public class ToolTests : GameTest
         Rig.Hold<HoleSawItem>("Item_HoleSaw", ("holeElementPrefab", Rig.Prefab<Transform>("Hole").gameObject), ("draggingUsage", true), ("useInterval", 0.1f));
         Kit.Use(new Vector3(0, 1.6f, 1.4f), 3.8f);
         Transform hole = GameObject.Find("Hole(Clone)").transform;
-        Kit.Near(new Vector3(0, 1.6f, 1.39f), hole.position);
-        Kit.Near(Vector3.back, hole.forward);
+        Near(new Vector3(0, 1.6f, 1.39f), hole.position, 1e-3f);
+        Near(Vector3.back, hole.forward, 1e-3f);
     }
 
     [Fact]
@@ -148,12 +148,10 @@ public class ToolTests : GameTest
             Assert.True(held);
             Kit.Use(new Vector3(0, 0, 0.8f));
             TBucket bucket = Object.FindObjectOfType<TBucket>();
-            Kit.Near(new Vector3(0, 0.2f, 0.8f), bucket.transform.position);
+            Near(new Vector3(0, 0.2f, 0.8f), bucket.transform.position, 1e-3f);
             Assert.Equal((3f, null), (bucket.currentUsingValue, Rig.Slots[0].CurrentItem));
 
-            Item tool = Rig.Item<TTool>(typeof(TTool).Name);
-            (tool.useUsingUnit, tool.usingUnit) = (true, 2);
-            Rig.Hold(tool);
+            Rig.Hold(Rig.Tool<TTool>(typeof(TTool).Name, 2));
             Rig.Aim(bucket);
             Assert.Equal("Press LMB to take " + material, Rig.PromptText("action"));
             Kit.Use();
@@ -179,8 +177,6 @@ public static partial class Kit
         channel.gameObject.layer = Rig.ToolTarget;
         return channel;
     }
-
-    public static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"{expected} != {actual}");
 
     /// <summary>Aims at the target (a point or an object), if any, then clicks Use or holds it that long.</summary>
     public static void Use(object target = null, float seconds = 0)

@@ -31,7 +31,6 @@ namespace UnityEngine
         internal static bool quit;
 
         internal static void Register(GameObject g) { all.Add(g); g.sceneHandle = activeScene; }
-        internal static void Reparented(GameObject g) { }
 
         internal static IEnumerable<GameObject> Roots() => all.Where(g => !g.destroyed && g.transform.parent == null).ToList();
         internal static IEnumerable<GameObject> Hierarchy(GameObject g)
@@ -77,8 +76,6 @@ namespace UnityEngine
             methods[(type, name)] = found;
             return found;
         }
-
-        internal static bool Has(Object target, string name) => Method(target.GetType(), name) != null;
 
         /// <summary>Calls the message if the script declares it; an exception is logged, as Unity
         /// does, and the loop goes on. An IEnumerator result runs as a coroutine.</summary>

@@ -43,7 +43,7 @@ public class InverterSwitch : MonoBehaviour, IInteractable
     {
         toggling = true;
 
-        // Yielding a tween waits for it to finish; each half of the press takes 0.75 seconds.
+        // Each half of the press takes 0.75 seconds.
         yield return transform.DOLocalMoveZ(initialZ - clickFactor, 0.75f).WaitForCompletion();
         inverter.turnedOn = !inverter.turnedOn;
         yield return transform.DOLocalMoveZ(initialZ, 0.75f).WaitForCompletion();

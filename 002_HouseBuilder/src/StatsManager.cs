@@ -113,7 +113,6 @@ public class StatsManager
     // Save session stats to persistent stats
     public void SavePersistentStats()
     {
-        LoadPersistentStats();
         totalCompletionTime += completionTime;
         totalCableLength += cableLength;
         totalBulbsScrewed += bulbsScrewed;
@@ -133,7 +132,7 @@ public class StatsManager
     }
 
     /// <summary>
-    /// SavePersistentStats calls this first, so the session is added to the stored totals.
+    /// Call this before SavePersistentStats, because saving adds to whatever totals are in memory.
     /// </summary>
     public void LoadPersistentStats()
     {

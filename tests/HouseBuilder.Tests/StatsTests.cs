@@ -21,6 +21,7 @@ public class StatsTests : UiTest
         stats.AddItemPurchased();
         stats.AddItemPurchased();
         stats.AddScrewScrewed();
+        stats.LoadPersistentStats();
         stats.SavePersistentStats();
         Assert.Equal(("01:15:03", 3.75f, 5, 1, 1, 2, 1), (PlayerPrefs.GetString("TotalCompletionTime"), PlayerPrefs.GetFloat("TotalCableLength"), PlayerPrefs.GetInt("TotalBulbsScrewed"),
             PlayerPrefs.GetInt("TotalFusesUsed"), PlayerPrefs.GetInt("TotalChannelsMade"), PlayerPrefs.GetInt("TotalItemsPurchased"), PlayerPrefs.GetInt("TotalScrewsScrewed")));

@@ -77,19 +77,13 @@ namespace Il2CppInterop.Runtime
 		public static IntPtr il2cpp_runtime_invoke(IntPtr method, IntPtr obj, void** param, ref IntPtr exc) => Native.Invoke(method, obj, param, ref exc);
 		public static IntPtr Il2CppObjectBaseToPtr(Il2CppObjectBase obj) => obj?.Pointer ?? IntPtr.Zero;
 		public static IntPtr Il2CppObjectBaseToPtrNotNull(Il2CppObjectBase obj) => obj?.Pointer ?? throw new NullReferenceException("The native object is null.");
+		public static IntPtr ManagedStringToIl2Cpp(string str) => Native.NewString(str);
 
-		/// <summary>A value of T as a native method takes it: a value type by a pointer to it, a string as a new native string, a wrapper as its object, null as zero.</summary>
-		public static IntPtr ToArgument<T>(ref T value)
-		{
-			if (typeof(T).IsValueType)
-				return (IntPtr)Unsafe.AsPointer(ref value);
-			if (value is string text)
-				return Native.NewString(text);
-			return Il2CppObjectBaseToPtr(value as Il2CppObjectBase);
-		}
-
-		/// <summary>A native method's result as T: a value type unboxed, a string read, an object wrapped by the pool, zero as null.</summary>
-		public static T FromResult<T>(IntPtr pointer)
+		/// <summary>
+		/// A native method's result as T: a value type unboxed, a string read, an object wrapped by the
+		/// pool, zero as null. The proxies pass only results, never a field pointer, with value types boxed.
+		/// </summary>
+		public static T PointerToValueGeneric<T>(IntPtr pointer, bool isFieldPointer, bool valueTypeWouldBeBoxed)
 		{
 			if (typeof(T).IsValueType)
 				return Unsafe.Read<T>((void*)il2cpp_object_unbox(pointer));
@@ -168,7 +162,7 @@ namespace Il2CppInterop.Runtime.InteropTypes.Arrays
 		public int Length => (int)Native.ArrayLength(Pointer);
 
 		public T this[int index] => index >= 0 && index < Length
-			? IL2CPP.FromResult<T>(Native.Load(Native.ArrayElement(Pointer), Native.ArraySlot(Pointer, index)))
+			? IL2CPP.PointerToValueGeneric<T>(Native.Load(Native.ArrayElement(Pointer), Native.ArraySlot(Pointer, index)), false, true)
 			: throw new IndexOutOfRangeException();
 	}
 

@@ -1,6 +1,7 @@
 // Stand-in for Il2CppSystem, the proxies of mscorlib's classes: Object, Type, the generic List and
 // the enumerable and enumerator interfaces, as wrappers of native objects of the stand-in runtime.
 using System;
+using System.Runtime.CompilerServices;
 
 using Il2CppInterop.Runtime;
 using Il2CppInterop.Runtime.InteropTypes;
@@ -54,7 +55,7 @@ namespace Il2CppSystem.Collections.Generic
 
 	public class IEnumerator<T>(IntPtr pointer) : Collections.IEnumerator(pointer)
 	{
-		public T Current => IL2CPP.FromResult<T>(Native.Current(IL2CPP.Il2CppObjectBaseToPtrNotNull(this)));
+		public T Current => IL2CPP.PointerToValueGeneric<T>(Native.Current(IL2CPP.Il2CppObjectBaseToPtrNotNull(this)), false, true);
 	}
 
 	/// <summary>A native List`1 of T; as in mscorlib it is an enumerable of T.</summary>
@@ -66,6 +67,7 @@ namespace Il2CppSystem.Collections.Generic
 
 		public int Count => Native.ListCount(IL2CPP.Il2CppObjectBaseToPtrNotNull(this));
 
-		public void Add(T item) => Native.ListInsert(IL2CPP.Il2CppObjectBaseToPtrNotNull(this), Count, IL2CPP.ToArgument(ref item));
+		public unsafe void Add(T item) => Native.ListInsert(IL2CPP.Il2CppObjectBaseToPtrNotNull(this), Count,
+			typeof(T).IsValueType ? (IntPtr)Unsafe.AsPointer(ref item) : (item is string ? IL2CPP.ManagedStringToIl2Cpp(item as string) : IL2CPP.Il2CppObjectBaseToPtr(item as Il2CppObjectBase)));
 	}
 }

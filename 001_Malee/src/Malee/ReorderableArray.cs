@@ -151,13 +151,13 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 		{
 			IntPtr* arguments = stackalloc IntPtr[1];
 			arguments[0] = (IntPtr)(&index);
-			return IL2CPP.FromResult<T>(InvokeMethod(NativeMethodInfoPtr_get_Item_Public_Virtual_Final_New_get_T_Int32_0, (void**)arguments));
+			return IL2CPP.PointerToValueGeneric<T>(InvokeMethod(NativeMethodInfoPtr_get_Item_Public_Virtual_Final_New_get_T_Int32_0, (void**)arguments), false, true);
 		}
 		set
 		{
 			IntPtr* arguments = stackalloc IntPtr[2];
 			arguments[0] = (IntPtr)(&index);
-			arguments[1] = IL2CPP.ToArgument(ref value);
+			arguments[1] = typeof(T).IsValueType ? (IntPtr)(&value) : (value is string ? IL2CPP.ManagedStringToIl2Cpp(value as string) : IL2CPP.Il2CppObjectBaseToPtr(value as Il2CppObjectBase));
 			InvokeMethod(NativeMethodInfoPtr_set_Item_Public_Virtual_Final_New_set_Void_Int32_T_0, (void**)arguments);
 		}
 	}
@@ -189,14 +189,14 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 	public virtual unsafe bool Contains(T item)
 	{
 		IntPtr* arguments = stackalloc IntPtr[1];
-		arguments[0] = IL2CPP.ToArgument(ref item);
+		arguments[0] = typeof(T).IsValueType ? (IntPtr)(&item) : (item is string ? IL2CPP.ManagedStringToIl2Cpp(item as string) : IL2CPP.Il2CppObjectBaseToPtr(item as Il2CppObjectBase));
 		return *(bool*)(void*)IL2CPP.il2cpp_object_unbox(InvokeMethod(NativeMethodInfoPtr_Contains_Public_Virtual_Final_New_Boolean_T_0, (void**)arguments));
 	}
 
 	public virtual unsafe int IndexOf(T item)
 	{
 		IntPtr* arguments = stackalloc IntPtr[1];
-		arguments[0] = IL2CPP.ToArgument(ref item);
+		arguments[0] = typeof(T).IsValueType ? (IntPtr)(&item) : (item is string ? IL2CPP.ManagedStringToIl2Cpp(item as string) : IL2CPP.Il2CppObjectBaseToPtr(item as Il2CppObjectBase));
 		return *(int*)(void*)IL2CPP.il2cpp_object_unbox(InvokeMethod(NativeMethodInfoPtr_IndexOf_Public_Virtual_Final_New_Int32_T_0, (void**)arguments));
 	}
 
@@ -204,7 +204,7 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 	{
 		IntPtr* arguments = stackalloc IntPtr[2];
 		arguments[0] = (IntPtr)(&index);
-		arguments[1] = IL2CPP.ToArgument(ref item);
+		arguments[1] = typeof(T).IsValueType ? (IntPtr)(&item) : (item is string ? IL2CPP.ManagedStringToIl2Cpp(item as string) : IL2CPP.Il2CppObjectBaseToPtr(item as Il2CppObjectBase));
 		InvokeMethod(NativeMethodInfoPtr_Insert_Public_Virtual_Final_New_Void_Int32_T_0, (void**)arguments);
 	}
 
@@ -218,7 +218,7 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 	public virtual unsafe void Add(T item)
 	{
 		IntPtr* arguments = stackalloc IntPtr[1];
-		arguments[0] = IL2CPP.ToArgument(ref item);
+		arguments[0] = typeof(T).IsValueType ? (IntPtr)(&item) : (item is string ? IL2CPP.ManagedStringToIl2Cpp(item as string) : IL2CPP.Il2CppObjectBaseToPtr(item as Il2CppObjectBase));
 		InvokeMethod(NativeMethodInfoPtr_Add_Public_Virtual_Final_New_Void_T_0, (void**)arguments);
 	}
 
@@ -245,7 +245,7 @@ public class ReorderableArray<T> : Il2CppSystem.Object
 	public virtual unsafe bool Remove(T item)
 	{
 		IntPtr* arguments = stackalloc IntPtr[1];
-		arguments[0] = IL2CPP.ToArgument(ref item);
+		arguments[0] = typeof(T).IsValueType ? (IntPtr)(&item) : (item is string ? IL2CPP.ManagedStringToIl2Cpp(item as string) : IL2CPP.Il2CppObjectBaseToPtr(item as Il2CppObjectBase));
 		return *(bool*)(void*)IL2CPP.il2cpp_object_unbox(InvokeMethod(NativeMethodInfoPtr_Remove_Public_Virtual_Final_New_Boolean_T_0, (void**)arguments));
 	}
 

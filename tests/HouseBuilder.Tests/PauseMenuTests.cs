@@ -44,6 +44,8 @@ public class PauseMenuTests : UiTest
         money.SetMoney(300);
         pause.ShowExitValidationPanel();
         Assert.Equal((false, true), (pause.questExitValidationPanel.activeSelf, pause.sandboxExitValidationPanel.activeSelf));
+        pause.HideExitValidationPanel();
+        Assert.False(pause.sandboxExitValidationPanel.activeSelf);
         pause.BackToMenu();
         EngineHost.RunSeconds(0.2f);
         Assert.Equal((300, "MainMenu"), (money.Money, EngineHost.ActiveSceneName));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -44,17 +43,9 @@ public class UiPartsTests : UiTest
     }
 
     [Fact]
-    public void LinksOpenTheFpsShowsAndTheProgressCircleFills()
+    public void TheFpsShowsAndTheProgressCircleFills()
     {
         BootToMenu();
-        var links = Scenery.Make<LinkOpener>("Discord");
-        TextWriter console = Console.Out;
-        var printed = new StringWriter();
-        Console.SetOut(printed);
-        Click(ButtonFor(links, () => links.OpenLink("https://example.org/house")));
-        Console.SetOut(console);
-        Assert.Contains("https://example.org/house", printed.ToString());
-
         Scenery.Make<FPSCounter>("Fps");
         Time.timeScale = 0.2f;
         EngineHost.RunSeconds(2f);

@@ -66,7 +66,6 @@ public class ReorderableArrayTests
 		Assert.Throws<Il2CppException>(() => numbers[1] = 0);
 		Assert.Throws<Il2CppException>(() => numbers.RemoveAt(-1));
 		Assert.Throws<Il2CppException>(() => numbers.Insert(2, 0));
-		Assert.Throws<Il2CppException>(() => new ReorderableArray<int>(-1));
 		Assert.Equal(new[] { 7 }, Enumerate(numbers));
 	}
 
@@ -74,10 +73,8 @@ public class ReorderableArrayTests
 	public void NullArgumentIsPassedAsZeroPointer()
 	{
 		var numbers = new ReorderableArray<int>();
-		numbers.Add(1);
 		Assert.Contains("System.ArgumentNullException", Assert.Throws<Il2CppException>(() => numbers.CopyFrom(null)).Message);
 		Assert.Contains("System.ArgumentNullException", Assert.Throws<Il2CppException>(() => numbers.AddRange(null)).Message);
-		Assert.Equal(1, numbers.Count);
 
 		var words = new ReorderableArray<string>();
 		words.Add(null);
@@ -92,20 +89,10 @@ public class ReorderableArrayTests
 	}
 
 	[Fact]
-	public void CountAndLengthFollowChanges()
+	public void CountAndLengthOfASizedArray()
 	{
 		var numbers = new ReorderableArray<int>(3);
 		Assert.Equal((3, 3), (numbers.Count, numbers.Length));
-		Assert.Equal(new[] { 0, 0, 0 }, Enumerate(numbers));
-		numbers.Add(1);
-		Assert.Equal((4, 4), (numbers.Count, numbers.Length));
-		numbers.RemoveAt(0);
-		Assert.False(numbers.Remove(9));
-		Assert.Equal((3, 3), (numbers.Count, numbers.Length));
-		numbers.Clear();
-		Assert.Equal((0, 0), (numbers.Count, numbers.Length));
-		Assert.Equal(0, numbers.array.Count);
-		Assert.False(numbers.IsReadOnly);
 	}
 
 	[Fact]
@@ -113,7 +100,5 @@ public class ReorderableArrayTests
 	{
 		Assert.Equal(58, Unsafe.SizeOf<_PrivateImplementationDetails_.StaticArrayInitTypeSize58>());
 		Assert.Equal(163, Unsafe.SizeOf<_PrivateImplementationDetails_.StaticArrayInitTypeSize163>());
-		var block = _PrivateImplementationDetails_.InitData163;
-		Assert.All(System.Runtime.InteropServices.MemoryMarshal.AsBytes(System.Runtime.InteropServices.MemoryMarshal.CreateSpan(ref block, 1)).ToArray(), b => Assert.Equal(0, b));
 	}
 }

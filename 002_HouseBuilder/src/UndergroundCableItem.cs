@@ -26,6 +26,9 @@ public class UndergroundCableItem : CableItem
         else if (toolAction is TerrainAction)
         {
             Singleton<UndergroundCablesController>.Instance.AddPointToLastCable(hit, out _connector);
+            // A cable used up here ends at this point, its last connector free to continue.
+            if (InventoryController.Instance.SpawnedItem == null)
+                Singleton<UndergroundCablesController>.Instance.EndCable();
         }
         else if (toolAction is WireConnector wireConnector)
         {

@@ -71,14 +71,9 @@ public class UndergroundCablesController : Singleton<UndergroundCablesController
         // Cable length is charged only after both checks pass, so a rejected point costs nothing.
         DecreaseCable(point);
 
-        // When the inventory has no spawned item left, the connector stays placed but no follow-on
-        // segment is started, and the call reports false.
-        if (InventoryController.Instance.SpawnedItem == null)
-        {
-            return false;
-        }
         // The next segment starts at the connector just placed, so consecutive segments share
-        // endpoints.
+        // endpoints. It is started even when the cable was used up, so that ending the cable drops
+        // it rather than the segment just laid.
         CreateNewCable(connector.transform, point.point, cablePrefab);
         
         return true;
@@ -180,7 +175,12 @@ public class UndergroundCablesController : Singleton<UndergroundCablesController
         if (!TutorialManager.gameplayTutorialPassed) return;
         // Example: anchor at (0,0,0) and hit at (3,0,4) take 5 units of cable.
         float distance = Vector3.Distance(_currentCablePart.initialAttachment.target.position, point.point);
+        // Using up the held cable cancels its usage, which ends the cable: the segment just laid is
+        // kept out of that, and the caller ends the cable once it is done with it.
+        var laidSegment = _currentCablePart;
+        _currentCablePart = null;
         InventoryController.Instance.SubtractItemUsingValue(distance);
+        _currentCablePart = laidSegment;
         DependencyManager.statsManager.AddCableLength(distance);
     }
 

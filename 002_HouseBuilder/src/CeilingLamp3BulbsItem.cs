@@ -35,6 +35,7 @@ public class CeilingLamp3BulbsItem : LampItem
         // Spawned with the same localOffset as the preview, so the lamp lands where the preview
         // showed.
         Instantiate(lampPrefab, position + localOffset, FinalRotation);
+        FinalRotation = Quaternion.identity;
 
         if(QuestManager.currentQuest != null)
         {

@@ -25,6 +25,7 @@ public class FloorSingleLampItem : LampItem
         // Uses the rotation picked with the preview and the same localOffset as the preview, so
         // the lamp lands where it was shown.
         Instantiate(lampPrefab, position + localOffset, FinalRotation);
+        FinalRotation = Quaternion.identity;
         if (QuestManager.currentQuest != null)
             DependencyManager.questManager.IncrementCurrentQuestObjective(QuestObjectiveType.FloorSingleLampInstallation);
     }

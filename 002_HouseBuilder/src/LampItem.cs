@@ -21,7 +21,7 @@ public class LampItem : UtilityItem
     /// Angle in degrees added each time RotateLampPreview is called.
     /// </summary>
     [SerializeField] protected float rotationAngleStep;
-    protected Quaternion FinalRotation;
+    protected Quaternion FinalRotation = Quaternion.identity;
     [SerializeField] protected InputActionReference rotatingActionReference;
     [Space]
     public Vector3 localOffset; 

@@ -106,6 +106,8 @@ public class PlacingTests : GameTest
         Assert.Equal(45, Placed("CeilingLamp").eulerAngles.y, 2);
 
         Lamp<FloorSingleLampItem>("FloorLamp", 0.1f);
+        Inventory.SpawnedItem.item.stackable = true;
+        Inventory.AddItemToSlot(Inventory.SpawnedItem.item);
         Aim(new Vector3(0, 0.1f, 1.2f));
         Perform("Rotate");
         Perform("Rotate");
@@ -113,6 +115,9 @@ public class PlacingTests : GameTest
         Near(new Vector3(0, 0.2f, 1.2f), Placed("FloorLamp").position);
         Assert.Equal(90, Placed("FloorLamp").eulerAngles.y, 2);
         AllCounted(1);
+        Placed("FloorLamp").name = "TurnedLamp";
+        UseAt(new Vector3(0.6f, 0.1f, 1.2f));
+        Assert.Equal(0, Placed("FloorLamp").eulerAngles.y, 2);
     }
 
     [Fact]

@@ -7,7 +7,7 @@ public class DirtStack : MonoBehaviour, IInteractable
     private IndicationArrow arrow;
     Vector3 scaleVector;
 
-    void Start()
+    void Awake()
     {      
         scaleVector = new Vector3(1.5f, 1f, 1f);
     }

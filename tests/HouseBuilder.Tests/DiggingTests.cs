@@ -16,7 +16,7 @@ public class DiggingTests : GameTest
         var collider = terrain.AddComponent<TerrainCollider>();
         collider.terrainData = data;
         var stack = Rig.Solid<DirtStack>("DirtStack", new Vector3(1, 0, 1.5f), Rig.Interactable);
-        stack.transform.localScale = Vector3.zero;
+        stack.gameObject.SetActive(false);
         EngineHost.Set(stack, "arrow", Scenery.Make<IndicationArrow>("Arrow"));
         var confirmation = Scenery.Make<HoleFillingConfirmation>("HoleFilling");
         confirmation.GetComponentInChildren<Canvas>().enabled = false;

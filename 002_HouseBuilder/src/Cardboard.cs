@@ -32,10 +32,9 @@ public class Cardboard : ItemObject
     {
         if (_alreadyAdded) return;
 
-        for (int i = 0; i < itemsCount; i++)
+        for (; itemsCount > 0; itemsCount--)
         {
-            // If the inventory fills partway, the box stays with its count unchanged, so items
-            // already added would be handed out again on the next pickup.
+            // If the inventory fills partway, the box stays with what did not fit.
             if (!Singleton<InventoryController>.Instance.AddItemToSlot(item, currentUsingValue))
             {
                 return;

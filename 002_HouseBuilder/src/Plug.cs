@@ -28,8 +28,8 @@ public class Plug : ItemToCarry
         CurrentlyCarried = null;
         PlugPoint = point;
         // Listeners get the source's current power at once, so a live socket powers the device on
-        // plug-in.
-        PlugStateChange?.Invoke(PlugPoint.PowerSource.powered);
+        // plug-in; a switched-off extension cord passes none.
+        PlugStateChange?.Invoke(PlugPoint.PowerSource.powered && !(PlugPoint.PowerSource is ExtensionCord cord && !cord.turnedOn));
 
         if (point is StaticPlugPoint)
         {
@@ -56,7 +56,7 @@ public class Plug : ItemToCarry
 
     public override void Interact()
     {
-        if (PlugPoint == null)
+        if (PlugPoint == null || CurrentlyCarried != null)
         {
             base.Interact();
             return;

@@ -99,7 +99,9 @@ public class AssemblingTests : GameTest
         Assert.Equal(-1f, view.assemblingCamera.transform.position.z, 3);
         Rig.Perform("Cancel");
         Assert.False(view.IsActive || spot.LinkedAssemblable);
+        Rig.Perform("Cancel");
         Assert.Same(outlet, Rig.Slots[0].CurrentItem);
+        Assert.Null(Rig.Slots[1].CurrentItem);
 
         Rig.Perform("Interact");
         var part = (CablesAssembling)spot.LinkedAssemblable;

@@ -214,17 +214,21 @@ public class CircuitTests : GameTest
         Carry(cord.GetComponentInChildren<Plug>(), wallSocket);
         Flip(fuse);
         Assert.True(cord.powered);
-        Interact(cord.GetComponentInChildren<ExtensionCordSwitch>());
-        Wait(1.3f);
-        Assert.True(cord.turnedOn && Lit(EngineHost.Get<Diode>(cord, "diode")));
-
         var lamp = FloorLamp();
         Carry(lamp.GetComponentInChildren<Plug>(), cord.GetComponentInChildren<PlugPoint>());
         Interact(lamp.GetComponentInChildren<DeviceSwitch>());
+        Assert.False(lamp.powered || Bulbs(lamp)[0]);
+        Interact(cord.GetComponentInChildren<ExtensionCordSwitch>());
+        Wait(1.3f);
+        Assert.True(cord.turnedOn && Lit(EngineHost.Get<Diode>(cord, "diode")));
         Assert.Equal(new[] { true }, Bulbs(lamp));
         Interact(cord.GetComponentInChildren<ExtensionCordSwitch>());
         Wait(1.3f);
         Assert.False(cord.turnedOn || Lit(EngineHost.Get<Diode>(cord, "diode")) || Bulbs(lamp)[0]);
+
+        Interact(FloorLamp().GetComponentInChildren<Plug>());
+        Interact(wallSocket.CurrentlyPluggedIn);
+        Assert.True(cord.powered && wallSocket.CurrentlyPluggedIn);
     }
 
     [Fact]

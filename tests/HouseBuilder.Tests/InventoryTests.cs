@@ -75,6 +75,12 @@ public class InventoryTests : GameTest
         Rig.Interact(Kit.Pickup<ItemObject>(bulb));
         Rig.Interact(Kit.Pickup<ItemObject>(hammer));
         Assert.Equal((4, hammer), (Rig.Slots[1].Quantity, Rig.Slots[2].CurrentItem));
+
+        box = Kit.Pickup<Cardboard>(null);
+        box.SetCardboardData(hammer, 4);
+        Rig.Interact(box);
+        Assert.Equal((hammer, 1), (Rig.Slots[5].CurrentItem, box.itemsCount));
+        Assert.EndsWith(" x1", Rig.PromptText("interaction"));
     }
 
     [Fact]

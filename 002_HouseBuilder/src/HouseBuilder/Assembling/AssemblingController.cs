@@ -122,6 +122,11 @@ namespace HouseBuilder.Assembling
 
         public override void Close()
         {
+            if (!IsActive)
+            {
+                return;
+            }
+
             base.Close();
 
             if (CurrentSpot)

@@ -222,6 +222,8 @@ public class SolarCableTests : GameTest
         Scene(SolarCableType.Plus);
         QuestObjective roofCables = Quest(QuestObjectiveType.SolarPlusCableRoofInstallation);
         var fuseBox = Make<FuseBox>("FuseBox", null, ("InverterOutSpot", Under<InverterOutSpot>(null, "InverterOut", new Vector3(0, 1, 3))));
+        var updater = Make<Obi.ObiFixedUpdater>("Updater");
+        updater.gameObject.AddComponent<CablesFetcher>();
         RunFrames(1);
         Assert.False(fuseBox.InverterOutSpot.gameObject.activeSelf);
 
@@ -235,6 +237,7 @@ public class SolarCableTests : GameTest
         Assert.True(roofSpot.conjunction.Taken && roofSpot.conjunction.interiorSpot.gameObject.activeSelf);
         Assert.True(fuseBox.InverterOutSpot.gameObject.activeSelf);
         Assert.Equal(1, roofCables.currentAmount);
+        Assert.Equal(Object.FindObjectsOfType<Obi.ObiSolver>().ToHashSet(), updater.solvers.ToHashSet());
     }
 
     [Fact]

@@ -203,6 +203,10 @@ public class QuestTests : QuestSceneTest
         Assert.Null(QuestManager.currentQuest);
         RunSeconds(0.2f);
         Assert.Equal("MainMenu", ActiveSceneName);
+        Object.FindObjectOfType<MainMenuController>().StartTestMode();
+        Assert.Equal(money + 600 + test.reward + 2 * test.moneyForItems, moneyManager.Money);
+        RunSeconds(5.1f);
+        Assert.Equal("TestHouse", ActiveSceneName);
     }
 
     private static void Check<TPreview, TItem>(bool anyItem = false) where TPreview : Component, IToolAction where TItem : UtilityItem

@@ -150,6 +150,10 @@ public class TutorialTests : QuestSceneTest
             ctrl.channelTutorialPreviews = new List<ChannelTutorialPreview> { Make<ChannelTutorialPreview>("Channel1"), Make<ChannelTutorialPreview>("Channel2") };
         };
         BootHouses();
+        Add<FullScreenTutorial>("Elsewhere", true, "Trivia_1_Title");
+        sceneLoader.LoadScene(Scene.ModernHouse);
+        RunSeconds(0.2f);
+        TutorialManager.Instance.ShowTutorial("Elsewhere");
         Quest quest = NewQuest("Tutorial", null, new QuestObjective { objectiveType = FuseBoxInstallation, objectiveLevel = OneStar });
         quest.tutorial = true;
         questManager.StartQuest(quest);
@@ -172,6 +176,8 @@ public class TutorialTests : QuestSceneTest
             Assert.Equal(Tutorials.GetTutorial(next) is FullScreenTutorial, view.IsActive);
             view.CloseTutorial();
         }
+        Assert.All(Exceptions, e => Assert.IsType<MissingReferenceException>(e));
+        Exceptions.Clear();
         questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
         Assert.False(PlayerPrefs.HasKey("Quest_Tutorial_Passed"));
 

@@ -261,7 +261,7 @@ namespace UnityEngine
             started.Remove(c as Behaviour);
             if (!detach) return;
             c.destroyed = true;
-            c.gameObject.components.Remove(c);
+            c.owner.components.Remove(c);
         }
 
         // ---- cloning ----

@@ -22,6 +22,7 @@ namespace UnityEngine.Events
         {
             foreach (Delegate d in listeners.ToArray())
             {
+                if (d.Target is Object o && o == null) continue;
                 try { d.DynamicInvoke(args); }
                 catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }

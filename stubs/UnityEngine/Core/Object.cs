@@ -93,6 +93,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
+            if (type.IsAbstract) { Debug.LogError($"Cannot add component of type '{type.Name}' because it is abstract. Add component of type that is derived from '{type.Name}' instead."); return null; }
             if (typeof(Transform).IsAssignableFrom(type)) return transform.GetType() == type ? transform : transform.ReplaceWith(type);
             foreach (RequireComponent req in Engine.Required(type))
                 foreach (Type needed in req.Types())
@@ -120,10 +121,10 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        private GameObject owner;
+        internal GameObject owner;
         internal void Attach(GameObject go) { owner = go; }
-        public GameObject gameObject => owner;
-        public Transform transform => owner.transform;
+        public GameObject gameObject => destroyed ? throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.") : owner;
+        public Transform transform => gameObject.transform;
         public string tag { get => owner.tag; set => owner.tag = value; }
         public override string name { get => owner.name; set => owner.name = value; }
         public bool CompareTag(string t) => owner.tag == t;
@@ -180,6 +181,11 @@ namespace UnityEngine
             Engine.Message(so, "OnEnable");
             return so;
         }
+    }
+
+    public class MissingReferenceException : SystemException
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class YieldInstruction { }

@@ -14,9 +14,9 @@ namespace Obi
     /// <summary>Attaches a particle group of the rope to a target transform.</summary>
     public class ObiParticleAttachment : MonoBehaviour
     {
-        [SerializeField] private Transform m_Target;
+        [SerializeField] private Transform attachedTo;
 
-        public Transform target { get => m_Target; set => m_Target = value; }
+        public Transform target { get => attachedTo; set => attachedTo = value; }
     }
 
     /// <summary>Steps the solvers in its list at each FixedUpdate (nothing to step here).</summary>

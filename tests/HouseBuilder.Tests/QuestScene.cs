@@ -82,7 +82,7 @@ public abstract class QuestSceneTest : GameTest
     private void Gameplay()
     {
         var player = new GameObject("Player", typeof(PlayerInput), typeof(PlayerInputBindingManager)) { tag = "Player" };
-        Set(player.GetComponent<PlayerInput>(), "m_Actions", Controls);
+        player.GetComponent<PlayerInput>().actions = Controls;
         var crosshair = new GameObject("Crosshair", typeof(RectTransform), typeof(Crosshair));
         Make<Image>("Cross", crosshair.transform);
         Make<InventoryController>("Inventory", null, ("dropAction", Ref(FindAction("Drop"))),

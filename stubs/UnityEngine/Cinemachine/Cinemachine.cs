@@ -10,7 +10,6 @@ namespace Cinemachine
 {
     public interface ICinemachineCamera
     {
-        int Priority { get; set; }
         GameObject VirtualCameraGameObject { get; }
     }
 
@@ -37,9 +36,9 @@ namespace Cinemachine
 
     public class CinemachineVirtualCamera : MonoBehaviour, ICinemachineCamera
     {
-        public int m_Priority = 10;
+        [SerializeField] private int priority = 10;
 
-        public int Priority { get => m_Priority; set => m_Priority = value; }
+        public int Priority { get => priority; set => priority = value; }
         public GameObject VirtualCameraGameObject => this == null ? null : gameObject;
 
         protected virtual void OnEnable() => CinemachineCore.Instance.Enabled(this);

@@ -14,10 +14,6 @@ namespace UnityEngine
         public static InputAction CreateAction(string name, params string[] bindingPaths) =>
             new InputAction(name, InputActionType.Button, bindingPaths.Select(p => new InputBinding(p)));
 
-        /// <summary>An action of that type; bindings may carry interactions ("Tap", "Hold(duration=1)").</summary>
-        public static InputAction CreateAction(string name, InputActionType type, params InputBinding[] bindings) =>
-            new InputAction(name, type, bindings);
-
         public static InputActionMap CreateActionMap(string name, params InputAction[] actions) => new InputActionMap(name, actions);
 
         /// <summary>A .inputactions asset holding these maps.</summary>
@@ -41,17 +37,17 @@ namespace UnityEngine
         public static InputAction FindAction(string nameOrPath) => InputUpdate.Find(nameOrPath)
             ?? throw new ArgumentException($"No input action '{nameOrPath}' was created", nameof(nameOrPath));
 
-        /// <summary>Pressed (or set to value) in the next frame and released in the one after.</summary>
-        public static void PerformAction(InputAction action, object value = null)
+        /// <summary>Pressed in the next frame and released in the one after.</summary>
+        public static void PerformAction(InputAction action)
         {
-            InputUpdate.Queue(action, value ?? 1f, 1);
+            InputUpdate.Queue(action, 1f, 1);
             InputUpdate.Queue(action, null, 2);
         }
-        public static void PerformAction(string nameOrPath, object value = null) => PerformAction(FindAction(nameOrPath), value);
+        public static void PerformAction(string nameOrPath) => PerformAction(FindAction(nameOrPath));
 
-        /// <summary>Pressed (or set to value) from the next frame on, until released.</summary>
-        public static void HoldAction(InputAction action, object value = null) => InputUpdate.Queue(action, value ?? 1f, 1);
-        public static void HoldAction(string nameOrPath, object value = null) => HoldAction(FindAction(nameOrPath), value);
+        /// <summary>Pressed from the next frame on, until released.</summary>
+        public static void HoldAction(InputAction action) => InputUpdate.Queue(action, 1f, 1);
+        public static void HoldAction(string nameOrPath) => HoldAction(FindAction(nameOrPath));
 
         /// <summary>Released (back to its default value) in the next frame.</summary>
         public static void ReleaseAction(InputAction action) => InputUpdate.Queue(action, null, 1);

@@ -2,7 +2,7 @@
 // drives (EngineHost.PerformAction, HoldAction, ReleaseAction). While enabled it goes through its
 // phases and raises started, performed and canceled to its subscribers; a button is started and
 // performed when pressed and canceled when released (Tap and Hold interactions of its first
-// binding change that as in Unity); a value action delivers its value through ReadValue.
+// binding change that as in Unity).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -91,7 +91,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputActionType type { get; }
         public InputActionMap actionMap { get; internal set; }
-        public IReadOnlyList<InputBinding> bindings => bindingList;
         public bool enabled { get; private set; }
         public InputActionPhase phase { get; private set; }
 
@@ -119,14 +118,6 @@ namespace UnityEngine.InputSystem
             if (phase == InputActionPhase.Started || phase == InputActionPhase.Performed) Raise(InputActionPhase.Canceled);
             enabled = false;
             phase = InputActionPhase.Disabled;
-        }
-
-        public TValue ReadValue<TValue>() where TValue : struct
-        {
-            if (!enabled || control == null) return default;
-            if (control is TValue value) return value;
-            if (control is IConvertible && typeof(TValue).IsPrimitive) return (TValue)Convert.ChangeType(control, typeof(TValue), CultureInfo.InvariantCulture);
-            throw new InvalidOperationException($"Cannot read value of type '{typeof(TValue).Name}' from action '{name}' (value is a '{control.GetType().Name}')");
         }
 
         public bool WasPressedThisFrame() => enabled && pressedFrame == Time.frameCount;
@@ -236,9 +227,6 @@ namespace UnityEngine.InputSystem
             internal CallbackContext(InputAction action, InputActionPhase phase) { this.action = action; this.phase = phase; }
 
             public bool started => phase == InputActionPhase.Started;
-            public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
-            public TValue ReadValue<TValue>() where TValue : struct => action?.ReadValue<TValue>() ?? default;
         }
     }
 }

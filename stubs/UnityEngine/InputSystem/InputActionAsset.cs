@@ -14,8 +14,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputActionAsset asset { get; internal set; }
         public IReadOnlyList<InputAction> actions => actionList;
-        /// <summary>Whether any of its actions is enabled.</summary>
-        public bool enabled => actionList.Any(a => a.enabled);
 
         internal InputActionMap(string name, IEnumerable<InputAction> actions)
         {
@@ -51,8 +49,6 @@ namespace UnityEngine.InputSystem
                 : maps.Select(m => m.FindAction(actionNameOrId)).FirstOrDefault(a => a != null);
             return found ?? (throwIfNotFound ? throw new ArgumentException($"No action '{actionNameOrId}' in '{name}'", nameof(actionNameOrId)) : null);
         }
-
-        public void Enable() { foreach (InputActionMap m in maps) m.Enable(); }
     }
 
     public class InputActionReference : ScriptableObject

@@ -21,32 +21,32 @@ namespace UnityEngine.InputSystem
             public ActionEvent(InputAction action) => actionName = action.actionMap == null ? action.name : action.actionMap.name + "/" + action.name;
         }
 
-        [SerializeField] private PlayerNotifications m_NotificationBehavior;
-        [SerializeField] private ActionEvent[] m_ActionEvents;
-        [SerializeField] private InputActionAsset m_Actions;
-        [SerializeField] private string m_DefaultActionMap;
-        [SerializeField] private string m_DefaultControlScheme;
+        [SerializeField] private PlayerNotifications notifications;
+        [SerializeField] private ActionEvent[] events;
+        [SerializeField] private InputActionAsset asset;
+        [SerializeField] private string defaultMap;
+        [SerializeField] private string defaultScheme;
         [NonSerialized] private InputActionMap map;
         [NonSerialized] internal string scheme;
 
         public InputActionAsset actions
         {
-            get => m_Actions;
+            get => asset;
             set
             {
-                if (m_Actions == value) return;
+                if (asset == value) return;
                 bool live = Engine.IsRunning(this);
                 if (live) Deactivate();
-                m_Actions = value;
+                asset = value;
                 if (live) Activate();
             }
         }
 
-        public string defaultActionMap { get => m_DefaultActionMap; set => m_DefaultActionMap = value; }
-        public string defaultControlScheme { get => m_DefaultControlScheme; set => m_DefaultControlScheme = value; }
+        public string defaultActionMap { get => defaultMap; set => defaultMap = value; }
+        public string defaultControlScheme { get => defaultScheme; set => defaultScheme = value; }
         public string currentControlScheme => scheme;
-        public PlayerNotifications notificationBehavior { get => m_NotificationBehavior; set => m_NotificationBehavior = value; }
-        public ActionEvent[] actionEvents { get => m_ActionEvents; set => m_ActionEvents = value; }
+        public PlayerNotifications notificationBehavior { get => notifications; set => notifications = value; }
+        public ActionEvent[] actionEvents { get => events; set => events = value; }
 
         /// <summary>Setting it disables the map in use and enables the new one.</summary>
         public InputActionMap currentActionMap
@@ -60,23 +60,21 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public void SwitchCurrentActionMap(string mapNameOrId) => currentActionMap = m_Actions.FindActionMap(mapNameOrId, true);
-
         private void OnEnable() => Activate();
         private void OnDisable() => Deactivate();
 
         private void Activate()
         {
-            if (m_Actions == null) return;
-            scheme = m_DefaultControlScheme;
-            foreach (InputActionMap m in m_Actions.actionMaps)
+            if (asset == null) return;
+            scheme = defaultScheme;
+            foreach (InputActionMap m in asset.actionMaps)
                 foreach (InputAction a in m.actions) { a.started += Triggered; a.performed += Triggered; a.canceled += Triggered; }
-            currentActionMap = m_Actions.FindActionMap(m_DefaultActionMap ?? "") ?? (m_Actions.actionMaps.Count > 0 ? m_Actions.actionMaps[0] : null);
+            currentActionMap = asset.FindActionMap(defaultMap ?? "") ?? (asset.actionMaps.Count > 0 ? asset.actionMaps[0] : null);
         }
 
         private void Deactivate()
         {
-            foreach (InputActionMap m in m_Actions?.actionMaps ?? Array.Empty<InputActionMap>())
+            foreach (InputActionMap m in asset?.actionMaps ?? Array.Empty<InputActionMap>())
                 foreach (InputAction a in m.actions) { a.started -= Triggered; a.performed -= Triggered; a.canceled -= Triggered; }
             map?.Disable();
             map = null;
@@ -85,9 +83,9 @@ namespace UnityEngine.InputSystem
 
         private void Triggered(InputAction.CallbackContext context)
         {
-            if (m_NotificationBehavior != PlayerNotifications.InvokeUnityEvents) return;
-            foreach (ActionEvent e in m_ActionEvents ?? Array.Empty<ActionEvent>())
-                if (m_Actions.FindAction(e.actionName) == context.action) e.Invoke(context);
+            if (notifications != PlayerNotifications.InvokeUnityEvents) return;
+            foreach (ActionEvent e in events ?? Array.Empty<ActionEvent>())
+                if (asset.FindAction(e.actionName) == context.action) e.Invoke(context);
         }
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in for Unity's audio (AudioClip, AudioSource, UnityEngine.Audio's AudioMixer and
-// AudioMixerGroup): nothing is heard. A source plays in real time (unscaled, times its pitch) and
-// stops when its clip's length has passed, unless it loops; one-shots end after their own clip.
+// Stand-in for Unity's audio (AudioClip, AudioSource, UnityEngine.Audio's AudioMixerGroup): nothing
+// is heard. A source plays in real time (unscaled) and stops when its clip's length has passed,
+// unless it loops; one-shots end after their own clip.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -26,8 +26,8 @@ namespace UnityEngine
         }
 
         private AudioClip clipField;
-        private float volumeField = 1f, pitchField = 1f;
-        [NonSerialized] private bool playing, paused;
+        private float volumeField = 1f;
+        [NonSerialized] private bool playing;
         [NonSerialized] private float position;
         [NonSerialized] private List<float> oneShotsLeft = new List<float>();
 
@@ -38,19 +38,16 @@ namespace UnityEngine
             set { if (value != clipField) { playing = false; position = 0; } clipField = value; }
         }
         public float volume { get => volumeField; set => volumeField = Mathf.Clamp01(value); }
-        public float pitch { get => pitchField; set => pitchField = Mathf.Clamp(value, -3f, 3f); }
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public bool isPlaying => !paused && (playing || oneShotsLeft.Count > 0);
+        public bool isPlaying => playing || oneShotsLeft.Count > 0;
 
-        /// <summary>Starts the clip from its beginning; on a paused source, resumes instead.</summary>
+        /// <summary>Starts the clip from its beginning.</summary>
         public void Play()
         {
             if (!CanPlay() || clipField == null) return;
-            if (!(paused && playing)) position = 0;
+            position = 0;
             playing = true;
-            paused = false;
             Sound();
         }
 
@@ -65,13 +62,11 @@ namespace UnityEngine
 
         public void Stop()
         {
-            playing = paused = false;
+            playing = false;
             position = 0;
             oneShotsLeft.Clear();
             sounding.Remove(this);
         }
-
-        public void Pause() => paused = true;
 
         private bool CanPlay()
         {
@@ -86,11 +81,9 @@ namespace UnityEngine
         private void Advance(float dt)
         {
             if (!this || !isActiveAndEnabled) { Stop(); return; }
-            if (paused) return;
-            float step = dt * Math.Abs(pitchField);
             if (playing)
             {
-                position += step;
+                position += dt;
                 float length = clipField == null ? 0 : clipField.length;
                 if (position >= length)
                 {
@@ -99,7 +92,7 @@ namespace UnityEngine
                 }
             }
             for (int i = oneShotsLeft.Count - 1; i >= 0; i--)
-                if ((oneShotsLeft[i] -= step) <= 0) oneShotsLeft.RemoveAt(i);
+                if ((oneShotsLeft[i] -= dt) <= 0) oneShotsLeft.RemoveAt(i);
             if (!playing && oneShotsLeft.Count == 0) sounding.Remove(this);
         }
     }
@@ -107,30 +100,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixer : Object
-    {
-        private readonly Dictionary<string, float> exposed = new Dictionary<string, float>();
-
-        internal AudioMixer(string name, IEnumerable<string> exposedParameters)
-        {
-            this.name = name;
-            foreach (string p in exposedParameters) exposed[p] = 0f;
-        }
-
-        /// <summary>Sets an exposed parameter; false when the mixer exposes none of that name.</summary>
-        public bool SetFloat(string name, float value)
-        {
-            if (!exposed.ContainsKey(name)) return false;
-            exposed[name] = value;
-            return true;
-        }
-
-        public bool GetFloat(string name, out float value) => exposed.TryGetValue(name, out value);
-    }
-
-    public class AudioMixerGroup : Object
-    {
-        internal AudioMixerGroup(AudioMixer mixer, string name) { audioMixer = mixer; this.name = name; }
-        public AudioMixer audioMixer { get; }
-    }
+    public class AudioMixerGroup : Object { }
 }

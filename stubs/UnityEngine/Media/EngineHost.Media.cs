@@ -1,6 +1,5 @@
-// The host's part for media assets (Unity's asset importer and editor): blank clips, materials and
-// audio mixers, as the project's files would provide them.
-using UnityEngine.Audio;
+// The host's part for media assets (Unity's asset importer and editor): blank clips and materials,
+// as the project's files would provide them.
 using UnityEngine.Video;
 
 namespace UnityEngine
@@ -15,10 +14,5 @@ namespace UnityEngine
 
         /// <summary>A material asset, white unless a colour is given.</summary>
         public static Material CreateMaterial(string name, Color? color = null) => new Material { name = name, color = color ?? Color.white };
-
-        /// <summary>A mixer exposing the named parameters (volumes in dB), each starting at 0.</summary>
-        public static AudioMixer CreateAudioMixer(string name, params string[] exposedParameters) => new AudioMixer(name, exposedParameters);
-
-        public static AudioMixerGroup CreateAudioMixerGroup(AudioMixer mixer, string name) => new AudioMixerGroup(mixer, name);
     }
 }

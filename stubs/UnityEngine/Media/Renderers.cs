@@ -96,6 +96,5 @@ namespace UnityEngine
         }
 
         public void EnableKeyword(string keyword) { if (!keywords.Contains(keyword)) keywords.Add(keyword); }
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 }

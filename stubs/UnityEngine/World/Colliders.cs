@@ -1,5 +1,4 @@
-// Stand-in for Unity's colliders (Collider, BoxCollider, SphereCollider, CapsuleCollider,
-// MeshCollider), meshes as far as colliders use them (Mesh bounds, MeshFilter), and rigidbodies
+// Stand-in for Unity's colliders (Collider, BoxCollider), mesh filters (MeshFilter), and rigidbodies
 // (Rigidbody, Rigidbody2D), which hold their values: forces change the velocity, nothing moves.
 using System;
 
@@ -25,48 +24,6 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
         internal override Shape Geometry() =>
             new BoxShape(transform.TransformPoint(center), Vector3.Scale(size * 0.5f, transform.lossyScale), transform.rotation);
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        internal override Shape Geometry()
-        {
-            Vector3 s = transform.lossyScale, c = transform.TransformPoint(center);
-            return new CapsuleShape(c, c, radius * MaxAbs(MaxAbs(s.x, s.y), s.z));
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        /// <summary>The axis of the capsule: 0 X, 1 Y, 2 Z.</summary>
-        public int direction { get; set; } = 1;
-        internal override Shape Geometry()
-        {
-            Vector3 s = transform.lossyScale, c = transform.TransformPoint(center);
-            int d = Mathf.Clamp(direction, 0, 2);
-            float r = radius * MaxAbs(s[(d + 1) % 3], s[(d + 2) % 3]);
-            float half = Math.Max(height * Math.Abs(s[d]) * 0.5f, r) - r;
-            Vector3 axis = transform.rotation * (d == 0 ? Vector3.right : d == 1 ? Vector3.up : Vector3.forward);
-            return new CapsuleShape(c - axis * half, c + axis * half, r);
-        }
-    }
-
-    /// <summary>Collides by the box of its mesh's bounds.</summary>
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh { get; set; }
-        internal override Shape Geometry() => sharedMesh == null ? null :
-            new BoxShape(transform.TransformPoint(sharedMesh.bounds.center), Vector3.Scale(sharedMesh.bounds.extents, transform.lossyScale), transform.rotation);
-    }
-
-    public partial class Mesh
-    {
-        public Bounds bounds { get; set; }
     }
 
     public class MeshFilter : Component

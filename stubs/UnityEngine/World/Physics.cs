@@ -55,7 +55,7 @@ namespace UnityEngine
             if (ray.direction.sqrMagnitude < 1e-12f) yield break;
             foreach (var (collider, shape) in Colliders(layerMask))
                 if (shape.Raycast(ray.origin, ray.direction, maxDistance, out float distance, out Vector3 normal))
-                    yield return new RaycastHit { m_Point = ray.GetPoint(distance), m_Normal = normal, m_Distance = distance, m_Collider = collider };
+                    yield return new RaycastHit { point = ray.GetPoint(distance), normal = normal, distance = distance, collider = collider };
         }
 
         private static IEnumerable<Collider> Overlapping(Shape query, int layerMask)
@@ -160,21 +160,18 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        internal Vector3 m_Point, m_Normal;
-        internal float m_Distance;
-        internal Collider m_Collider;
-        public Vector3 point { get => m_Point; set => m_Point = value; }
-        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-        public float distance { get => m_Distance; set => m_Distance = value; }
-        public Collider collider => m_Collider;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public struct LayerMask
     {
         private static readonly string[] Builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         private static readonly string[] names = new string[32];
-        private int m_Mask;
+        private int bits;
 
         static LayerMask()
         {
@@ -182,9 +179,8 @@ namespace UnityEngine
             Engine.Resetting += Restore;
         }
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+        public static implicit operator int(LayerMask mask) => mask.bits;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { bits = intVal };
 
         /// <summary>Unity's builtin layers, then the project's own (set by the host); -1 when unknown.</summary>
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
@@ -199,15 +195,14 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        private Vector3 m_Center, m_Extents;
-        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 size { get => m_Extents * 2; set => m_Extents = value * 0.5f; }
-        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-        public Vector3 min => m_Center - m_Extents;
-        public Vector3 max => m_Center + m_Extents;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+        public Vector3 center { get; set; }
+        public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
+        public Vector3 extents { get; set; }
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
         public bool Intersects(Bounds b) =>
             min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
-        public override string ToString() => $"Center: {m_Center}, Extents: {m_Extents}";
+        public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 }

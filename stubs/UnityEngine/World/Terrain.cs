@@ -50,7 +50,6 @@ namespace UnityEngine
 
         public int alphamapWidth => alphaResolution;
         public int alphamapHeight => alphaResolution;
-        public int alphamapLayers => layers.Length;
 
         /// <summary>Each layer is one weight of the alphamap.</summary>
         public TerrainLayer[] terrainLayers

@@ -33,9 +33,8 @@ namespace UnityEngine
             return reference;
         }
 
-        /// <summary>An action the host built, by name or "Map/Action" (the first one built wins).</summary>
-        public static InputAction FindAction(string nameOrPath) => InputUpdate.Find(nameOrPath)
-            ?? throw new ArgumentException($"No input action '{nameOrPath}' was created", nameof(nameOrPath));
+        /// <summary>An action the host built, by name or "Map/Action" (the first one built wins), or null.</summary>
+        public static InputAction FindAction(string nameOrPath) => InputUpdate.Find(nameOrPath);
 
         /// <summary>Pressed in the next frame and released in the one after.</summary>
         public static void PerformAction(InputAction action)

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         /// <summary>A button action, bound to these control paths (e.g. "&lt;Keyboard&gt;/e", "&lt;Gamepad&gt;/buttonSouth").</summary>
         public static InputAction CreateAction(string name, params string[] bindingPaths) =>
-            new InputAction(name, InputActionType.Button, bindingPaths.Select(p => new InputBinding(p)));
+            new InputAction(name, bindingPaths.Select(p => new InputBinding(p)));
 
         public static InputActionMap CreateActionMap(string name, params InputAction[] actions) => new InputActionMap(name, actions);
 
@@ -60,21 +60,19 @@ namespace UnityEngine
 namespace UnityEngine.InputSystem
 {
     /// <summary>The stand-in's input update: queued host input fed to actions at the start of each
-    /// frame, and the timed interactions (tap, hold) ticked.</summary>
+    /// frame.</summary>
     internal static class InputUpdate
     {
         private static readonly List<InputAction> created = new List<InputAction>();
         private static readonly List<(InputAction action, object value, int frame)> queue = new List<(InputAction, object, int)>();
-        private static readonly List<InputAction> timed = new List<InputAction>();
 
         static InputUpdate()
         {
             Engine.FrameStarting += Step;
-            Engine.Resetting += () => { created.Clear(); queue.Clear(); timed.Clear(); };
+            Engine.Resetting += () => { created.Clear(); queue.Clear(); };
         }
 
         internal static void Track(InputAction action) => created.Add(action);
-        internal static void Timed(InputAction action) { if (!timed.Contains(action)) timed.Add(action); }
         internal static void Queue(InputAction action, object value, int framesAhead) =>
             queue.Add((action ?? throw new ArgumentNullException(nameof(action)), value, Time.frameCount + framesAhead));
 
@@ -93,8 +91,6 @@ namespace UnityEngine.InputSystem
                 queue.Remove(entry);
                 entry.action.Feed(entry.value);
             }
-            foreach (InputAction action in timed.ToList())
-                if (!action.Tick()) timed.Remove(action);
         }
     }
 }

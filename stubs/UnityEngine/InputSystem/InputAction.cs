@@ -1,54 +1,22 @@
 // Stand-in for the Input System package's InputAction: an action with bindings that the host
 // drives (EngineHost.PerformAction, HoldAction, ReleaseAction). While enabled it goes through its
 // phases and raises started, performed and canceled to its subscribers; a button is started and
-// performed when pressed and canceled when released (Tap and Hold interactions of its first
-// binding change that as in Unity).
+// performed when pressed and canceled when released.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
-
     public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
 
-    /// <summary>A control path (e.g. "&lt;Keyboard&gt;/e") with the interactions on it (e.g. "Tap").</summary>
+    /// <summary>A control path (e.g. "&lt;Keyboard&gt;/e").</summary>
     public struct InputBinding
     {
         public string path { get; set; }
-        public string interactions { get; set; }
 
-        public InputBinding(string path) { this.path = path; interactions = null; }
-
-        /// <summary>The interactions by name with their parameters, e.g. "tap(duration=0.3)".</summary>
-        internal IEnumerable<(string name, float? duration)> Interactions()
-        {
-            foreach (string part in (interactions ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-            {
-                int open = part.IndexOf('(');
-                string name = open < 0 ? part : part.Substring(0, open).Trim();
-                float? duration = null;
-                if (open >= 0)
-                    foreach (string p in part.Substring(open + 1).TrimEnd(')').Split(','))
-                    {
-                        string[] kv = p.Split('=');
-                        if (kv.Length == 2 && kv[0].Trim().Equals("duration", StringComparison.OrdinalIgnoreCase))
-                            duration = float.Parse(kv[1].Trim(), CultureInfo.InvariantCulture);
-                    }
-                yield return (name, duration);
-            }
-        }
-
-        /// <summary>"Tap E" for a tap on &lt;Keyboard&gt;/e: interactions, then the control's name.</summary>
-        internal string ToDisplayString()
-        {
-            string control = ControlName(path);
-            string prefix = string.Join(" or ", Interactions().Select(i => Nicify(i.name)));
-            return prefix.Length == 0 ? control : prefix + " " + control;
-        }
+        public InputBinding(string path) { this.path = path; }
 
         // Controls whose display name is short in Unity (mouse buttons, gamepad buttons).
         private static readonly Dictionary<string, string> shortNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -60,7 +28,7 @@ namespace UnityEngine.InputSystem
         };
 
         /// <summary>The path without its device: "&lt;Keyboard&gt;/leftShift" is "Left Shift".</summary>
-        private static string ControlName(string path)
+        internal string ToDisplayString()
         {
             string[] parts = (path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries).Skip(1)
                 .Select(p => p.Trim('{', '}', '#', '(', ')', '<', '>')).ToArray();
@@ -82,24 +50,20 @@ namespace UnityEngine.InputSystem
 
     public sealed class InputAction
     {
-        private const float PressPoint = 0.5f, TapTime = 0.2f, HoldTime = 0.4f;
         private readonly List<InputBinding> bindingList;
         private object control;
         private int pressedFrame = -1, releasedFrame = -1, performedFrame = -1;
-        private float pressTime;
 
         public string name { get; }
-        public InputActionType type { get; }
         public InputActionMap actionMap { get; internal set; }
         public bool enabled { get; private set; }
-        public InputActionPhase phase { get; private set; }
+        private InputActionPhase phase;
 
         public event Action<CallbackContext> started, performed, canceled;
 
-        internal InputAction(string name, InputActionType type, IEnumerable<InputBinding> bindings)
+        internal InputAction(string name, IEnumerable<InputBinding> bindings)
         {
             this.name = name;
-            this.type = type;
             bindingList = bindings.ToList();
             InputUpdate.Track(this);
         }
@@ -124,79 +88,28 @@ namespace UnityEngine.InputSystem
         public bool WasReleasedThisFrame() => enabled && releasedFrame == Time.frameCount;
         public bool WasPerformedThisFrame() => enabled && performedFrame == Time.frameCount;
 
-        /// <summary>The human-readable key of that binding, with its interactions: "E", "Tap E", "LMB".</summary>
+        /// <summary>The human-readable key of that binding: "E", "Left Shift", "LMB".</summary>
         public string GetBindingDisplayString(int bindingIndex) => bindingList[bindingIndex].ToDisplayString();
 
         // ---- driven by the host's input (InputUpdate, before the scripts' Update) ----
 
-        private (string name, float duration) Interaction()
-        {
-            foreach (var (n, d) in bindingList.Count > 0 ? bindingList[0].Interactions() : Enumerable.Empty<(string, float?)>())
-            {
-                if (n.Equals("tap", StringComparison.OrdinalIgnoreCase)) return ("tap", d ?? TapTime);
-                if (n.Equals("hold", StringComparison.OrdinalIgnoreCase)) return ("hold", d ?? HoldTime);
-            }
-            return (null, 0);
-        }
-
-        private static float Actuation(object value) => value switch
-        {
-            null => 0f,
-            bool b => b ? 1f : 0f,
-            Vector2 v => v.magnitude,
-            Vector3 v => v.magnitude,
-            IConvertible c => Math.Abs(Convert.ToSingle(c, CultureInfo.InvariantCulture)),
-            _ => 1f,
-        };
-
         /// <summary>The bound control now holds this value (null when released).</summary>
         internal void Feed(object value)
         {
-            float was = Actuation(control), now = Actuation(value);
-            bool changed = !Equals(control, value);
+            bool was = control != null, down = value != null;
             control = value;
-            if (!enabled || !changed) return;
-            bool down = now >= PressPoint && was < PressPoint, up = now < PressPoint && was >= PressPoint;
-            if (down) { pressedFrame = Time.frameCount; pressTime = Time.realtimeSinceStartup; }
-            if (up) releasedFrame = Time.frameCount;
-            switch (type)
+            if (!enabled || was == down) return;
+            if (down)
             {
-                case InputActionType.PassThrough:
-                    Raise(InputActionPhase.Performed);
-                    break;
-                case InputActionType.Value:
-                    if (now > 0 && was == 0) Raise(InputActionPhase.Started);
-                    if (now > 0) Raise(InputActionPhase.Performed);
-                    else if (phase != InputActionPhase.Waiting) Raise(InputActionPhase.Canceled);
-                    break;
-                default:
-                    string interaction = Interaction().name;
-                    if (down)
-                    {
-                        Raise(InputActionPhase.Started);
-                        if (interaction == null) Raise(InputActionPhase.Performed);
-                        else InputUpdate.Timed(this);
-                    }
-                    else if (up && interaction == "tap" && phase == InputActionPhase.Started)
-                    {
-                        Raise(InputActionPhase.Performed);
-                        phase = InputActionPhase.Waiting;
-                    }
-                    else if (up && (phase == InputActionPhase.Started || phase == InputActionPhase.Performed))
-                        Raise(InputActionPhase.Canceled);
-                    break;
+                pressedFrame = Time.frameCount;
+                Raise(InputActionPhase.Started);
+                Raise(InputActionPhase.Performed);
             }
-        }
-
-        /// <summary>A tap held too long is canceled; a hold held long enough is performed.
-        /// Returns whether the action still waits on time.</summary>
-        internal bool Tick()
-        {
-            if (!enabled || phase != InputActionPhase.Started) return false;
-            var (interaction, duration) = Interaction();
-            if (Time.realtimeSinceStartup - pressTime + 1e-4f < duration) return true;
-            Raise(interaction == "hold" ? InputActionPhase.Performed : InputActionPhase.Canceled);
-            return false;
+            else
+            {
+                releasedFrame = Time.frameCount;
+                if (phase == InputActionPhase.Started || phase == InputActionPhase.Performed) Raise(InputActionPhase.Canceled);
+            }
         }
 
         private void Raise(InputActionPhase newPhase)

@@ -169,15 +169,17 @@ public class CableTests : GameTest
         var target = (UndergroundCableEndingSpot)digging.powerTargetPoint;
 
         Controller<UndergroundCablesController, WireMasterCable, WireConnectibleCable, WireConnector>(null);
-        // The roll runs out on the click at the box.
-        var roll = Roll<UndergroundCableItem>("Item_UndergroundCable", 1f, ("maxRange", 4f));
+        // The first roll runs out in the hole, the second on the click at the box.
+        var roll = Roll<UndergroundCableItem>("Item_UndergroundCable", 0.5f, ("maxRange", 4f));
         Use(Under<UndergroundCableStartSpot>(null, "Pole", new Vector3(-0.5f, -0.1f, 0.9f)));
         Use(new Vector3(-0.3f, 0, 0.3f));
-        Assert.Equal((1f, "CableUnderGroundTutorial"), (roll.currentUsingValue, TutorialManager.currentTutorial.tutorialName));
+        Assert.Equal((0.5f, "CableUnderGroundTutorial"), (roll.currentUsingValue, TutorialManager.currentTutorial.tutorialName));
         Use(new Vector3(-0.1f, -0.2f, 0.9f));
         Use(new Vector3(0.3f, -0.2f, 0.9f));
+        Assert.Equal((null, 2), (Inventory.SpawnedItem, Object.FindObjectOfType<WireMasterCable>().cableSegments.Count));
+        Roll<UndergroundCableItem>("Item_UndergroundCable", 0.3f, ("maxRange", 4f));
+        Use(new Vector3(0.3f, -0.2f, 0.9f));
         Use(target);
-
         Assert.True(target.takenByAnotherConnector && Inventory.SpawnedItem == null);
         Assert.Equal(3, Object.FindObjectOfType<WireMasterCable>().cableSegments.Count);
         Assert.Equal("Working", State(target.spotStateData));

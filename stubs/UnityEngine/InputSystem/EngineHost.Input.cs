@@ -39,17 +39,17 @@ namespace UnityEngine
         /// <summary>Pressed in the next frame and released in the one after.</summary>
         public static void PerformAction(InputAction action)
         {
-            InputUpdate.Queue(action, 1f, 1);
-            InputUpdate.Queue(action, null, 2);
+            InputUpdate.Queue(action, true, 1);
+            InputUpdate.Queue(action, false, 2);
         }
         public static void PerformAction(string nameOrPath) => PerformAction(FindAction(nameOrPath));
 
         /// <summary>Pressed from the next frame on, until released.</summary>
-        public static void HoldAction(InputAction action) => InputUpdate.Queue(action, 1f, 1);
+        public static void HoldAction(InputAction action) => InputUpdate.Queue(action, true, 1);
         public static void HoldAction(string nameOrPath) => HoldAction(FindAction(nameOrPath));
 
-        /// <summary>Released (back to its default value) in the next frame.</summary>
-        public static void ReleaseAction(InputAction action) => InputUpdate.Queue(action, null, 1);
+        /// <summary>Released in the next frame.</summary>
+        public static void ReleaseAction(InputAction action) => InputUpdate.Queue(action, false, 1);
         public static void ReleaseAction(string nameOrPath) => ReleaseAction(FindAction(nameOrPath));
 
         /// <summary>The player now uses this control scheme (e.g. "Gamepad"), as when its device is used.</summary>
@@ -64,7 +64,7 @@ namespace UnityEngine.InputSystem
     internal static class InputUpdate
     {
         private static readonly List<InputAction> created = new List<InputAction>();
-        private static readonly List<(InputAction action, object value, int frame)> queue = new List<(InputAction, object, int)>();
+        private static readonly List<(InputAction action, bool pressed, int frame)> queue = new List<(InputAction, bool, int)>();
 
         static InputUpdate()
         {
@@ -73,8 +73,8 @@ namespace UnityEngine.InputSystem
         }
 
         internal static void Track(InputAction action) => created.Add(action);
-        internal static void Queue(InputAction action, object value, int framesAhead) =>
-            queue.Add((action ?? throw new ArgumentNullException(nameof(action)), value, Time.frameCount + framesAhead));
+        internal static void Queue(InputAction action, bool pressed, int framesAhead) =>
+            queue.Add((action ?? throw new ArgumentNullException(nameof(action)), pressed, Time.frameCount + framesAhead));
 
         internal static InputAction Find(string nameOrPath)
         {
@@ -89,7 +89,7 @@ namespace UnityEngine.InputSystem
             foreach (var entry in queue.Where(q => q.frame <= Time.frameCount).ToList())
             {
                 queue.Remove(entry);
-                entry.action.Feed(entry.value);
+                entry.action.Feed(entry.pressed);
             }
         }
     }

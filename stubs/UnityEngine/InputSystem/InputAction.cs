@@ -51,7 +51,7 @@ namespace UnityEngine.InputSystem
     public sealed class InputAction
     {
         private readonly List<InputBinding> bindingList;
-        private object control;
+        private bool pressed;
         private int pressedFrame = -1, releasedFrame = -1, performedFrame = -1;
 
         public string name { get; }
@@ -93,11 +93,11 @@ namespace UnityEngine.InputSystem
 
         // ---- driven by the host's input (InputUpdate, before the scripts' Update) ----
 
-        /// <summary>The bound control now holds this value (null when released).</summary>
-        internal void Feed(object value)
+        /// <summary>The bound control is now pressed or released.</summary>
+        internal void Feed(bool down)
         {
-            bool was = control != null, down = value != null;
-            control = value;
+            bool was = pressed;
+            pressed = down;
             if (!enabled || was == down) return;
             if (down)
             {

@@ -118,6 +118,8 @@ public class DrillItem : UtilityItem
             Vector3 drawDirection = (position - lastPosition.Value).normalized;
             if (initialDirection == null)
             {
+                // A first point on the last channel gives no direction yet; it stays where it is.
+                if (drawDirection == Vector3.zero) return position;
                 initialDirection = drawDirection;
             }
 

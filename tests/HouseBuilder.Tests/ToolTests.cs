@@ -57,6 +57,8 @@ public class ToolTests : GameTest
             Near(point + normal * 0.01f, channel.transform.position, 1e-3f);
         }
         EngineHost.HoldKey(KeyCode.T);
+        Object.Destroy(Object.FindObjectsOfType<ChannelElement>().Last().gameObject);
+        Kit.Use(new Vector3(0, 0, 1));
         Kit.Use(new Vector3(0.3f, 0, 1));
         Kit.Use(new Vector3(0.6f, 0, 1.3f));
         Near(new Vector3(0.6f, 0.01f, 1), Object.FindObjectsOfType<ChannelElement>().Last().transform.position, 1e-3f);

@@ -24,10 +24,10 @@ public class DirtStack : MonoBehaviour, IInteractable
         }
 
         transform.localScale += scaleVector / 25f;
-        // Capped at 12 on X; the clamp sets scale to (18, 12, 12), beyond the x limit it tests.
+        // Capped at 12 on X; the clamp sets scale to (12, 8, 8).
         if(transform.localScale.x > 12f)
         {
-            transform.localScale = scaleVector * 12f;
+            transform.localScale = scaleVector * 8f;
         }
     }
 

@@ -60,16 +60,16 @@ public class Screw : MonoBehaviour, HouseBuilder.Interactions.IInteractable
             Unscrewed = true;
             if (instant)
             {
-                // Offset from the current height, so repeated interrupted unscrews can lift the
+                // Offset from the stored screwed height, so an interrupted toggle cannot lift the
                 // screw further.
-                transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + unscrewingDistance, transform.localPosition.z);
+                transform.localPosition = new Vector3(transform.localPosition.x, _screwedPosition.y + unscrewingDistance, transform.localPosition.z);
                 transform.localRotation = Quaternion.Euler(0, unscrewRotation, 0);
             }
             else
             {
                 DependencyManager.audioManager.PlaySound(Sound.ScrewingUnscrewingScrew);
                 Sequence s = DOTween.Sequence();
-                s.Append(transform.DOLocalMoveY(transform.localPosition.y + unscrewingDistance, screwingDuration))
+                s.Append(transform.DOLocalMoveY(_screwedPosition.y + unscrewingDistance, screwingDuration))
                     .Join(transform.DOLocalRotate(new Vector3(0, unscrewRotation, 0), screwingDuration, RotateMode.FastBeyond360));
             }
         }

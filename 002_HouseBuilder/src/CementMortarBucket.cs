@@ -51,14 +51,14 @@ public class CementMortarBucket : ItemObject, IToolAction
     
     public bool UseCementMortar()
     {
-        // An empty bucket yields nothing; a positive level below usageAmount still yields one more
-        // scoop and goes negative.
+        // An empty bucket yields nothing; a positive level below usageAmount yields its last scoop
+        // and stops at zero.
         if (currentUsingValue <= 0)
             return false;
 
-        currentUsingValue -= usageAmount;
-        // The surface is hidden only on an exact zero. With usageAmount 1 and a level of 2.5 the
-        // level goes 1.5, 0.5, -0.5 and stays visible.
+        currentUsingValue = Mathf.Max(0f, currentUsingValue - usageAmount);
+        // The surface is hidden once the level reaches zero. With usageAmount 1 and a level of 2.5
+        // the level goes 1.5, 0.5, 0 and the surface is hidden.
         if (currentUsingValue == 0) liquidPlane.SetActive(false);
         UpdateLiquidLevel();
 

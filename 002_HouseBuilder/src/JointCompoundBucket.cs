@@ -65,12 +65,12 @@ public class JointCompoundBucket : ItemObject, IToolAction
 
     public bool UseJointCompound()
     {
-        // Refuses only when the level is already at or below zero; one use may take it below zero.
+        // Refuses only when the level is already at or below zero; the last use stops it at zero.
         if (currentUsingValue <= 0) { return false; }
 
-        currentUsingValue -= usageAmount;
+        currentUsingValue = Mathf.Max(0f, currentUsingValue - usageAmount);
 
-        // Exact float equality: the plane hides only if the subtractions land on 0 exactly.
+        // The level stops at zero, so the plane hides once the bucket is empty.
         if (currentUsingValue == 0)
         {
             liquidPlane.SetActive(false);

@@ -75,10 +75,9 @@ public class PaintBucket : ItemObject, IToolAction
             return false;
         }
         
-        currentUsingValue -= usageAmount;
+        currentUsingValue = Mathf.Max(0f, currentUsingValue - usageAmount);
 
-        // The plane hides only on an exact zero, so a usageAmount that does not divide the
-        // contents leaves it visible.
+        // The level stops at zero, so the plane hides once the bucket is empty.
         if (currentUsingValue == 0)
         {
             liquidPlane.SetActive(false);

@@ -122,7 +122,7 @@ public class ChannelElement : MonoBehaviour, IToolAction
 
         // Undoes the 0.001 shift added while filling; SetDefaultState re-adds it if the channel is
         // reset from Paint.
-        transform.localPosition -= new Vector3(0.001f, 0f, 0f);
+        transform.position -= new Vector3(0.001f, 0f, 0f);
 
         if (!TutorialManager.gameplayTutorialPassed)
         {
@@ -231,7 +231,7 @@ public class ChannelElement : MonoBehaviour, IToolAction
         // Paint moved the mesh back by 0.001, so this restores the offset before returning to
         // Hole.
         if (channelType == ChannelType.Paint)
-            transform.localPosition += new Vector3(0.001f, 0f, 0f);
+            transform.position += new Vector3(0.001f, 0f, 0f);
 
         channelType = ChannelType.Hole;
     }

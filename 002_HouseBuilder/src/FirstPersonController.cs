@@ -34,6 +34,8 @@ public class FirstPersonController : Singleton<FirstPersonController>, IInputAct
     public bool isJumping;
     public bool isCrouching;
     private bool isSprinting;
+    // The inspector forward speed, restored after crouching or sprinting.
+    private float walkSpeed;
 
     private CharacterController controller;
     private float gravity;
@@ -57,6 +59,7 @@ public class FirstPersonController : Singleton<FirstPersonController>, IInputAct
         controller = GetComponent<CharacterController>();
         // Negated once here; from then on MoveBackSpeed reads as a negative value.
         moveBackSpeed = -moveBackSpeed;
+        walkSpeed = moveForwardSpeed;
         footstepsManager = GetComponent<FootstepsManager>();
     }
 
@@ -146,8 +149,7 @@ public class FirstPersonController : Singleton<FirstPersonController>, IInputAct
         if (isCrouching)
         {
             controller.height = normalHeight;
-            // Restores a fixed speed of 5, not the inspector value.
-            moveForwardSpeed = 5f;
+            moveForwardSpeed = walkSpeed;
             isCrouching = false;
         }
     }
@@ -168,7 +170,7 @@ public class FirstPersonController : Singleton<FirstPersonController>, IInputAct
     {
         if (isSprinting)
         {
-            moveForwardSpeed = isCrouching ? crouchSpeed : 5f;
+            moveForwardSpeed = isCrouching ? crouchSpeed : walkSpeed;
             _footstepInterval = .5f;
             isSprinting = false;
         }
@@ -184,8 +186,8 @@ public class FirstPersonController : Singleton<FirstPersonController>, IInputAct
             if (footstepsManager != null)
             {
                 footstepsManager.MakeStepSound();
-                yield return new WaitForSeconds(_footstepInterval);
             }
+            yield return new WaitForSeconds(_footstepInterval);
         }
     }
 }

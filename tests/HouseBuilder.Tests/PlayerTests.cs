@@ -71,6 +71,12 @@ public class PlayerTests : GameTest
         Rig.Movement.canPlayFootstepsSound = true;
         EngineHost.ReleaseKey(KeyCode.W);
         Assert.Equal(0, Steps(1f));
+
+        Object.Destroy(Rig.Footsteps);
+        EngineHost.HoldKey(KeyCode.W);
+        var walk = new System.Threading.Thread(() => EngineHost.RunSeconds(1)) { IsBackground = true };
+        walk.Start();
+        Assert.True(walk.Join(5000), "frozen without a footsteps manager");
     }
 
     [Fact]

@@ -12,7 +12,7 @@ public class BrokenWireAssemblingSpot : AssemblingSpot
         if (IsChannelHit())
         {
             // A null assemblingItem skips the equipped-item check entirely.
-            if (assemblingItem == null || ActionController.CurrentItem.item == assemblingItem)
+            if (assemblingItem == null || ActionController.CurrentItem?.item == assemblingItem)
             {
                 Assemble();
             }

@@ -71,6 +71,13 @@ public class AssemblingTests : GameTest
         Assert.False(mounted);
         Assert.True(spot.IsAvailable);
         Assert.Same(outlet, Rig.Slots[0].CurrentItem);
+
+        Object.Destroy(TutorialManager.Instance.gameObject);
+        var equip = Kit.Tutorial<TipTutorial>("EquipItem");
+        Kit.Tutorials(equip);
+        Kit.Key(KeyCode.Alpha2);
+        Rig.Perform("Interact");
+        Assert.Same(equip, TutorialManager.currentTutorial);
     }
 
     [Fact]
@@ -125,6 +132,11 @@ public class AssemblingTests : GameTest
         Assert.Same(spot.mountTransform, part.transform.parent);
         Assert.Equal((0, CursorLockMode.Locked), (spot.objectCamera.Priority, Cursor.lockState));
         Assert.Equal(1, quest.objectives[0].currentAmount);
+
+        Spot<AssemblingSpot>(outlet, Rig.Prefab<Assemblable>("Cover"));
+        Rig.Perform("Interact");
+        EngineHost.Drag(view.dragRotation, new Vector2(-100, -5));
+        Near(Vector3.zero, part.movablePart.transform.localEulerAngles);
     }
 
     [Fact]

@@ -97,9 +97,9 @@ namespace HouseBuilder.Assembling
                 CurrentSpot.LinkedAssemblable = CurrentSpot.AssembledObject.GetComponent<Assemblable>();
             }
 
-            if (CurrentSpot.LinkedAssemblable.movablePart != null)
+            dragRotation.itemToRotate = CurrentSpot.LinkedAssemblable.movablePart;
+            if (dragRotation.itemToRotate != null)
             {
-                dragRotation.itemToRotate = CurrentSpot.LinkedAssemblable.movablePart;
                 _assembleRotation = dragRotation.itemToRotate.assembleRotation;
             }
 

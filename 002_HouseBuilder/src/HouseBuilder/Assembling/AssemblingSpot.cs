@@ -142,7 +142,7 @@ namespace HouseBuilder.Assembling
             
             // Spots without a required item accept any equipped state. Otherwise the equipped item
             // must match.
-            if (assemblingItem == null || ActionController.CurrentItem.item == assemblingItem)
+            if (assemblingItem == null || ActionController.CurrentItem?.item == assemblingItem)
             {
                 Assemble();
             }
@@ -182,9 +182,8 @@ namespace HouseBuilder.Assembling
 
         public string GetInteractionPrompt()
         {
-            // With nothing equipped and no required item, both sides are null, so the white prompt
-            // shows.
-            if (ActionController.CurrentItem?.item == assemblingItem)
+            // As in Interact, a spot without a required item accepts any equipped state.
+            if (assemblingItem == null || ActionController.CurrentItem?.item == assemblingItem)
             {
                 ActionPrompt.interactionColor = Color.white;
                 

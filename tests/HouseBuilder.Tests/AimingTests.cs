@@ -20,6 +20,7 @@ public class AimingTests : GameTest
         Item hammer = Rig.Item<HammerItem>("Item_Hammer");
         ItemObject pickup = Pickup(hammer, 0, 1.5f);
         Rig.Aim(pickup);
+        Assert.Same(pickup, EngineHost.Get<HouseBuilder.Interactions.IInteractable>(Rig.Interaction, "PreviousFetchedComponent"));
         Assert.True(Outlined(pickup));
         Assert.Equal("Press E to pick up", Rig.PromptText("interaction"));
 

@@ -77,10 +77,6 @@ namespace Systems
                 return;
             }
 
-            // Cleared before every cast so any path that finds nothing leaves no stale target.
-            // Derived setters therefore run at least once a frame.
-            FetchedComponent = default;
-
             // Blocking layers are included so a blocker in front stops the ray instead of letting
             // it reach a target behind.
             if (Physics.Raycast(cameraCenterRay, out var hit, MaxInteractionDistance,

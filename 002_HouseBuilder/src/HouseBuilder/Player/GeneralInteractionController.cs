@@ -42,17 +42,16 @@ namespace HouseBuilder.Player
 
         public void SetInteractionHintActivity(bool state)
         {
-            // The current box takes priority. The previous one is used only when the current
-            // target is not a PattressBoxAssembling.
+            // The current box shows the hint as state says; a previous box that is no longer the
+            // target turns its hint off.
             if (CurrentFetchedComponent is PattressBoxAssembling fetchedComponent)
             {
                 fetchedComponent.SetInteractionHintActivity(state);
-                return;
             }
 
-            if (PreviousFetchedComponent is PattressBoxAssembling previousFetchedComponent)
+            if (PreviousFetchedComponent is PattressBoxAssembling previousFetchedComponent && !ReferenceEquals(previousFetchedComponent, CurrentFetchedComponent))
             {
-                previousFetchedComponent.SetInteractionHintActivity(state);
+                previousFetchedComponent.SetInteractionHintActivity(false);
             }
         }
     }

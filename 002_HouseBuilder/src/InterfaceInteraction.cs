@@ -100,6 +100,11 @@ public class InterfaceInteraction : MonoBehaviour, IInputAction
                     }
 
                 }
+                else if (_outlineObject != null)
+                {
+                    _outlineObject.enabled = false;
+                    _outlineObject = null;
+                }
 
             }
             else

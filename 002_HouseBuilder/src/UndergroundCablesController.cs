@@ -157,7 +157,7 @@ public class UndergroundCablesController : Singleton<UndergroundCablesController
         {
             _cables.Remove(_currentCable);
             _currentCable.startingSpot.takenByAnotherConnector = false;
-            Destroy(_currentCable);
+            Destroy(_currentCable.gameObject);
         }
 
         _currentCable = null;

@@ -138,7 +138,7 @@ public class WireCablesController : CablesController<WireMasterCable, WireConnec
             {
                 currentMasterCable.startingSpot.attachedConnector = null;
             }
-            Destroy(currentMasterCable);
+            Destroy(currentMasterCable.gameObject);
         }
 
         currentMasterCable = null;

@@ -107,12 +107,14 @@ public class CableTests : GameTest
         Assert.Null(cables.currentMasterCable);
         Lay(fuse, inverterSpot);
         Assert.Same(fuse.linkedFuse, inverter.LinkedFuse);
+        int solvers = Object.FindObjectsOfType<Obi.ObiSolver>().Length;
         foreach (Component end in new Component[] { lamp, fuse, Rig.Floor })
         {
             Lay(other, end);
             Assert.Null(cables.currentMasterCable);
             Assert.False(other.linkedFuse.isUsed || other.takenByAnotherConnector || lamp.takenByAnotherConnector);
         }
+        Assert.Equal(solvers, Object.FindObjectsOfType<Obi.ObiSolver>().Length);
 
         Use(other);
         WireMasterCable master = cables.currentMasterCable;
@@ -171,9 +173,14 @@ public class CableTests : GameTest
         Controller<UndergroundCablesController, WireMasterCable, WireConnectibleCable, WireConnector>(null);
         // The first roll runs out in the hole, the second on the click at the box.
         var roll = Roll<UndergroundCableItem>("Item_UndergroundCable", 0.5f, ("maxRange", 4f));
-        Use(Under<UndergroundCableStartSpot>(null, "Pole", new Vector3(-0.5f, -0.1f, 0.9f)));
+        var pole = Under<UndergroundCableStartSpot>(null, "Pole", new Vector3(-0.5f, -0.1f, 0.9f));
+        Use(pole);
         Use(new Vector3(-0.3f, 0, 0.3f));
         Assert.Equal((0.5f, "CableUnderGroundTutorial"), (roll.currentUsingValue, TutorialManager.currentTutorial.tutorialName));
+        // Ended with no point laid, the cable leaves nothing behind.
+        Use(Vector3.up * 4);
+        Assert.Empty(Object.FindObjectsOfType<Obi.ObiSolver>());
+        Use(pole);
         Use(new Vector3(-0.1f, -0.2f, 0.9f));
         Use(new Vector3(0.3f, -0.2f, 0.9f));
         Assert.Equal((null, 2), (Inventory.SpawnedItem, Object.FindObjectOfType<WireMasterCable>().cableSegments.Count));
@@ -242,6 +249,11 @@ public class SolarCableTests : GameTest
         Assert.True(fuseBox.InverterOutSpot.gameObject.activeSelf);
         Assert.Equal(1, roofCables.currentAmount);
         Assert.Equal(Object.FindObjectsOfType<Obi.ObiSolver>().ToHashSet(), updater.solvers.ToHashSet());
+        // A minus cable from the junction to another splitter's exit is no plus roof cable.
+        Roll<SolarCableItem>("Item_SolarCableMinus", 10f, ("solarCableType", SolarCableType.Minus));
+        var out2 = Under<SolarSpot>(Make<SolarCableSplitter>("Splitter2"), "Out2", At(0.3f, 1.3f), ("exitSpot", true));
+        Lay(roofSpot.conjunction.interiorSpot, out2);
+        Assert.True(out2.takenByAnotherConnector && roofCables.currentAmount == 1);
     }
 
     [Fact]

@@ -238,8 +238,10 @@ public class SolarCableItem : UtilityItem
                         sportConjuctiveSpot.conjunction.Taken = true;
                     }
 
-                    DependencyManager.questManager.IncrementCurrentQuestObjective(QuestObjectiveType.SolarMinusCableRoofInstallation);
-                    DependencyManager.questManager.IncrementCurrentQuestObjective(QuestObjectiveType.SolarPlusCableRoofInstallation);
+                    if (solarCableType == SolarCableType.Minus)
+                        DependencyManager.questManager.IncrementCurrentQuestObjective(QuestObjectiveType.SolarMinusCableRoofInstallation);
+                    if (solarCableType == SolarCableType.Plus)
+                        DependencyManager.questManager.IncrementCurrentQuestObjective(QuestObjectiveType.SolarPlusCableRoofInstallation);
                 }
             }
         }

@@ -30,7 +30,7 @@ public class DeviceCablesController : MonoBehaviour, IInteractable, IShockSource
     /// </summary>
     public bool SendsPower()
     {
-        if (connectedPattresBox.FuseBoxCable)
+        if (connectedPattresBox && connectedPattresBox.FuseBoxCable)
         {
             if (device)
             {

@@ -54,6 +54,7 @@ public class WiringTests : GameTest
         Assert.Equal(("socketSpot", new Color(1, 1, 1, 0.3f)), (Fitting(), Switch()));
         Aim(lampBody);
         Assert.Equal("Assembling not possible", PromptText("interaction"));
+        Assert.False(lamps[0].deviceCablesController.SendsPower());
         Lay(toLamps[0], lamps[0]);
         Assert.Equal(("switchSpot", Color.white), (Fitting(), Switch()));
         Aim(lampBody);

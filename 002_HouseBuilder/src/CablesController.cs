@@ -59,8 +59,8 @@ public abstract class CablesController<TMasterCable, TConnectibleCable, TConnect
         // placed connector ends the run.
         if (Singleton<InventoryController>.Instance.SpawnedItem == null) return;
 
-        // The next segment starts at the connector just placed, offset from the hit surface.
-        CreateNewCable(connector.transform, hit.transform, cablePrefab);
+        // The next segment starts at the connector just placed, moved onto the hit point.
+        CreateNewCableAtPoint(connector.transform, hit.point, cablePrefab);
     }
 
     /// <summary>

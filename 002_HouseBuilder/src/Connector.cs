@@ -64,13 +64,14 @@ public abstract class Connector : MonoBehaviour, IToolAction
 
     protected void CheckCurrentItem(Item item)
     {
-        // A null item leaves the collider in its current state.
+        // A null item leaves the collider in its current state; a connector not yet placed stays
+        // unclickable.
         if (item == null) return;
 
         if (item.disablesWallPoints)
             connectorCollider.enabled = false;
         else
-            connectorCollider.enabled = true;
+            connectorCollider.enabled = connectorRenderer.enabled;
     }
 
     public virtual string GetToolPrompt()

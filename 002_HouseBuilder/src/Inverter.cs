@@ -45,12 +45,13 @@ public class Inverter : Device
         {
             return linkedFuse;
         }
-        // Assigning a fuse subscribes to its power changes and takes its current state; assigning
-        // null unsubscribes the previous fuse and clears it.
+        // Assigning a fuse moves the subscription from the previous fuse to it and takes its current
+        // state; assigning null unsubscribes the previous fuse and clears it.
         set
         {
             if (value)
             {
+                if (linkedFuse != null) linkedFuse.PowerStateChanged -= SetInverterPowerStatus;
                 linkedFuse = value;
                 linkedFuse.PowerStateChanged += SetInverterPowerStatus;
                 SetInverterPowerStatus(linkedFuse.IsOn);

@@ -56,9 +56,9 @@ public class ElectricBoxItem : UtilityItem
         HidePreview();
         Destroy(electricBoxPreview);
 
-        // The 0.01 lift keeps the box just off the wall; right = -normal turns the box's back to
-        // the wall.
-        position = position + normal * 0.01f;
+        // The 0.01 lift keeps the box just off the wall, moved by localOffset as the preview is;
+        // right = -normal turns the box's back to the wall.
+        position = position + normal * 0.01f + new Vector3(normal.x >= 0 ? localOffset.x : -localOffset.x, normal.y >= 0 ? localOffset.y : -localOffset.y, normal.z >= 0 ? localOffset.z : -localOffset.z);
         GameObject spawnedElectricBox = Instantiate(electricBoxPrefab, position, Quaternion.identity);
         spawnedElectricBox.transform.right = -normal;
         Singleton<DiggingController>.Instance.powerTargetPoint = spawnedElectricBox.GetComponentInChildren<UndergroundCableSpot>();

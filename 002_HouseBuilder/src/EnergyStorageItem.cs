@@ -60,7 +60,7 @@ public class EnergyStorageItem : UtilityItem
 
     /// <summary>
     /// The wall path aligns the unit's forward axis with the surface normal and pushes it 0.01
-    /// units off the wall.
+    /// units off the wall, moved by localOffset as the preview is.
     /// </summary>
     private void SpawnEnergyStorage(Vector3 position, Vector3 normal)
     {
@@ -72,7 +72,7 @@ public class EnergyStorageItem : UtilityItem
         // The preview is destroyed, not just hidden, so the next ShowPreview builds a fresh one
         // from the prefab.
         Destroy(energyStoragePreview);
-        position += normal * 0.01f; // odsunięcie z racji, że model fix boxa był mniejszy o rozmiar muru
+        position += normal * 0.01f + new Vector3(normal.x >= 0 ? localOffset.x : -localOffset.x, normal.y >= 0 ? localOffset.y : -localOffset.y, normal.z >= 0 ? localOffset.z : -localOffset.z); // odsunięcie z racji, że model fix boxa był mniejszy o rozmiar muru
         EnergyStorage spawnedBox = Instantiate(energyStoragePrefab, position, Quaternion.identity);
         spawnedBox.transform.forward = normal;
         DependencyManager.audioManager.PlaySound(Sound.PlacingBoxOnWall);

@@ -90,14 +90,14 @@ public class FuseBoxItem : UtilityItem
     private void SpawnFuseBox(Vector3 position, Vector3 normal)
     {
         // Repeats the collision check for any other caller; the box faces out along the wall
-        // normal, 0.01 units off the surface.
+        // normal, 0.01 units off the surface and moved by localOffset as the preview is.
         if (isColliding)
             return;
 
         HidePreview();
         // Destroyed so the next ShowPreview builds a fresh stripped copy.
         Destroy(fuseBoxPreview);
-        position += normal * 0.01f; // odsunięcie z racji, że model fix boxa był mniejszy o rozmiar muru
+        position += normal * 0.01f + new Vector3(normal.x >= 0 ? localOffset.x : -localOffset.x, normal.y >= 0 ? localOffset.y : -localOffset.y, normal.z >= 0 ? localOffset.z : -localOffset.z); // odsunięcie z racji, że model fix boxa był mniejszy o rozmiar muru
         FuseBox spawnedBox = Instantiate(fuseBoxPrefab, position, Quaternion.identity);
         spawnedBox.transform.forward = normal;
         DependencyManager.audioManager.PlaySound(Sound.PlacingBoxOnWall);

@@ -15,7 +15,7 @@ public class PlacingTests : GameTest
         var box = Prefab("ElectricBox");
         At<UndergroundCableSpot>(box.transform, Vector3.zero, ToolTarget);
         Hold<ElectricBoxItem>("Item_ElectricBox", ("electricBoxPrefab", box), ("electricBoxPreviewPrefab", Prefab("BoxPreview", PlayerIgnore)),
-            ("insideCollidersCount", 2));
+            ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f));
         Wall<OuterWallAction>();
         Solid<BoxCollider>("Pipe", new Vector3(1.1f, 1.5f, 1.45f), 0, Vector3.one * 0.1f);
 
@@ -23,7 +23,7 @@ public class PlacingTests : GameTest
         Assert.Equal(Color.red, Placed("BoxPreview").GetComponent<MeshRenderer>().sharedMaterial.color);
         Assert.Null(Placed("ElectricBox"));
         UseAt(new Vector3(-1, 1.5f, 1.5f));
-        Near(new Vector3(-1, 1.5f, 1.49f), Placed("ElectricBox").position);
+        Near(new Vector3(-1, 1.6f, 1.49f), Placed("ElectricBox").position);
         Near(Vector3.forward, Placed("ElectricBox").right);
         Assert.Same(Placed("ElectricBox").GetComponentInChildren<UndergroundCableSpot>(), digging.powerTargetPoint);
         AllCounted(1);
@@ -36,7 +36,7 @@ public class PlacingTests : GameTest
         House("PowerSourceNotConnectedTutorial");
         Quest(QuestObjectiveType.FuseBoxInstallation);
         var digging = Digging();
-        Hold<FuseBoxItem>("Item_FuseBox", ("fuseBoxPrefab", FuseBox(Prefabs, 2)), ("insideCollidersCount", 2));
+        Hold<FuseBoxItem>("Item_FuseBox", ("fuseBoxPrefab", FuseBox(Prefabs, 2)), ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f));
         Wall<Wall>();
         UseAt(new Vector3(0.5f, 1.5f, 1.5f));
         Assert.Equal("PowerSourceNotConnectedTutorial", Tip);
@@ -45,7 +45,7 @@ public class PlacingTests : GameTest
         ConnectPower(digging);
         Perform();
         Transform box = Object.FindObjectOfType<FuseBox>().transform;
-        Near(new Vector3(0.5f, 1.5f, 1.49f), box.position);
+        Near(new Vector3(0.5f, 1.6f, 1.49f), box.position);
         Near(Vector3.back, box.forward);
         AllCounted(1);
     }

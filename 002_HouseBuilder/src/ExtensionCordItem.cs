@@ -127,9 +127,7 @@ public class ExtensionCordItem : UtilityItem
         {
             case RotateAxis.X:
                 {
-                    // On X the step is combined with the current Y and Z euler angles and then
-                    // multiplied on, so Y and Z are applied a second time.
-                    rotationBy45Degrees = Quaternion.Euler(rotationAngleStep, cordPreview.transform.eulerAngles.y, cordPreview.transform.eulerAngles.z);
+                    rotationBy45Degrees = Quaternion.Euler(rotationAngleStep, 0, 0);
                     break;
                 }
             case RotateAxis.Y:

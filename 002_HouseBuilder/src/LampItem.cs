@@ -192,9 +192,7 @@ public class LampItem : UtilityItem
         switch (rotationAxis)
         {
             case RotateAxis.X:
-                // The X step keeps the current Y and Z euler angles inside the step before it is
-                // multiplied on.
-                newRotation = Quaternion.Euler(rotationAngleStep,  LampPreview.transform.eulerAngles.y, LampPreview.transform.eulerAngles.z);
+                newRotation = Quaternion.Euler(rotationAngleStep, 0, 0);
                 break;
             case RotateAxis.Y:
                 newRotation = Quaternion.Euler(0, rotationAngleStep, 0);

@@ -137,12 +137,10 @@ public class SolarCableSplitterItem : UtilityItem
         switch (rotationAxis)
         {
             case RotateAxis.X:
-                // The X case also feeds in the current Y and Z angles, so it doesn't turn about X
-                // alone.
                 rotationChange = Quaternion.Euler(
                     rotationAngleStep,
-                    splitterPreview.transform.eulerAngles.y,
-                    splitterPreview.transform.eulerAngles.z);
+                    0,
+                    0);
                 break;
 
             case RotateAxis.Y:

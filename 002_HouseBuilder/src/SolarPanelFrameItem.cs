@@ -149,8 +149,8 @@ public class SolarPanelFrameItem : UtilityItem
             case RotateAxis.X:
                 rotationChange = Quaternion.Euler(
                     rotationAngleStep,
-                    solarPanelFramePreview.transform.eulerAngles.y,
-                    solarPanelFramePreview.transform.eulerAngles.z);
+                    0,
+                    0);
                 break;
 
             case RotateAxis.Y:

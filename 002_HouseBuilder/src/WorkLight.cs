@@ -132,7 +132,7 @@ public class WorkLight : UtilityItem
         switch (rotationAxis)
         {
             case RotateAxis.X:
-                rotateDelta = Quaternion.Euler(rotationAngleStep, lightPreview.transform.eulerAngles.y, lightPreview.transform.eulerAngles.z);
+                rotateDelta = Quaternion.Euler(rotationAngleStep, 0f, 0f);
                 break;
             case RotateAxis.Y:
                 rotateDelta = Quaternion.Euler(0f, rotationAngleStep, 0f);

@@ -200,8 +200,8 @@ public class CircuitTests : GameTest
         EngineHost.Set(prefab, "plug", Plug(prefab, prefab, 0.3f));
         At<PlugPoint>(prefab, new Vector3(-0.1f, 0.05f, 0), Interactable);
         At<ExtensionCordSwitch>(prefab, new Vector3(0.1f, 0.05f, 0), Interactable, ("extensionCord", prefab));
-        Hold<ExtensionCordItem>("Item_ExtensionCord", ("cordPrefab", prefab.gameObject), ("cordPreviewPrefab", prefab.gameObject), ("insideCollidersCount", 4), ("localOffset", Vector3.up * 0.05f),
-            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate")));
+        Item cordItem = Hold<ExtensionCordItem>("Item_ExtensionCord", ("cordPrefab", prefab.gameObject), ("cordPreviewPrefab", prefab.gameObject), ("insideCollidersCount", 4), ("localOffset", Vector3.up * 0.05f),
+            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate"))).item;
         Aim(new Vector3(0, 0.1f, 1.2f));
         Perform("Rotate");
         Perform();
@@ -229,6 +229,15 @@ public class CircuitTests : GameTest
         Interact(FloorLamp().GetComponentInChildren<Plug>());
         Interact(wallSocket.CurrentlyPluggedIn);
         Assert.True(cord.powered && wallSocket.CurrentlyPluggedIn);
+
+        cord.name = "Placed";
+        prefab.transform.rotation = Quaternion.Euler(0, 90, 0);
+        EngineHost.Set(cordItem.holdingItemPrefab, "rotationAxis", RotateAxis.X);
+        Hold(cordItem);
+        Aim(new Vector3(-0.6f, 0.1f, 1.2f));
+        Perform("Rotate");
+        Perform();
+        Assert.True(Quaternion.Euler(90, 90, 0) == Placed("Cord").rotation);
     }
 
     [Fact]

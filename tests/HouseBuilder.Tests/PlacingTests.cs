@@ -118,6 +118,11 @@ public class PlacingTests : GameTest
         Placed("FloorLamp").name = "TurnedLamp";
         UseAt(new Vector3(0.6f, 0.1f, 1.2f));
         Assert.Equal(0, Placed("FloorLamp").eulerAngles.y, 2);
+        Lamp<FloorSingleLampItem>("TiltedLamp", 0.3f, RotateAxis.X);
+        Aim(new Vector3(-0.6f, 0.1f, 1.2f));
+        for (int i = 0; i < 4; i++) Perform("Rotate");
+        Perform();
+        Assert.True(Quaternion.Euler(180, 0, 0) == Placed("TiltedLamp").rotation);
     }
 
     [Fact]
@@ -168,14 +173,22 @@ public class PlacingTests : GameTest
         House();
         Tiles();
         var light = Prefab("WorkLight", PlayerIgnore);
-        Hold<WorkLight>("Item_WorkLight", ("lightPrefab", light), ("lightPreviewPrefab", light), ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f),
-            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate")));
+        Item item = Hold<WorkLight>("Item_WorkLight", ("lightPrefab", light), ("lightPreviewPrefab", light), ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f),
+            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate"))).item;
         Aim(new Vector3(0, 0.1f, 1.2f));
         Perform("Rotate");
         Perform();
         Near(new Vector3(0, 0.2f, 1.2f), Placed("WorkLight").position);
         Assert.Equal(90, Placed("WorkLight").eulerAngles.y, 2);
         Assert.Null(Slots[0].CurrentItem);
+        Placed("WorkLight").name = "TurnedLight";
+        light.transform.rotation = Quaternion.Euler(0, 90, 0);
+        EngineHost.Set(item.holdingItemPrefab, "rotationAxis", RotateAxis.X);
+        Hold(item);
+        Aim(new Vector3(0.6f, 0.1f, 1.2f));
+        Perform("Rotate");
+        Perform();
+        Assert.True(Quaternion.Euler(90, 90, 0) == Placed("WorkLight").rotation);
     }
 
     [Fact]
@@ -222,7 +235,7 @@ public class PlacingTests : GameTest
         Assert.Same(spot, spot.GetComponentInChildren<Assemblable>().AssembledOn);
     }
 
-    private static void Lamp<T>(string name, float lift = 0) where T : LampItem =>
+    private static void Lamp<T>(string name, float lift = 0, RotateAxis axis = RotateAxis.Y) where T : LampItem =>
         Hold<T>("Item_" + name, ("lampPrefab", Prefab(name)), ("lampPreviewPrefab", Prefab(name + "Preview")), ("insideCollidersCount", 2), ("localOffset", Vector3.up * lift),
-            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 45f), ("rotatingActionReference", Reference("Rotate")));
+            ("rotationAxis", axis), ("rotationAngleStep", 45f), ("rotatingActionReference", Reference("Rotate")));
 }

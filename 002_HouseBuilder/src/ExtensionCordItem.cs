@@ -16,7 +16,7 @@ public class ExtensionCordItem : UtilityItem
     [SerializeField] protected int insideCollidersCount = 0;
     [SerializeField] protected RotateAxis rotationAxis;
     [SerializeField] protected float rotationAngleStep;
-    protected Quaternion FinalRotation;
+    protected Quaternion FinalRotation = Quaternion.identity;
     [SerializeField] protected InputActionReference rotatingActionReference;
     [Space]
     public Vector3 localOffset;
@@ -37,9 +37,9 @@ public class ExtensionCordItem : UtilityItem
 
         HidePreview();
         Destroy(cordPreview);
-        // FinalRotation is set only by RotateCordPreview, so an unrotated cord spawns with the
-        // default zero quaternion rather than the identity.
         Instantiate(cordPrefab, position + localOffset, FinalRotation);
+        // Rotation is reset so the next cord starts unrotated, as its fresh preview does.
+        FinalRotation = Quaternion.identity;
         Singleton<InventoryController>.Instance.RemoveItem();
         DependencyManager.audioManager.PlaySound(Sound.PlacingLamp);
         if (particleEffect != null)

@@ -85,6 +85,8 @@ public class SolarPanelFrameItem : UtilityItem
             if (solarPanelFramePreview == null)
             {
                 solarPanelFramePreview = Instantiate(solarPanelFramePreviewPrefab);
+                // A re-created preview keeps the rotation picked so far, which the frame is placed with.
+                solarPanelFramePreview.transform.rotation = FinalRotation;
             }
 
             CheckForCollisions();

@@ -299,9 +299,14 @@ public class SolarCableTests : GameTest
         var frame = Prefab<SolarPanelFrame>("Frame").On(ToolTarget, 0.2f);
         Get<GameObject>(frame, "solarPanelObject").SetActive(false);
         Hold<SolarPanelFrameItem>("Item_Frame", ("solarPanelFramePrefab", frame), ("solarPanelFramePreviewPrefab", Prefab<BoxCollider>("FramePreview").On(2, 0.1f).gameObject),
-            ("insideCollidersCount", 2), ("rotatingActionReference", Reference("Rotate")));
+            ("insideCollidersCount", 2), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate")));
         Use(left);
         Assert.Null(Object.FindObjectOfType<SolarPanelFrame>());
+        PerformAction("Rotate");
+        RunFrames(1);
+        Aim(Vector3.up * 5);
+        Aim(right);
+        Near(Vector3.down, Electric.Placed("FramePreview").forward);
         Use(right);
         SolarPanelFrame placedFrame = Object.FindObjectOfType<SolarPanelFrame>();
 

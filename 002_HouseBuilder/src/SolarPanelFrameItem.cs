@@ -61,8 +61,7 @@ public class SolarPanelFrameItem : UtilityItem
         HidePreview();
         
         Destroy(solarPanelFramePreview);
-        // The preview sits at the hit point without localOffset, while the frame is placed with
-        // it.
+        // The frame is placed with localOffset, where the preview sits.
         Instantiate(solarPanelFramePrefab, position + localOffset, FinalRotation);
         FinalRotation = Quaternion.identity;
 
@@ -89,14 +88,14 @@ public class SolarPanelFrameItem : UtilityItem
                 solarPanelFramePreview.transform.rotation = FinalRotation;
             }
 
-            CheckForCollisions();
-            solarPanelFramePreview.transform.position = hit.point;
+            solarPanelFramePreview.transform.position = hit.point + localOffset;
 
             if (rotatingActionReference.action.WasPressedThisFrame())
             {
                 RotatePreview();
             }
             solarPanelFramePreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {
@@ -111,7 +110,10 @@ public class SolarPanelFrameItem : UtilityItem
         if (solarPanelFramePreview != null)
         {
             // The preview is destroyed rather than hidden, so the next frame re-creates it and the
-            // collision check runs on a fresh object.
+            // collision check runs on a fresh object; its tinted material instances go with it.
+            foreach (MeshRenderer meshRenderer in solarPanelFramePreview.GetComponentsInChildren<MeshRenderer>())
+                foreach (Material material in meshRenderer.materials)
+                    Destroy(material);
             Destroy(solarPanelFramePreview);
             solarPanelFramePreview = null;
         }

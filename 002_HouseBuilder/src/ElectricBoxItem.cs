@@ -102,11 +102,11 @@ public class ElectricBoxItem : UtilityItem
             {
                 electricBoxPreview = Instantiate(electricBoxPreviewPrefab);
             }
-            CheckForCollisions();
 
             electricBoxPreview.transform.position = hit.point;
             electricBoxPreview.transform.right = -hit.normal;
             electricBoxPreview.gameObject.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

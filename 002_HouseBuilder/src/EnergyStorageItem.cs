@@ -116,12 +116,10 @@ public class EnergyStorageItem : UtilityItem
                 Destroy(energyStoragePreview.GetComponentInChildren<TransformInteractionObject>());
             }
 
-            // Runs against the preview's previous pose, since position and rotation are set after
-            // it; the result lags one frame behind.
-            CheckForCollisions();
             energyStoragePreview.transform.position = hit.point;
             energyStoragePreview.transform.forward = hit.normal;
             energyStoragePreview.gameObject.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

@@ -73,7 +73,6 @@ public class ExtensionCordItem : UtilityItem
                 cordPreview.layer = LayerMask.NameToLayer("PlayerIgnore");
             }
 
-            CheckForCollisions();
             cordPreview.transform.position = hit.point + localOffset;
             // Rotation happens at most once per frame, on the press frame only, so holding the key
             // does not spin the preview.
@@ -83,6 +82,7 @@ public class ExtensionCordItem : UtilityItem
             }
 
             cordPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

@@ -157,12 +157,10 @@ public class FuseBoxItem : UtilityItem
                 Destroy(fuseBoxPreview.GetComponentInChildren<TransformInteractionObject>());
             }
 
-            // Tests the previous frame's preview pose, since position and facing are updated after
-            // it.
-            CheckForCollisions();
             fuseBoxPreview.transform.position = hit.point;
             fuseBoxPreview.transform.forward = hit.normal;
             fuseBoxPreview.gameObject.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

@@ -124,13 +124,11 @@ public class InverterItem : UtilityItem
                     inverterPreview = Instantiate(inverterPreviewPrefab);
                 }
             
-                // Runs before the preview moves, so the check uses the position from the previous
-                // frame.
-                CheckForCollisions();
                 inverterPreview.transform.position = hit.point;
                 inverterPreview.transform.forward = hit.normal;
                 inverterPreview.transform.Rotate(new Vector3(0, 0, 180));
                 inverterPreview.gameObject.SetActive(true);
+                CheckForCollisions();
             }
             else
             {

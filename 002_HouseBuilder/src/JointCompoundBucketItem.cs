@@ -76,11 +76,9 @@ public class JointCompoundBucketItem : UtilityItem
                 }
             }
                
-            // Runs before the preview moves, so the check uses the position from the previous
-            // frame.
-            CheckForCollisions();
             BucketPreview.transform.position = hit.point + localOffset;
             BucketPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

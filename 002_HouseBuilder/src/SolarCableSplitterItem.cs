@@ -73,10 +73,6 @@ public class SolarCableSplitterItem : UtilityItem
                 splitterPreview.layer = LayerMask.NameToLayer("PlayerIgnore");
             }
 
-            // Collisions are checked at the previous frame's preview position, before it moves to
-            // the new hit point.
-            CheckForCollisions();
-
             splitterPreview.transform.position = hit.point + localOffset;
 
             if (rotatingActionReference.action.WasPressedThisFrame())
@@ -84,6 +80,7 @@ public class SolarCableSplitterItem : UtilityItem
                 RotatePreview();
             }
             splitterPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

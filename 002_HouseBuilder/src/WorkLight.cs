@@ -79,16 +79,13 @@ public class WorkLight : UtilityItem
                 lightPreview.layer = LayerMask.NameToLayer("PlayerIgnore");
             }
 
-            // The check runs before the position update, so it tests where the preview stood last
-            // frame.
-            CheckForCollisions();
-
             lightPreview.transform.position = hit.point + localOffset;
 
             if (rotatingActionReference.action.WasPressedThisFrame())
                 RotateWorkLightPreview();
 
             lightPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

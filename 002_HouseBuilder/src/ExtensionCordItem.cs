@@ -16,7 +16,7 @@ public class ExtensionCordItem : UtilityItem
     [SerializeField] protected int insideCollidersCount = 0;
     [SerializeField] protected RotateAxis rotationAxis;
     [SerializeField] protected float rotationAngleStep;
-    protected Quaternion FinalRotation;
+    protected Quaternion FinalRotation = Quaternion.identity;
     [SerializeField] protected InputActionReference rotatingActionReference;
     [Space]
     public Vector3 localOffset;
@@ -37,9 +37,9 @@ public class ExtensionCordItem : UtilityItem
 
         HidePreview();
         Destroy(cordPreview);
-        // FinalRotation is set only by RotateCordPreview, so an unrotated cord spawns with the
-        // default zero quaternion rather than the identity.
         Instantiate(cordPrefab, position + localOffset, FinalRotation);
+        // Rotation is reset so the next cord starts unrotated, as its fresh preview does.
+        FinalRotation = Quaternion.identity;
         Singleton<InventoryController>.Instance.RemoveItem();
         DependencyManager.audioManager.PlaySound(Sound.PlacingLamp);
         if (particleEffect != null)
@@ -73,7 +73,6 @@ public class ExtensionCordItem : UtilityItem
                 cordPreview.layer = LayerMask.NameToLayer("PlayerIgnore");
             }
 
-            CheckForCollisions();
             cordPreview.transform.position = hit.point + localOffset;
             // Rotation happens at most once per frame, on the press frame only, so holding the key
             // does not spin the preview.
@@ -83,6 +82,7 @@ public class ExtensionCordItem : UtilityItem
             }
 
             cordPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {
@@ -127,9 +127,7 @@ public class ExtensionCordItem : UtilityItem
         {
             case RotateAxis.X:
                 {
-                    // On X the step is combined with the current Y and Z euler angles and then
-                    // multiplied on, so Y and Z are applied a second time.
-                    rotationBy45Degrees = Quaternion.Euler(rotationAngleStep, cordPreview.transform.eulerAngles.y, cordPreview.transform.eulerAngles.z);
+                    rotationBy45Degrees = Quaternion.Euler(rotationAngleStep, 0, 0);
                     break;
                 }
             case RotateAxis.Y:

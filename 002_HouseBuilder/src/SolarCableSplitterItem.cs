@@ -73,10 +73,6 @@ public class SolarCableSplitterItem : UtilityItem
                 splitterPreview.layer = LayerMask.NameToLayer("PlayerIgnore");
             }
 
-            // Collisions are checked at the previous frame's preview position, before it moves to
-            // the new hit point.
-            CheckForCollisions();
-
             splitterPreview.transform.position = hit.point + localOffset;
 
             if (rotatingActionReference.action.WasPressedThisFrame())
@@ -84,6 +80,7 @@ public class SolarCableSplitterItem : UtilityItem
                 RotatePreview();
             }
             splitterPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {
@@ -137,12 +134,10 @@ public class SolarCableSplitterItem : UtilityItem
         switch (rotationAxis)
         {
             case RotateAxis.X:
-                // The X case also feeds in the current Y and Z angles, so it doesn't turn about X
-                // alone.
                 rotationChange = Quaternion.Euler(
                     rotationAngleStep,
-                    splitterPreview.transform.eulerAngles.y,
-                    splitterPreview.transform.eulerAngles.z);
+                    0,
+                    0);
                 break;
 
             case RotateAxis.Y:

@@ -61,8 +61,7 @@ public class SolarPanelFrameItem : UtilityItem
         HidePreview();
         
         Destroy(solarPanelFramePreview);
-        // The preview sits at the hit point without localOffset, while the frame is placed with
-        // it.
+        // The frame is placed with localOffset, where the preview sits.
         Instantiate(solarPanelFramePrefab, position + localOffset, FinalRotation);
         FinalRotation = Quaternion.identity;
 
@@ -85,16 +84,18 @@ public class SolarPanelFrameItem : UtilityItem
             if (solarPanelFramePreview == null)
             {
                 solarPanelFramePreview = Instantiate(solarPanelFramePreviewPrefab);
+                // A re-created preview keeps the rotation picked so far, which the frame is placed with.
+                solarPanelFramePreview.transform.rotation = FinalRotation;
             }
 
-            CheckForCollisions();
-            solarPanelFramePreview.transform.position = hit.point;
+            solarPanelFramePreview.transform.position = hit.point + localOffset;
 
             if (rotatingActionReference.action.WasPressedThisFrame())
             {
                 RotatePreview();
             }
             solarPanelFramePreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {
@@ -109,7 +110,10 @@ public class SolarPanelFrameItem : UtilityItem
         if (solarPanelFramePreview != null)
         {
             // The preview is destroyed rather than hidden, so the next frame re-creates it and the
-            // collision check runs on a fresh object.
+            // collision check runs on a fresh object; its tinted material instances go with it.
+            foreach (MeshRenderer meshRenderer in solarPanelFramePreview.GetComponentsInChildren<MeshRenderer>())
+                foreach (Material material in meshRenderer.materials)
+                    Destroy(material);
             Destroy(solarPanelFramePreview);
             solarPanelFramePreview = null;
         }
@@ -149,8 +153,8 @@ public class SolarPanelFrameItem : UtilityItem
             case RotateAxis.X:
                 rotationChange = Quaternion.Euler(
                     rotationAngleStep,
-                    solarPanelFramePreview.transform.eulerAngles.y,
-                    solarPanelFramePreview.transform.eulerAngles.z);
+                    0,
+                    0);
                 break;
 
             case RotateAxis.Y:

@@ -79,16 +79,13 @@ public class WorkLight : UtilityItem
                 lightPreview.layer = LayerMask.NameToLayer("PlayerIgnore");
             }
 
-            // The check runs before the position update, so it tests where the preview stood last
-            // frame.
-            CheckForCollisions();
-
             lightPreview.transform.position = hit.point + localOffset;
 
             if (rotatingActionReference.action.WasPressedThisFrame())
                 RotateWorkLightPreview();
 
             lightPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {
@@ -132,7 +129,7 @@ public class WorkLight : UtilityItem
         switch (rotationAxis)
         {
             case RotateAxis.X:
-                rotateDelta = Quaternion.Euler(rotationAngleStep, lightPreview.transform.eulerAngles.y, lightPreview.transform.eulerAngles.z);
+                rotateDelta = Quaternion.Euler(rotationAngleStep, 0f, 0f);
                 break;
             case RotateAxis.Y:
                 rotateDelta = Quaternion.Euler(0f, rotationAngleStep, 0f);

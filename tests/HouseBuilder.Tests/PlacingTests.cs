@@ -15,7 +15,7 @@ public class PlacingTests : GameTest
         var box = Prefab("ElectricBox");
         At<UndergroundCableSpot>(box.transform, Vector3.zero, ToolTarget);
         Hold<ElectricBoxItem>("Item_ElectricBox", ("electricBoxPrefab", box), ("electricBoxPreviewPrefab", Prefab("BoxPreview", PlayerIgnore)),
-            ("insideCollidersCount", 2));
+            ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f));
         Wall<OuterWallAction>();
         Solid<BoxCollider>("Pipe", new Vector3(1.1f, 1.5f, 1.45f), 0, Vector3.one * 0.1f);
 
@@ -23,7 +23,7 @@ public class PlacingTests : GameTest
         Assert.Equal(Color.red, Placed("BoxPreview").GetComponent<MeshRenderer>().sharedMaterial.color);
         Assert.Null(Placed("ElectricBox"));
         UseAt(new Vector3(-1, 1.5f, 1.5f));
-        Near(new Vector3(-1, 1.5f, 1.49f), Placed("ElectricBox").position);
+        Near(new Vector3(-1, 1.6f, 1.49f), Placed("ElectricBox").position);
         Near(Vector3.forward, Placed("ElectricBox").right);
         Assert.Same(Placed("ElectricBox").GetComponentInChildren<UndergroundCableSpot>(), digging.powerTargetPoint);
         AllCounted(1);
@@ -36,7 +36,7 @@ public class PlacingTests : GameTest
         House("PowerSourceNotConnectedTutorial");
         Quest(QuestObjectiveType.FuseBoxInstallation);
         var digging = Digging();
-        Hold<FuseBoxItem>("Item_FuseBox", ("fuseBoxPrefab", FuseBox(Prefabs, 2)), ("insideCollidersCount", 2));
+        Hold<FuseBoxItem>("Item_FuseBox", ("fuseBoxPrefab", FuseBox(Prefabs, 2)), ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f));
         Wall<Wall>();
         UseAt(new Vector3(0.5f, 1.5f, 1.5f));
         Assert.Equal("PowerSourceNotConnectedTutorial", Tip);
@@ -45,7 +45,7 @@ public class PlacingTests : GameTest
         ConnectPower(digging);
         Perform();
         Transform box = Object.FindObjectOfType<FuseBox>().transform;
-        Near(new Vector3(0.5f, 1.5f, 1.49f), box.position);
+        Near(new Vector3(0.5f, 1.6f, 1.49f), box.position);
         Near(Vector3.back, box.forward);
         AllCounted(1);
     }
@@ -118,6 +118,11 @@ public class PlacingTests : GameTest
         Placed("FloorLamp").name = "TurnedLamp";
         UseAt(new Vector3(0.6f, 0.1f, 1.2f));
         Assert.Equal(0, Placed("FloorLamp").eulerAngles.y, 2);
+        Lamp<FloorSingleLampItem>("TiltedLamp", 0.3f, RotateAxis.X);
+        Aim(new Vector3(-0.6f, 0.1f, 1.2f));
+        for (int i = 0; i < 4; i++) Perform("Rotate");
+        Perform();
+        Assert.True(Quaternion.Euler(180, 0, 0) == Placed("TiltedLamp").rotation);
     }
 
     [Fact]
@@ -168,14 +173,22 @@ public class PlacingTests : GameTest
         House();
         Tiles();
         var light = Prefab("WorkLight", PlayerIgnore);
-        Hold<WorkLight>("Item_WorkLight", ("lightPrefab", light), ("lightPreviewPrefab", light), ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f),
-            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate")));
+        Item item = Hold<WorkLight>("Item_WorkLight", ("lightPrefab", light), ("lightPreviewPrefab", light), ("insideCollidersCount", 2), ("localOffset", Vector3.up * 0.1f),
+            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 90f), ("rotatingActionReference", Reference("Rotate"))).item;
         Aim(new Vector3(0, 0.1f, 1.2f));
         Perform("Rotate");
         Perform();
         Near(new Vector3(0, 0.2f, 1.2f), Placed("WorkLight").position);
         Assert.Equal(90, Placed("WorkLight").eulerAngles.y, 2);
         Assert.Null(Slots[0].CurrentItem);
+        Placed("WorkLight").name = "TurnedLight";
+        light.transform.rotation = Quaternion.Euler(0, 90, 0);
+        EngineHost.Set(item.holdingItemPrefab, "rotationAxis", RotateAxis.X);
+        Hold(item);
+        Aim(new Vector3(0.6f, 0.1f, 1.2f));
+        Perform("Rotate");
+        Perform();
+        Assert.True(Quaternion.Euler(90, 90, 0) == Placed("WorkLight").rotation);
     }
 
     [Fact]
@@ -222,7 +235,7 @@ public class PlacingTests : GameTest
         Assert.Same(spot, spot.GetComponentInChildren<Assemblable>().AssembledOn);
     }
 
-    private static void Lamp<T>(string name, float lift = 0) where T : LampItem =>
+    private static void Lamp<T>(string name, float lift = 0, RotateAxis axis = RotateAxis.Y) where T : LampItem =>
         Hold<T>("Item_" + name, ("lampPrefab", Prefab(name)), ("lampPreviewPrefab", Prefab(name + "Preview")), ("insideCollidersCount", 2), ("localOffset", Vector3.up * lift),
-            ("rotationAxis", RotateAxis.Y), ("rotationAngleStep", 45f), ("rotatingActionReference", Reference("Rotate")));
+            ("rotationAxis", axis), ("rotationAngleStep", 45f), ("rotatingActionReference", Reference("Rotate")));
 }

@@ -33,6 +33,11 @@ public class ConnectionTipView : MonoBehaviour
         if (showHideTutorialActionReference) showHideTutorialActionReference.action.performed += Toggle;
     }
 
+    private void OnDestroy()
+    {
+        if (showHideTutorialActionReference) showHideTutorialActionReference.action.performed -= Toggle;
+    }
+
     public void PrepareConnectionTip(AssemblingData assemblingData)
     {
         // With hints turned off, any shown tip is hidden and the data is dropped, so Toggle does

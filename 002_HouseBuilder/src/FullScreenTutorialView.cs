@@ -43,6 +43,19 @@ public class FullScreenTutorialView : CanvasOverlay
             hideTutorialActionReference.action.performed += CloseTutorial;
         }
     }
+
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (nextPageActionReference)
+        {
+            nextPageActionReference.action.performed -= LoadNextPage;
+        }
+        if (hideTutorialActionReference)
+        {
+            hideTutorialActionReference.action.performed -= CloseTutorial;
+        }
+    }
     
     /// <summary>
     /// Re-asserts the cursor every frame while open, so other code hiding the cursor cannot leave

@@ -42,7 +42,7 @@ public class QuestProgressBar : Singleton<QuestProgressBar>
 
     public virtual void Awake(){
         if(toggleActionReference){
-            // The handler is never removed here, so the action keeps a reference to this object
+            // OnDestroy removes the handler, so the action keeps no reference to this object
             // after it is destroyed.
             toggleActionReference.action.performed += Toggle;
         } 
@@ -63,6 +63,9 @@ public class QuestProgressBar : Singleton<QuestProgressBar>
 
     private void OnDestroy()
     {
+        if(toggleActionReference){
+            toggleActionReference.action.performed -= Toggle;
+        }
         if (QuestManager.currentQuest == null){
             return;
         }

@@ -44,6 +44,19 @@ public class TipTutorialView : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (nextPageActionReference)
+        {
+            nextPageActionReference.action.performed -= LoadNextPage;
+        }
+
+        if (hideTutorialActionReference)
+        {
+            hideTutorialActionReference.action.performed -= CloseTutorial;
+        }
+    }
+
     /// <summary>
     /// Unlike the full-screen view, this sets currentTutorial itself.
     /// </summary>

@@ -122,7 +122,8 @@ public class QuestTests : QuestSceneTest
         BootHouses();
         sceneLoader.LoadScene(Scene.ModernHouse);
         RunSeconds(0.2f);
-        Assert.False(Object.FindObjectOfType<QuestProgressBar>(true).gameObject.activeSelf);
+        var gone = Object.FindObjectOfType<QuestProgressBar>(true);
+        Assert.False(gone.gameObject.activeSelf);
 
         PlayTestQuest();
         var hud = Object.FindObjectOfType<QuestProgressBar>();
@@ -137,7 +138,7 @@ public class QuestTests : QuestSceneTest
         var panel = Get<RectTransform>(hud, "objectivePanel");
         PerformAction(ToggleObjectives);
         RunSeconds(0.8f);
-        Assert.Equal((false, new Vector2(-400, 0)), (hud.IsActive, panel.anchoredPosition));
+        Assert.Equal((false, true, new Vector2(-400, 0)), (hud.IsActive, gone.IsActive, panel.anchoredPosition));
         PerformAction(ToggleObjectives);
         RunSeconds(0.6f);
         Assert.Equal((true, Vector2.zero), (hud.IsActive, panel.anchoredPosition));

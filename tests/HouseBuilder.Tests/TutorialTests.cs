@@ -79,6 +79,9 @@ public class TutorialTests : QuestSceneTest
         settingsManager.ShowHints = false;
         manager.ShowTutorial("Again");
         Assert.False(view.IsActive);
+        sceneLoader.LoadScene(Scene.EconomicHouse);
+        RunSeconds(0.2f);
+        Press(HideTip);
     }
 
     [Fact]
@@ -176,8 +179,7 @@ public class TutorialTests : QuestSceneTest
             Assert.Equal(Tutorials.GetTutorial(next) is FullScreenTutorial, view.IsActive);
             view.CloseTutorial();
         }
-        Assert.All(Exceptions, e => Assert.IsType<MissingReferenceException>(e));
-        Exceptions.Clear();
+        Assert.Empty(Exceptions);
         questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
         Assert.False(PlayerPrefs.HasKey("Quest_Tutorial_Passed"));
 

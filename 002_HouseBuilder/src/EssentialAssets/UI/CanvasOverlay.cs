@@ -39,7 +39,7 @@ namespace EssentialAssets.UI
             }
         }
 
-        private void OnDestroy()
+        public virtual void OnDestroy()
         {
             if (toggleActionReference)
             {

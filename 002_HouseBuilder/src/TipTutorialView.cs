@@ -112,7 +112,8 @@ public class TipTutorialView : MonoBehaviour
     
     private void LoadNextPage(InputAction.CallbackContext context)
     {
-        if (!TutorialManager.gameplayTutorialPassed)
+        // A closed window has no tip tutorial of its own to page through.
+        if (!TutorialManager.gameplayTutorialPassed || !gameObject.activeSelf)
         {
             return;
         }

@@ -75,6 +75,7 @@ public class TutorialTests : QuestSceneTest
         Assert.Equal(("Fuses", 1), (tip.tutorialText.text, finished));
         Press(HideTip);
         Assert.Equal((false, 2, null), (tip.gameObject.activeSelf, finished, TutorialManager.currentTutorial));
+        Press(NextTip);
 
         settingsManager.ShowHints = false;
         manager.ShowTutorial("Again");

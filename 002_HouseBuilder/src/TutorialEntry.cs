@@ -12,15 +12,15 @@ public class TutorialEntry : View<Tutorial>
 
     public override void SetViewData(Tutorial data)
     {
-        // Tip tutorials get no entry content. base.SetViewData is skipped, so Model is not set for
-        // them.
+        base.SetViewData(data);
+        // Passing true also finds the details view while it is hidden, which Hide causes.
+        tutorialDetailsView = FindObjectOfType<TutorialDetailsView>(true);
+        // Tip tutorials get no entry content, but their Model and details view are set, so the
+        // entry still opens them.
         if (data is TipTutorial)
         {
             return;
         }
-        base.SetViewData(data);
-        // Passing true also finds the details view while it is hidden, which Hide causes.
-        tutorialDetailsView = FindObjectOfType<TutorialDetailsView>(true);
         if (data is FullScreenTutorial fullScreenTutorial)
         {
             // The title is the translated text of the first page.

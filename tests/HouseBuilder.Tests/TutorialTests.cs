@@ -114,6 +114,9 @@ public class TutorialTests : QuestSceneTest
         details.Hide();
         entries[2].ShowTutorial();
         Assert.Equal("Protective earth", details.description.text);
+        entries[1].ShowTutorial();
+        details.PreviousTutorial();
+        Assert.Equal("Fuses", details.description.text);
     }
 
     /// <summary>The gameplay call, the tutorial it shows, and the one that closing it by the hide input shows.</summary>

@@ -28,10 +28,10 @@ public class PersistentStatsPanel : MonoBehaviour
         int totalItemsPurchased = DependencyManager.statsManager.GetTotalItemsPurchased();
         int totalScrewsScrewed = DependencyManager.statsManager.GetTotalScrewsScrewed();
 
-        // Only the Minutes and Seconds parts of the TimeSpan are shown, so 1:05:03 displays as 5
-        // minutes 3 seconds. The yellow tag is never closed, so the value and unit are both
+        // The whole time is shown in minutes and seconds, so 1:05:03 displays as 65 minutes 3
+        // seconds. The yellow tag is never closed, so the value and unit are both
         // coloured.
-        totalCompletionTimeText.text = DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime") + ": <color=yellow> " + totalCompletionTime.Minutes.ToString() + " " + DependencyManager.translationManager.GetTranslationForKey("Minutes") + " " + totalCompletionTime.Seconds.ToString() + " " + DependencyManager.translationManager.GetTranslationForKey("Seconds");
+        totalCompletionTimeText.text = DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime") + ": <color=yellow> " + ((int)totalCompletionTime.TotalMinutes).ToString() + " " + DependencyManager.translationManager.GetTranslationForKey("Minutes") + " " + totalCompletionTime.Seconds.ToString() + " " + DependencyManager.translationManager.GetTranslationForKey("Seconds");
         // F2 rounds to two decimals in the current culture's format, e.g. 12.3456 becomes 12.35.
         totalCableLengthText.text = DependencyManager.translationManager.GetTranslationForKey("TotalCableLength") + ": <color=yellow>" + totalCableLength.ToString("F2") + " " + DependencyManager.translationManager.GetTranslationForKey("Meters");
         totalBulbsScrewedText.text = DependencyManager.translationManager.GetTranslationForKey("TotalBulbsScrewed") + ": <color=yellow>" + totalBulbsScrewed.ToString();

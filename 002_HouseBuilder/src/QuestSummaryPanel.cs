@@ -71,9 +71,9 @@ public class QuestSummaryPanel : Singleton<QuestSummaryPanel>
             elapsedTime += Time.deltaTime;
             float progress = Mathf.Clamp01(elapsedTime / animationDuration);
 
-            // Only the Minutes and Seconds components are shown, so hours are dropped. For
-            // example, 1:05:30 shows as 5 minutes 30 seconds.
-            completionTimeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime")}: " + $"{(int)(completionTime.Minutes * progress)} {DependencyManager.translationManager.GetTranslationForKey("Minutes")} " + $"{(int)(completionTime.Seconds * progress)} {DependencyManager.translationManager.GetTranslationForKey("Seconds")}";
+            // The whole time is shown in minutes and seconds, so hours count as minutes. For
+            // example, 1:05:30 shows as 65 minutes 30 seconds.
+            completionTimeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime")}: " + $"{(int)(completionTime.TotalMinutes * progress)} {DependencyManager.translationManager.GetTranslationForKey("Minutes")} " + $"{(int)(completionTime.Seconds * progress)} {DependencyManager.translationManager.GetTranslationForKey("Seconds")}";
             cableLengthText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCableLength")}: " + $"<color=yellow>{cableLength * progress:F2} {DependencyManager.translationManager.GetTranslationForKey("Meters")}</color>";
             bulbsScrewedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalBulbsScrewed")}: " + $"<color=yellow>{Mathf.RoundToInt(bulbsScrewed * progress)}</color>";
             fusesUsedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalFusesUsed")}: " + $"<color=yellow>{Mathf.RoundToInt(fusesUsed * progress)}</color>";
@@ -86,7 +86,7 @@ public class QuestSummaryPanel : Singleton<QuestSummaryPanel>
 
         // The exact values are written after the loop, because the scaled and rounded frames may
         // not land on them.
-        completionTimeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime")}: " + $"{completionTime.Minutes} {DependencyManager.translationManager.GetTranslationForKey("Minutes")} " + $"{completionTime.Seconds} {DependencyManager.translationManager.GetTranslationForKey("Seconds")}";
+        completionTimeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime")}: " + $"{(int)completionTime.TotalMinutes} {DependencyManager.translationManager.GetTranslationForKey("Minutes")} " + $"{completionTime.Seconds} {DependencyManager.translationManager.GetTranslationForKey("Seconds")}";
         cableLengthText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCableLength")}: " + $"<color=yellow>{cableLength:F2} {DependencyManager.translationManager.GetTranslationForKey("Meters")}</color>";
         bulbsScrewedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalBulbsScrewed")}: " + $"<color=yellow>{bulbsScrewed}</color>";
         fusesUsedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalFusesUsed")}: " + $"<color=yellow>{fusesUsed}</color>";

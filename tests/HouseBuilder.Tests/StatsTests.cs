@@ -30,7 +30,7 @@ public class StatsTests : UiTest
         var panel = Scenery.Make<PersistentStatsPanel>("Stats");
         EngineHost.RunFrames(1);
         string Shown(string field) => EngineHost.Get<TMP_Text>(panel, field).text;
-        Assert.Equal("Czas ukończenia: <color=yellow> 15 minut 3 sekund", Shown("totalCompletionTimeText"));
+        Assert.Equal("Czas ukończenia: <color=yellow> 75 minut 3 sekund", Shown("totalCompletionTimeText"));
         Assert.Equal($"Położony kabel: <color=yellow>{3.75f:F2} metrów", Shown("totalCableLengthText"));
         Assert.EndsWith(": <color=yellow>2", Shown("totalItemsPurchasedText"));
     }

@@ -13,6 +13,7 @@ public class QuestObjective
     public int requiredAmount = 1;
     public int currentAmount;
     public int acceptablePercentage = 100;
+    private bool rewarded;
     /// <summary>
     /// For example, required 7 at 80% gives ceil(5.6), so 6 is needed. Required 0 is always
     /// complete.
@@ -21,13 +22,14 @@ public class QuestObjective
 
     public void IncrementAmount()
     {
-        // This guard means the sound and money fire only on the increment that first completes the
-        // objective.
+        // This guard and rewarded mean the sound and money fire only on the increment that first
+        // completes the objective.
         if (IsCompleted) return;
 
         currentAmount++;
-        if (IsCompleted)
+        if (IsCompleted && !rewarded)
         {
+            rewarded = true;
             DependencyManager.audioManager.PlaySound(Sound.QuestObjectiveCompleted);
             // Every completed objective pays a flat 100, separate from the quest reward.
             DependencyManager.moneyManager.AddMoney(100);
@@ -42,5 +44,6 @@ public class QuestObjective
     public void SetAmount(int amount)
     {
         currentAmount = amount;
+        rewarded = false;
     }
 }

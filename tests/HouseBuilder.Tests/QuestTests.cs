@@ -111,6 +111,9 @@ public class QuestTests : QuestSceneTest
         questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
         questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
         Assert.Equal((1, money + 100, true, 0), (test.objectives[0].currentAmount, moneyManager.Money, SoundPlaying, test.passStars));
+        questManager.DecrementCurrentQuestObjective(FuseBoxInstallation);
+        questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
+        Assert.Equal(money + 100, moneyManager.Money);
 
         Assert.Equal(new[] { 1, 2, 3 }, Enum.GetValues<QuestObjectiveLevel>().Select(level => { Reach(level); return PlayerPrefs.GetInt("Quest_TestQuest_Passed"); }));
         Assert.Equal(1, test.objectives[5].currentAmount);

@@ -64,6 +64,11 @@ public class QuestSummaryPanel : Singleton<QuestSummaryPanel>
         int itemsPurchased = DependencyManager.statsManager.GetItemsPurchased();
         int screwsScrewed = DependencyManager.statsManager.GetScrewsScrewed();
 
+        // Stats are saved before the animation, so leaving the scene before it finishes still
+        // keeps them. The totals are loaded first, since saving adds to those in memory.
+        DependencyManager.statsManager.LoadPersistentStats();
+        DependencyManager.statsManager.SavePersistentStats();
+
         float elapsedTime = 0f;
 
         while (elapsedTime < animationDuration)
@@ -93,11 +98,6 @@ public class QuestSummaryPanel : Singleton<QuestSummaryPanel>
         groovesMadeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalChannelsMade")}: " + $"<color=yellow>{groovesMade}</color>";
         itemsPurchasedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalItemsPurchased")}: " + $"<color=yellow>{itemsPurchased}</color>";
         screwsScrewedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalScrewsScrewed")}: " + $"<color=yellow>{screwsScrewed}</color>";
-
-        // Stats are saved only after the animation finishes, so leaving the scene before that
-        // skips the save. The totals are loaded first, since saving adds to those in memory.
-        DependencyManager.statsManager.LoadPersistentStats();
-        DependencyManager.statsManager.SavePersistentStats();
     }
 
     public void RestartQuest()

@@ -51,7 +51,7 @@ public class ConnectionTipView : MonoBehaviour
         currentAssemblingData = assemblingData;
 
         // Check if assemblingData is not null and has a valid assemblingInstruction before proceeding
-        if (currentAssemblingData == null || currentAssemblingData.assemblingInstruction == null) return;
+        if (currentAssemblingData == null || currentAssemblingData.assemblingInstruction == null) { ClearAssemblingData(); return; }
 
         // Set the connection image sprite based on the assemblingData's instruction
         connectionImage.sprite = assemblingData.assemblingInstruction;
@@ -74,7 +74,8 @@ public class ConnectionTipView : MonoBehaviour
         if (IsActive) Hide();
         else Show();
 
-        DependencyManager.audioManager.PlaySound(Sound.ShowHideMissionObjectivesPanel);
+        // Show plays the sound itself, so only hiding plays it here.
+        if (!IsActive) DependencyManager.audioManager.PlaySound(Sound.ShowHideMissionObjectivesPanel);
     }
 
     public virtual void Hide()

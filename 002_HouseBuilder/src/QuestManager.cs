@@ -112,8 +112,7 @@ public class QuestManager : MonoBehaviour
         foreach (QuestObjective objective in currentQuest.objectives)
         {
             // These objectives are set to zero required, which makes them complete at once.
-            // UpdateProgress then leaves them out of the filled count while they still count in
-            // the total.
+            // UpdateProgress then leaves them out of both the filled count and the total.
             if (objective.objectiveType == QuestObjectiveType.JointCompountUsing || objective.objectiveType == QuestObjectiveType.PaintUsing || objective.objectiveType == QuestObjectiveType.CementMortarUsing || objective.objectiveType == QuestObjectiveType.AluminumElementsRemoving){
                 objective.requiredAmount = 0;
             }

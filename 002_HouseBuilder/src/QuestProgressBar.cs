@@ -91,7 +91,8 @@ public class QuestProgressBar : Singleton<QuestProgressBar>
             {
                 if (objective.IsCompleted)
                 {
-                    // Objectives set to zero required are complete but do not raise progress.
+                    // Objectives set to zero required are complete but count neither in progress
+                    // nor in the total below.
                     if (objective.requiredAmount != 0)
                     {
                         progress++;
@@ -104,9 +105,9 @@ public class QuestProgressBar : Singleton<QuestProgressBar>
                     objectiveEntries.Add(newEntry);
                 }
             }
-            // For example, 2 filled out of 4 objectives gives 0.5 and shows 50%. Zero objectives
-            // divide by zero and give NaN.
-            progress = progress / QuestManager.currentQuest.objectives.Count;
+            // For example, 2 filled out of 4 objectives gives 0.5 and shows 50%. Zero counted
+            // objectives divide by zero and give NaN.
+            progress = progress / QuestManager.currentQuest.objectives.FindAll(objective => objective.requiredAmount != 0).Count;
 
             // A running animation is stopped, so the new one starts from the bar's current value.
             if (isAnimating && animateProgressCoroutine != null)

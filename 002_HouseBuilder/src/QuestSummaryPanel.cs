@@ -64,6 +64,11 @@ public class QuestSummaryPanel : Singleton<QuestSummaryPanel>
         int itemsPurchased = DependencyManager.statsManager.GetItemsPurchased();
         int screwsScrewed = DependencyManager.statsManager.GetScrewsScrewed();
 
+        // Stats are saved before the animation, so leaving the scene before it finishes still
+        // keeps them. The totals are loaded first, since saving adds to those in memory.
+        DependencyManager.statsManager.LoadPersistentStats();
+        DependencyManager.statsManager.SavePersistentStats();
+
         float elapsedTime = 0f;
 
         while (elapsedTime < animationDuration)
@@ -71,9 +76,9 @@ public class QuestSummaryPanel : Singleton<QuestSummaryPanel>
             elapsedTime += Time.deltaTime;
             float progress = Mathf.Clamp01(elapsedTime / animationDuration);
 
-            // Only the Minutes and Seconds components are shown, so hours are dropped. For
-            // example, 1:05:30 shows as 5 minutes 30 seconds.
-            completionTimeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime")}: " + $"{(int)(completionTime.Minutes * progress)} {DependencyManager.translationManager.GetTranslationForKey("Minutes")} " + $"{(int)(completionTime.Seconds * progress)} {DependencyManager.translationManager.GetTranslationForKey("Seconds")}";
+            // The whole time is shown in minutes and seconds, so hours count as minutes. For
+            // example, 1:05:30 shows as 65 minutes 30 seconds.
+            completionTimeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime")}: " + $"{(int)(completionTime.TotalMinutes * progress)} {DependencyManager.translationManager.GetTranslationForKey("Minutes")} " + $"{(int)(completionTime.Seconds * progress)} {DependencyManager.translationManager.GetTranslationForKey("Seconds")}";
             cableLengthText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCableLength")}: " + $"<color=yellow>{cableLength * progress:F2} {DependencyManager.translationManager.GetTranslationForKey("Meters")}</color>";
             bulbsScrewedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalBulbsScrewed")}: " + $"<color=yellow>{Mathf.RoundToInt(bulbsScrewed * progress)}</color>";
             fusesUsedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalFusesUsed")}: " + $"<color=yellow>{Mathf.RoundToInt(fusesUsed * progress)}</color>";
@@ -86,18 +91,13 @@ public class QuestSummaryPanel : Singleton<QuestSummaryPanel>
 
         // The exact values are written after the loop, because the scaled and rounded frames may
         // not land on them.
-        completionTimeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime")}: " + $"{completionTime.Minutes} {DependencyManager.translationManager.GetTranslationForKey("Minutes")} " + $"{completionTime.Seconds} {DependencyManager.translationManager.GetTranslationForKey("Seconds")}";
+        completionTimeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCompetitionTime")}: " + $"{(int)completionTime.TotalMinutes} {DependencyManager.translationManager.GetTranslationForKey("Minutes")} " + $"{completionTime.Seconds} {DependencyManager.translationManager.GetTranslationForKey("Seconds")}";
         cableLengthText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalCableLength")}: " + $"<color=yellow>{cableLength:F2} {DependencyManager.translationManager.GetTranslationForKey("Meters")}</color>";
         bulbsScrewedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalBulbsScrewed")}: " + $"<color=yellow>{bulbsScrewed}</color>";
         fusesUsedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalFusesUsed")}: " + $"<color=yellow>{fusesUsed}</color>";
         groovesMadeText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalChannelsMade")}: " + $"<color=yellow>{groovesMade}</color>";
         itemsPurchasedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalItemsPurchased")}: " + $"<color=yellow>{itemsPurchased}</color>";
         screwsScrewedText.text = $"{DependencyManager.translationManager.GetTranslationForKey("TotalScrewsScrewed")}: " + $"<color=yellow>{screwsScrewed}</color>";
-
-        // Stats are saved only after the animation finishes, so leaving the scene before that
-        // skips the save. The totals are loaded first, since saving adds to those in memory.
-        DependencyManager.statsManager.LoadPersistentStats();
-        DependencyManager.statsManager.SavePersistentStats();
     }
 
     public void RestartQuest()

@@ -44,6 +44,19 @@ public class TipTutorialView : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (nextPageActionReference)
+        {
+            nextPageActionReference.action.performed -= LoadNextPage;
+        }
+
+        if (hideTutorialActionReference)
+        {
+            hideTutorialActionReference.action.performed -= CloseTutorial;
+        }
+    }
+
     /// <summary>
     /// Unlike the full-screen view, this sets currentTutorial itself.
     /// </summary>
@@ -99,7 +112,8 @@ public class TipTutorialView : MonoBehaviour
     
     private void LoadNextPage(InputAction.CallbackContext context)
     {
-        if (!TutorialManager.gameplayTutorialPassed)
+        // A closed window has no tip tutorial of its own to page through.
+        if (!TutorialManager.gameplayTutorialPassed || !gameObject.activeSelf)
         {
             return;
         }

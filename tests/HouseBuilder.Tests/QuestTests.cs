@@ -111,6 +111,9 @@ public class QuestTests : QuestSceneTest
         questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
         questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
         Assert.Equal((1, money + 100, true, 0), (test.objectives[0].currentAmount, moneyManager.Money, SoundPlaying, test.passStars));
+        questManager.DecrementCurrentQuestObjective(FuseBoxInstallation);
+        questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
+        Assert.Equal(money + 100, moneyManager.Money);
 
         Assert.Equal(new[] { 1, 2, 3 }, Enum.GetValues<QuestObjectiveLevel>().Select(level => { Reach(level); return PlayerPrefs.GetInt("Quest_TestQuest_Passed"); }));
         Assert.Equal(1, test.objectives[5].currentAmount);
@@ -122,7 +125,8 @@ public class QuestTests : QuestSceneTest
         BootHouses();
         sceneLoader.LoadScene(Scene.ModernHouse);
         RunSeconds(0.2f);
-        Assert.False(Object.FindObjectOfType<QuestProgressBar>(true).gameObject.activeSelf);
+        var gone = Object.FindObjectOfType<QuestProgressBar>(true);
+        Assert.False(gone.gameObject.activeSelf);
 
         PlayTestQuest();
         var hud = Object.FindObjectOfType<QuestProgressBar>();
@@ -137,7 +141,7 @@ public class QuestTests : QuestSceneTest
         var panel = Get<RectTransform>(hud, "objectivePanel");
         PerformAction(ToggleObjectives);
         RunSeconds(0.8f);
-        Assert.Equal((false, new Vector2(-400, 0)), (hud.IsActive, panel.anchoredPosition));
+        Assert.Equal((false, true, new Vector2(-400, 0)), (hud.IsActive, gone.IsActive, panel.anchoredPosition));
         PerformAction(ToggleObjectives);
         RunSeconds(0.6f);
         Assert.Equal((true, Vector2.zero), (hud.IsActive, panel.anchoredPosition));

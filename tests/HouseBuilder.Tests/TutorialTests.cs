@@ -75,10 +75,14 @@ public class TutorialTests : QuestSceneTest
         Assert.Equal(("Fuses", 1), (tip.tutorialText.text, finished));
         Press(HideTip);
         Assert.Equal((false, 2, null), (tip.gameObject.activeSelf, finished, TutorialManager.currentTutorial));
+        Press(NextTip);
 
         settingsManager.ShowHints = false;
         manager.ShowTutorial("Again");
         Assert.False(view.IsActive);
+        sceneLoader.LoadScene(Scene.EconomicHouse);
+        RunSeconds(0.2f);
+        Press(HideTip);
     }
 
     [Fact]
@@ -110,6 +114,9 @@ public class TutorialTests : QuestSceneTest
         details.Hide();
         entries[2].ShowTutorial();
         Assert.Equal("Protective earth", details.description.text);
+        entries[1].ShowTutorial();
+        details.PreviousTutorial();
+        Assert.Equal("Fuses", details.description.text);
     }
 
     /// <summary>The gameplay call, the tutorial it shows, and the one that closing it by the hide input shows.</summary>
@@ -176,8 +183,7 @@ public class TutorialTests : QuestSceneTest
             Assert.Equal(Tutorials.GetTutorial(next) is FullScreenTutorial, view.IsActive);
             view.CloseTutorial();
         }
-        Assert.All(Exceptions, e => Assert.IsType<MissingReferenceException>(e));
-        Exceptions.Clear();
+        Assert.Empty(Exceptions);
         questManager.IncrementCurrentQuestObjective(FuseBoxInstallation);
         Assert.False(PlayerPrefs.HasKey("Quest_Tutorial_Passed"));
 

@@ -64,10 +64,10 @@ public class CementMortarBucketItem : UtilityItem
                 foreach (var bulbSpot in BucketPreview.GetComponentsInChildren<BulbSingleSpot>())
                     Destroy(bulbSpot.gameObject);
             }
-            CheckForCollisions();
 
             BucketPreview.transform.position = hit.point + localOffset;
             BucketPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

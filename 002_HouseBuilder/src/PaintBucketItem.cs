@@ -77,11 +77,9 @@ public class PaintBucketItem : UtilityItem
                 }
             }
                
-            // Runs before the preview moves, so the check uses the position from the previous
-            // frame.
-            CheckForCollisions();
             bucketPreview.transform.position = hit.point + localOffset;
             bucketPreview.SetActive(true);
+            CheckForCollisions();
         }
         else
         {

@@ -130,7 +130,8 @@ public class TipTutorialView : MonoBehaviour
     
     private void CloseTutorial(InputAction.CallbackContext context)
     {
-        if (!TutorialManager.gameplayTutorialPassed)
+        // A closed window leaves the current tutorial, which may be a full-screen one, to its view.
+        if (!TutorialManager.gameplayTutorialPassed || !gameObject.activeSelf)
         {
             return;
         }

@@ -76,6 +76,10 @@ public class TutorialTests : QuestSceneTest
         Press(HideTip);
         Assert.Equal((false, 2, null), (tip.gameObject.activeSelf, finished, TutorialManager.currentTutorial));
         Press(NextTip);
+        manager.ShowTutorial("Again");
+        Press(HideTip);
+        Press(HidePage);
+        Assert.False(view.IsActive);
 
         settingsManager.ShowHints = false;
         manager.ShowTutorial("Again");
